@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Siemens.Automation.Basics.Xml;
+using Siemens.Automation.FileIO;
+using Siemens.Automation.Features.Core.Utils;
+
+namespace Siemens.Automation.Features.Core
+{
+	/// <summary>
+	/// Responsible for loading documents that describe features.
+	/// </summary>
+	internal static class FeatureDocLoader
+	{
+		/// <summary>
+		/// Loads all documents in the given directories.
+		/// </summary>
+		/// <param name="definitionDirs">All directories which might contain feature documents.</param>
+		/// <returns>The loaded documents.</returns>
+		public static IReadOnlyList<XDocument> Load(IReadOnlyList<IDirectory> definitionDirs)
+		{
+			// Each file stream is opened and disposed inside Use while the document is loaded.
+			// Line info and base URI are kept so schema errors can name the file.
+			return definitionDirs.SelectMany(x => x.GetFiles("*.xml")).Select(x => x.OpenRead()).Select(x => x.Use(y => SecureXDocument.Load(y, LoadOptions.SetBaseUri | LoadOptions.SetLineInfo))).ToArray();
+		}
+	}
+}

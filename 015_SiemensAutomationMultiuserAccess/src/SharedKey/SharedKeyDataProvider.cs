@@ -1,0 +1,7 @@
+namespace Siemens.Automation.Multiuser.AccessControl.SharedKey
+{
+    internal static class SharedKeyDataProvider
+    {
+        internal static string GetServerData { get { return "AccessControlSharedKey"; } }
+    }
+}

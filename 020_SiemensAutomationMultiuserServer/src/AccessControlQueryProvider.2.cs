@@ -1,0 +1,5 @@
+using Siemens.Automation.Multiuser.Server.Common.Security;
+
+namespace Siemens.Automation.Multiuser.Server.DataAccess
+{
+}

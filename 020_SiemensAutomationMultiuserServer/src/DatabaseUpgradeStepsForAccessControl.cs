@@ -1,0 +1,3 @@
+namespace Siemens.Automation.Multiuser.Server.DataAccess
+{
+}

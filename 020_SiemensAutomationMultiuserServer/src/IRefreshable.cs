@@ -1,0 +1,7 @@
+namespace Siemens.Automation.Multiuser.Server.DataAccess
+{
+    public interface IRefreshable
+    {
+        void Refresh();
+    }
+}

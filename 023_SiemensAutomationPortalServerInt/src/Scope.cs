@@ -1,0 +1,42 @@
+using System;
+
+namespace Siemens.Automation.Portal.Server.Interactive
+{
+   /// <summary>
+   /// Disposable scopes that run an end action once. Empty does nothing when disposed.
+   /// </summary>
+   internal static class Scope
+   {
+      public static readonly IDisposable Empty = new Impl(null);
+
+      public static IDisposable New(Action endAction)
+      {
+         return new Impl(endAction);
+      }
+
+      private sealed class Impl : IDisposable
+      {
+         private Action m_EndAction;
+
+         public Impl(Action endAction)
+         {
+            m_EndAction = endAction;
+         }
+
+         /// <summary>
+         /// The action is cleared after it runs, so disposing twice does not, for example,
+         /// decrement a counter twice.
+         /// </summary>
+         public void Dispose()
+         {
+            if (m_EndAction == null)
+            {
+               return;
+            }
+
+            m_EndAction();
+            m_EndAction = null;
+         }
+      }
+   }
+}

@@ -1,0 +1,9 @@
+namespace Siemens.Automation.Multiuser.Powertools.GUI.View
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class AddUserControl
+    {
+    }
+}
