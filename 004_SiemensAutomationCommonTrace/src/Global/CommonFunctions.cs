@@ -12,7 +12,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
 using Siemens.Automation.ComponentContracts;
-using Siemens.Automation.CommonTrace.Interfaces;
 
 namespace Siemens.Automation.CommonTrace.Global
 {

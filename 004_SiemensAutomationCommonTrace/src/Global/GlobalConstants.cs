@@ -135,5 +135,16 @@ namespace Siemens.Automation.CommonTrace.Global
         /// The default trace engine format provider.
         /// </summary>
         public static readonly CultureInfo DefaultFormatProvider = new CultureInfo("en-US", false);
+
+        /// <summary>
+        /// The elements and attributes of the trace settings file, under the names the settings reader uses.
+        /// </summary>
+        public const string TraceFileRootNode = TraceIntegrationDotNet.TraceSettingFileElements.RootNode;
+        public const string TraceFileModulesNode = TraceIntegrationDotNet.TraceSettingFileElements.ModulesNode;
+        public const string TraceFileModuleNode = TraceIntegrationDotNet.TraceSettingFileElements.ModuleNode;
+        public const string TraceFileModuleHierarchyAttrib = TraceIntegrationDotNet.TraceSettingFileElements.HierarchyAttribute;
+        public const string TraceFileModuleTraceFilterLevelAttrib = TraceIntegrationDotNet.TraceSettingFileElements.TraceFilterLevelAttribute;
+        public const string TraceFileModuleAssemblyAttrib = TraceIntegrationDotNet.TraceSettingFileElements.AssemblyAttribute;
+        public const string TraceFileNamespace = TraceIntegrationDotNet.TraceSettingFileElements.Namespace;
     }
 }

@@ -4,8 +4,6 @@ namespace Siemens.Automation.CommonTrace.Global
     using System.IO;
     using System.Runtime.InteropServices;
     using Siemens.Automation.ComponentContracts;
-    using Siemens.Automation.FileLocator;
-    using Siemens.Automation.FileLocator.Global;
 
     //--------------------------------------------------------------------------------
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using Siemens.Automation.ComponentContracts;
-using Siemens.Automation.Utilities;
 
 namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 {

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using Siemens.Automation.CommonTrace.Global;
+using TraceLevel = Siemens.Automation.CommonTrace.Global.TraceLevel;
 
 namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 {

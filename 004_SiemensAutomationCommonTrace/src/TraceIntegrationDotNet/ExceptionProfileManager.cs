@@ -27,7 +27,7 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
         /// <summary>
         /// Relative to the metafile directory; replaced by SetMetaFileName.
         /// </summary>
-        static private string m_MetaFileName = @"ExceptionHandler\Automation-CommonTrace-ExceptionService-Settings.xml";
+        static private string m_MetaFileName = Path.Combine(@"ExceptionHandler", "Automation-CommonTrace-ExceptionService-Settings.xml");
 
         static private string m_SchemaStreamPath =
             "Siemens.Automation.CommonTrace.TraceIntegrationDotNet._XMLSchemas.Automation-CommonTrace-ExceptionService-Settings-v1.0.xsd";
@@ -199,7 +199,7 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
             try
             {
                 // When the metafile is present
-                reader = new XmlTextReader(GetMetaFileName()) { XmlResolver = null };
+                reader = XmlHelper.WrapWithValidatingReader(new XmlTextReader(GetMetaFileName()) { XmlResolver = null }, GetSchemaStreamPath);
 
                 // Skips declarations and other nodes until the first ExceptionService element or
                 // end of file.

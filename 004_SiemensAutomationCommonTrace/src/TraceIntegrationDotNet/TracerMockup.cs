@@ -1,5 +1,6 @@
 namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 {
+	using System;
 	using Siemens.Automation.ComponentContracts;
 	
 	/// <summary>

@@ -13,7 +13,7 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
         internal static string GetMetaFileDirectory()
         {
             Assembly here = Assembly.GetExecutingAssembly();
-            DirectoryInfo hereDir = new DirectoryInfo(Path.GetDirectoryName(here.CodeBase.Substring(8)));
+            DirectoryInfo hereDir = new DirectoryInfo(Path.GetDirectoryName(new System.Uri(here.CodeBase).LocalPath));
             DirectoryInfo binDir = hereDir.Parent;
             // The meta directory is a sibling of the assembly's directory, for example
             // bin\x\my.dll gives bin\meta.
