@@ -10,6 +10,7 @@ namespace Siemens.Automation.Project.Server.ServiceContract
     [DataContract]
     public sealed class IncompatibleTransferOptionsFault
     {
+        [DataMember]
         public TransferOptionIncompatibilities Incompatibilities { get; set; }
         [DataMember]
         public Int32[] SupportedDeltaVersions { get; set; }
