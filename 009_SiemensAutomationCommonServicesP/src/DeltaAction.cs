@@ -16,6 +16,9 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
         SetFileTime,
         SetFileLength,
         Open,
-        Seek
+        Seek,
+        CreateDirectory,
+        ReplaceFile,
+        RecreateFile
     }
 }
