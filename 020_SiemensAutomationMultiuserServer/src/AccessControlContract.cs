@@ -60,19 +60,19 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         void AddDefaultUsers(List<UserEntity> userEntities);
     }
 
-    internal static class RoleColumn
+    internal static class RoleTableConstants
     {
         internal const string RoleId = "RoleId";
         internal const string RoleName = "RoleName";
     }
 
-    internal static class UserTypeColumn
+    internal static class UserTypeTableConstants
     {
         internal const string UserTypeId = "UserTypeId";
         internal const string UserTypeName = "UserTypeName";
     }
 
-    internal static class ServerUserColumn
+    internal static class ServerUserTableConstants
     {
         internal const string UniqueId = "UniqueId";
         internal const string UserName = "UserName";
@@ -80,7 +80,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         internal const string RoleId = "RoleId";
     }
 
-    internal static class ProjectUserColumn
+    internal static class ProjectUserTableContants
     {
         internal const string ProjectId = "ProjectId";
         internal const string UniqueId = "UniqueId";

@@ -16,7 +16,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         public override void Load()
         {
-
+            Kernel.Load<AccessControlUpgradeStepsModule>();
             Bind<IAccessControlDataAccess>().To<AccessControlDataAccess>().InSingletonScope();
             Bind<IAccessControlQueryProvider>().To<AccessControlQueryProvider>().InSingletonScope();
             Bind<IAclToDatabaseConverter>().To<AclToDatabaseConverter>().InSingletonScope();

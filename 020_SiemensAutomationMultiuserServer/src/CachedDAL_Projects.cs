@@ -36,7 +36,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         #region Public Methods
 
-        public string[] GetProjects(ProjectState[] states)
+        public string[] GetProjects(params ProjectState[] states)
         {
             // Read lock, so several readers can list projects at once; a timed-out wait throws
             // instead of blocking the caller.

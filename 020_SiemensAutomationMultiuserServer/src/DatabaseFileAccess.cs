@@ -1,5 +1,5 @@
 using System.IO;
-using Siemens.Automation.Archiving.ArchivingServiceFacade;
+using static Siemens.Automation.Archiving.ArchivingServiceFacade;
 
 namespace Siemens.Automation.Multiuser.Server.DataAccess
 {

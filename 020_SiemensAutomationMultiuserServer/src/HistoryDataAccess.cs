@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Text;
 using Siemens.Automation.Multiuser.Server.Common.Utilities;
-using Siemens.Automation.Multiuser.Server.DataAccess.Versions;
 
 namespace Siemens.Automation.Multiuser.Server.DataAccess
 {

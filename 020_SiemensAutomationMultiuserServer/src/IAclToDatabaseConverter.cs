@@ -2,7 +2,6 @@ using log4net;
 using Newtonsoft.Json;
 using Siemens.Automation.Multiuser.Server.Common.Security;
 using Siemens.Automation.Multiuser.Server.Common.Security.Json;
-using Siemens.Automation.Multiuser.Server.DataAccess.JsonContractResolver;
 using System.Data.SQLite;
 
 namespace Siemens.Automation.Multiuser.Server.DataAccess

@@ -72,7 +72,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 createQueries[i] = m_QueryProvider.CreateLockJournalQuery(lockData.ObjectId.ToByteArray(), lockData.Revision, IntArrayToByteArray(lockData.WorkspaceIds.ToArray()));
             }
 
-            long[] lastInsertedRowIds = QueryExecuter.ExecuteScalar<long>(createQueries);
+            long[] lastInsertedRowIds = QueryExecuter.ExecuteScalar<long>(createQueries).ToArray();
             return lastInsertedRowIds.LastOrDefault();
         }
 

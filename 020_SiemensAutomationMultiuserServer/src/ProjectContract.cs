@@ -18,7 +18,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
     public interface IProjectDataAccess
     {
-        string[] GetProjects(ProjectState[] states);
+        string[] GetProjects(params ProjectState[] states);
 
         bool TryGetProjectInfo(string projectName, out ProjectRecord projectRecord);
 

@@ -241,27 +241,26 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         public Query UpdateProjectStateQuery(string projectName, ProjectState targetState)
         {
             // These numbers must match the ProjectState values stored in the State column.
-            const int created = 1;
-            const int readytobeused = 2;
-            const int deletion = 3;
-            const int backupRestore = 4;
-            string stateQuery = string.Empty;
+            const int created = (int)ProjectState.Created;
+            const int readytobeused = (int)ProjectState.ReadyToBeUsed;
+            const int disabled = (int)ProjectState.Disabled;
+            const int deleting = (int)ProjectState.Deleting;
+            // A target state without a case is reachable from no state: no row changes.
+            string stateQuery = "0";
 
             switch (targetState)
             {
                 case ProjectState.ReadyToBeUsed:
-                    stateQuery = string.Format("State={0} OR State={1} OR State={2}", created, readytobeused, backupRestore);
+                    stateQuery = string.Format("State={0} OR State={1} OR State={2}", created, readytobeused, deleting);
                     break;
                 case ProjectState.Deleting:
-                    stateQuery = string.Format("State={0} OR State={1} OR State = {2} OR State = {3}", deletion, readytobeused, created, backupRestore);
+                    stateQuery = string.Format("State={0} OR State={1} OR State = {2} OR State = {3}", disabled, readytobeused, created, deleting);
                     break;
                 case ProjectState.Disabled:
                     stateQuery = string.Format("State={0}", readytobeused);
                     break;
             }
 
-            // For a target state without a case the condition stays empty and the SQL becomes
-            // "WHERE () AND …".
             var query = string.Format(m_UpdateStateSql, stateQuery);
 
             return new Query()

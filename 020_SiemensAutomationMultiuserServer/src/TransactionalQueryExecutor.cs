@@ -17,8 +17,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         public TransactionalQueryExecutor(string connectionString)
         {
-            m_Connection = new SQLiteConnection(connectionString);
-            m_Connection.Open();
+            m_Connection = QueryExecutor.OpenConnection(connectionString);
             m_Transaction = m_Connection.BeginTransaction();
         }
 

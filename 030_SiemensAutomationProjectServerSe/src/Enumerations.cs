@@ -14,15 +14,15 @@ namespace Siemens.Automation.Project.Server.ServiceContract
     }
 
     /// <summary>
-    /// How an object changed in a revision.
+    /// How an object changed in a revision: the values the history database keeps and the client shows.
     /// </summary>
     public enum ChangeType
     {
-        New,
-        Modify,
-        Delete,
-        Move,
-        Rename
+        Unknown = 0,
+        User = 1,
+        Create = 2,
+        Delete = 3,
+        Edit = 4
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-namespace Siemens.Automation.Multiuser.Server.DataAccess.Siemens.Automation.Portal.Project.Server.UploadDownload.Exceptions
+namespace Siemens.Automation.Portal.Project.Server.UploadDownload.Exceptions
 {
     /// <summary>
     /// Should be thrown when database files does not exist
