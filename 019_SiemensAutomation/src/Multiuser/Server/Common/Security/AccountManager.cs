@@ -56,7 +56,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
             throw new ArgumentNullException(nameof(userIdentity));
          }
 
-         IdentityReferenceCollection groups = userIdentity.Groups;
+         IdentityReferenceCollection groups = LocalAccounts.GetGroups(userIdentity);
          // A null Groups collection is treated as belonging to no groups.
          return groups?.Select(x => x.Value) ?? Enumerable.Empty<string>();
       }
@@ -69,7 +69,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
          }
 
          // User can be null, which is reported as failure rather than thrown.
-         sid = userIdentity.User;
+         sid = LocalAccounts.GetUser(userIdentity);
 
          return sid != null;
       }

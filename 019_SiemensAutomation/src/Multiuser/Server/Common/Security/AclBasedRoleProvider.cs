@@ -102,7 +102,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                 Role moreLimitingRole = RoleFromName(roleNames[0]);
                 FileSystemRights addedRights = MaskFromRole(moreLimitingRole);
                 System.IO.DirectoryInfo directoryInfo = m_EffectiveRights.GetDirectoryInfo();
-                DirectorySecurity acl = directoryInfo.GetAccessControl();
+                DirectoryAccessRules acl = DirectoryAccessRules.Read(directoryInfo);
                 foreach (string userName in userNames)
                 {
                     if (!m_AccountManager.TryGetAccountFromName(userName, out Account account))
@@ -121,7 +121,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                     acl.AddAccessRule(new FileSystemAccessRule(account.Sid, addedRights, InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
                     acl.AddAccessRule(new FileSystemAccessRule(account.Sid, addedRights, AccessControlType.Allow));
                 }
-                directoryInfo.SetAccessControl(acl);
+                acl.Write(directoryInfo);
                 // Evicted after writing so that later role lookups read the new rights.
                 m_EffectiveRights.EvictCache();
             }
@@ -136,7 +136,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
             using (m_Lock.Write())
             {
                 System.IO.DirectoryInfo directoryInfo = m_EffectiveRights.GetDirectoryInfo();
-                DirectorySecurity acl = directoryInfo.GetAccessControl();
+                DirectoryAccessRules acl = DirectoryAccessRules.Read(directoryInfo);
                 foreach (string userName in userNames)
                 {
                     if (!m_AccountManager.TryGetAccountFromName(userName, out Account user))
@@ -179,7 +179,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                         }
                     }
                 }
-                directoryInfo.SetAccessControl(acl);
+                acl.Write(directoryInfo);
                 m_EffectiveRights.EvictCache();
             }
 
@@ -245,7 +245,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
         {
             // Includes inherited rules. Distinct keeps one account per SID even though each user
             // holds three rules.
-            return m_EffectiveRights.GetDirectoryInfo().GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
+            return DirectoryAccessRules.Read(m_EffectiveRights.GetDirectoryInfo()).GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
                 .Select(x => x.IdentityReference.Translate<SecurityIdentifier>()).Distinct().Select(m_AccountManager.AccountFromSid).ToArray();
         }
 

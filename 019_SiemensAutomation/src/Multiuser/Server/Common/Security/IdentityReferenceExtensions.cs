@@ -24,7 +24,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
 
             // Converts between identifier types, for example NTAccount to SecurityIdentifier. An
             // account that cannot be mapped raises IdentityNotMappedException.
-            return (TTarget)source.Translate(typeof(TTarget));
+            return (TTarget)LocalAccounts.Translate(source, typeof(TTarget));
         }
     } /* cls */
 } /* ns */
