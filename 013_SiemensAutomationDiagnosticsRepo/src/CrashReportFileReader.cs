@@ -63,9 +63,16 @@ namespace Siemens.Automation.Diagnostics.Report.Transform
             }
             catch (IOException e)
             {
+                m_DrFileStream?.Dispose();
                 // Only IOException is wrapped here. DiagnosticsReportReaderException thrown while
                 // detecting or listing reports passes through unchanged.
                 throw new DiagnosticsReportReaderException("Error reading crFileStream", e);
+            }
+            catch
+            {
+                // No reader is handed out to dispose the opened archive, so it is released here.
+                m_DrFileStream?.Dispose();
+                throw;
             }
         }
         #endregion
@@ -81,7 +88,7 @@ namespace Siemens.Automation.Diagnostics.Report.Transform
             if (FileType == ReportFileType.SingleReport)
             {
                 // The reportId argument is not checked for this layout. The archive holds one
-                // report, and its entry's ReportId is Guid.Empty.
+                // report.
                 if (m_DrFileStream.FileExists(s_ErrorReportFileName))
                 {
                     using (IFile stream = m_DrFileStream.GetFile(s_ErrorReportFileName))
@@ -332,9 +339,7 @@ namespace Siemens.Automation.Diagnostics.Report.Transform
                                         this.ReadReportIds(reportElement, out reportId, out topLevelReportId);
                                         // The comparison uses the hyphenated "D" form, ignoring
                                         // case. For example, a folder named with braces throws
-                                        // here. So does a report lacking ReportBundleID, because
-                                        // its reportId is Guid.Empty
-                                        // ("00000000-0000-0000-0000-000000000000").
+                                        // here.
                                         if (!reportId.ToString().Equals(reportDir.Name,StringComparison.InvariantCultureIgnoreCase))
                                         {
                                             throw new DiagnosticsReportReaderException(
@@ -371,8 +376,8 @@ namespace Siemens.Automation.Diagnostics.Report.Transform
         }
 
         /// <summary>
-        /// Without ReportBundleID, the parsed ReportID goes to reportBundleId and reportId becomes
-        /// Guid.Empty. For example, ReportID="X" alone gives (Empty, X). With ReportBundleID="B" it
+        /// Without ReportBundleID, the parsed ReportID goes to both, the report being its own
+        /// top-level report. For example, ReportID="X" alone gives (X, X). With ReportBundleID="B" it
         /// gives (X, B).
         /// </summary>
         private void ReadReportIds(XElement reportElement, out Guid reportId, out Guid reportBundleId)
@@ -391,7 +396,7 @@ namespace Siemens.Automation.Diagnostics.Report.Transform
             XAttribute bundleIdAttribute = reportElement.Attribute(s_ReportBundleId);
             if (bundleIdAttribute == null)
             {
-                reportId = Guid.Empty;
+                reportId = parsedReportId;
                 reportBundleId = parsedReportId;
                 return;
             }
