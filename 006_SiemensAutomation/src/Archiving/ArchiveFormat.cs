@@ -6,5 +6,6 @@ namespace Siemens.Automation.Archiving
         /// Zip is the only format and, as value 0, also the default of an unset ArchiveFormat.
         /// </summary>
         Zip,
+        Default = Zip,
     }
 }

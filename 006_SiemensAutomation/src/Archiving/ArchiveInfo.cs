@@ -124,6 +124,8 @@ namespace Siemens.Automation.Archiving
 
         public StreamBasedArchiveInfo(Stream stream, ArchiveFormat archiveFormat) : this(stream, archiveFormat, null) { }
 
+        public StreamBasedArchiveInfo(Stream stream) : this(stream, ArchiveFormat.Default) { }
+
         public Stream Stream
         {
             get { return m_Stream; }

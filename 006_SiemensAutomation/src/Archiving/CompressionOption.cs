@@ -9,6 +9,12 @@ namespace Siemens.Automation.Archiving
         Normal = 0,
         Maximum = 1,
         Fast = 2,
-        SuperFast = 3
+        SuperFast = 3,
+        /// <summary>
+        /// Both names are used by callers that deflate each entry themselves (ZlibDeflateStream)
+        /// before it reaches the archive, so the archive stores the entry as given.
+        /// </summary>
+        AlgorithmSpecific = NotCompressed,
+        Breakable = NotCompressed
     }
 }

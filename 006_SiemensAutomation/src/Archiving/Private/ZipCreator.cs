@@ -5,8 +5,6 @@ using System.IO.MemoryMappedFiles;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
-using Siemens.Automation.Common;
-using CoreSR = Siemens.Automation.Archiving.Strings.Resources;
 
 namespace Siemens.Automation.Archiving.Private
 {

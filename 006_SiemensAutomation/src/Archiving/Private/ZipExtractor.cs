@@ -5,8 +5,7 @@ using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Runtime.InteropServices;
 using System.Text;
-using Siemens.Automation.Common;
-using CoreSR = Siemens.Automation.Archiving.Strings.Resources;
+using Siemens.Automation.Archiving.Internal;
 
 
 namespace Siemens.Automation.Archiving.Private
@@ -15,7 +14,7 @@ namespace Siemens.Automation.Archiving.Private
     /// Reading side of the archive: scans all entries into a directory tree and closes entries and
     /// the archive through minizip.
     /// </summary>
-    internal sealed class ZipExtractor : ZipArchiveBase
+    internal sealed class ZipExtractor : ZipArchiveBase, IZipExtractor
     {
         [SuppressMessage("Siemens.Usage", "USA1026:DoNotCatchArgumentExceptions", Justification = "In case of invalid DateTime archive should proceed with min value.")]
         protected override IDirectory Scan()

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Runtime.InteropServices;
-using Siemens.Automation.Common;
-using CoreSR = Siemens.Automation.Archiving.Strings.Resources;
 
 namespace Siemens.Automation.Archiving.Private
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using CoreSR = Siemens.Automation.Archiving.Strings.Resources;
 
 namespace Siemens.Automation.Archiving.Private
 {

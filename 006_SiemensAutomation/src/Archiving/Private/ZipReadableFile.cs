@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Runtime.InteropServices;
-using CoreSR = Siemens.Automation.Archiving.Strings.Resources;
+using Siemens.Automation.Archiving.Internal;
 
 namespace Siemens.Automation.Archiving.Private
 {

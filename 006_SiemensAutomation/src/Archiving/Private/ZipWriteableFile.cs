@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using CoreSR = Siemens.Automation.Archiving.Strings.Resources;
 
 
 namespace Siemens.Automation.Archiving.Private

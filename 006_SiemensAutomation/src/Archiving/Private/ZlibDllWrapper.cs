@@ -1,5 +1,4 @@
 using System;
-using Siemens.Automation.Common;
 
 namespace Siemens.Automation.Archiving.Private
 {

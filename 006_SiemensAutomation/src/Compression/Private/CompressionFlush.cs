@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Permissions;
 using Siemens.Automation.Archiving;
-using Siemens.Automation.Common;
 
 namespace Siemens.Automation.Compression.Private
 {
