@@ -20,7 +20,7 @@ namespace Siemens.Automation.FileIO
         /// reads FileService.
         /// </summary>
         private static readonly ThreadLocal<IFileService> s_FileServiceInstance = new ThreadLocal<IFileService>(
-            () => new Siemens.Automation.FileIO.Private.FileServiceImpl(AppConfigFacade.GetFileSystemAccess(),
+            () => new Siemens.Automation.FileIO.Private.FileServiceImpl(AppConfigFacade.GetFileSystemAccess(new FileSystemParams()),
                                           BasePath.GetAllUserPath(),
                                           BasePath.GetCurrentUserPath(),
                                           BasePath.GetTempPath(),

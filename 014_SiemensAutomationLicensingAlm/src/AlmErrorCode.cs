@@ -31,7 +31,15 @@ namespace Siemens.Automation.Licensing.Alm
         ALME_API_INVALID_POINTER = 22,
         ALME_API_RESULT_MISMATCH = 23,
         ALME_API_BAD_RESULT = 24,
-        ALM_LAST = 25
+        ALM_LAST = 25,
+        /// <summary>
+        /// The codes below come from this wrapper, not from the API: the API DLL is absent, the
+        /// session could not be made, the reply was not valid XML, or another exception occurred.
+        /// </summary>
+        ALME_NOT_LOADED = 26,
+        ALME_NOT_INITIALIZED = 27,
+        ALME_XML = 28,
+        ALME_SYSERROR = 29
     }
 
     ///<summary>Values converted to int for XML deserialization with XPath expressions, which cannot
@@ -65,6 +73,10 @@ namespace Siemens.Automation.Licensing.Alm
         EmergencyProtocol = 21,
         FixedSite = 22,
         WebUnreachable = 23,
-        WsMissing = 24
+        WsMissing = 24,
+        /// <summary>
+        /// Set by the wrapper when the call could not be made at all.
+        /// </summary>
+        Error = 25
     }
 }

@@ -320,7 +320,7 @@ namespace Siemens.Automation.Licensing.Alm
 			// ExecutionErrorSeverityCode is 0 when the function call is successful.
 			// Simply return the execution error code in this case.
 			if (almResult.ExecutionErrorCode == ExecutionErrorCode.Ok ||
-				almResult.ExecutionErrorSeverityCode == ExecutionErrorSeverityCode.Ok)
+				almResult.ExecutionErrorSeverityCode == (int)ExecutionErrorSeverityCode.Ok)
 			{
 				return (byte)almResult.ExecutionErrorCode;
 			}
@@ -345,7 +345,7 @@ namespace Siemens.Automation.Licensing.Alm
 			
 			// Opened in append mode; the path is not created here, so a missing logging folder
 			// makes this throw from inside the catch handler.
-			using (var sw = new StreamWriter(commonAppdata + "\\Siemens\\Automation\\Automation License Manager\\logging\\" + fileName + m_ThreadId + ".txt", true))
+			using (var sw = new StreamWriter(Path.Combine(commonAppdata, "Siemens", "Automation", "Automation License Manager", "logging", fileName + m_ThreadId + ".txt"), true))
 			{
 				sw.AutoFlush = true;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Siemens.Automation.FileIO;
 
@@ -56,9 +57,9 @@ namespace Siemens.Automation.Features.Core
 
 		private static bool TryGetDefinitionDir(IDirectory baseDir, out IDirectory definitionDir)
 		{
-			if (baseDir.DirectoryExists(@"Meta\Features"))
+			if (baseDir.DirectoryExists(Path.Combine("Meta", "Features")))
 			{
-				definitionDir = baseDir.GetDirectory(@"Meta\Features");
+				definitionDir = baseDir.GetDirectory(Path.Combine("Meta", "Features"));
 				return true;
 			}
 

@@ -19,9 +19,15 @@ namespace Siemens.Automation.Features.Core
         Enabled
     }
 
+    /// <summary>
+    /// Product and Diagnostic come from this file; Core and Optional are the kinds Feature
+    /// names, and Optional is what FeatureParser gives a feature without a kind.
+    /// </summary>
     internal enum FeatureKind
     {
         Product,
-        Diagnostic
+        Diagnostic,
+        Core,
+        Optional
     }
 }

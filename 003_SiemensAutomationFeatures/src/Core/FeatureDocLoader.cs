@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using Siemens.Automation.Basics.Xml;
 using Siemens.Automation.FileIO;
@@ -13,6 +14,11 @@ namespace Siemens.Automation.Features.Core
 	internal static class FeatureDocLoader
 	{
 		/// <summary>
+		/// As SecureXDocument reads: no DTD, no resolver.
+		/// </summary>
+		private static readonly XmlReaderSettings s_ReaderSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+
+		/// <summary>
 		/// Loads all documents in the given directories.
 		/// </summary>
 		/// <param name="definitionDirs">All directories which might contain feature documents.</param>
@@ -20,8 +26,9 @@ namespace Siemens.Automation.Features.Core
 		public static IReadOnlyList<XDocument> Load(IReadOnlyList<IDirectory> definitionDirs)
 		{
 			// Each file stream is opened and disposed inside Use while the document is loaded.
-			// Line info and base URI are kept so schema errors can name the file.
-			return definitionDirs.SelectMany(x => x.GetFiles("*.xml")).Select(x => x.OpenRead()).Select(x => x.Use(y => SecureXDocument.Load(y, LoadOptions.SetBaseUri | LoadOptions.SetLineInfo))).ToArray();
+			// Line info and base URI (the file's path; a stream has none) are kept so schema errors
+			// can name the file.
+			return definitionDirs.SelectMany(x => x.GetFiles("*.xml")).Select(x => x.OpenRead().Use(y => XmlReader.Create(y, s_ReaderSettings, x.DiagnosticsPath).Use(r => XDocument.Load(r, LoadOptions.SetBaseUri | LoadOptions.SetLineInfo)))).ToArray();
 		}
 	}
 }

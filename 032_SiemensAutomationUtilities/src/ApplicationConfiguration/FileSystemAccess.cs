@@ -179,7 +179,7 @@ namespace Siemens.Automation.Utilities.ApplicationConfiguration
 			IOUtilities.CheckIsSimpleName(assemblyFileName);
 			using (Lock.ReadLock())
 			{
-				return TryGetAbsolutePathForAssembly(assemblyFileName, "bin") ?? TryGetAbsolutePathForAssembly(assemblyFileName, @"bin\PublicAPI");
+				return TryGetAbsolutePathForAssembly(assemblyFileName, "bin") ?? TryGetAbsolutePathForAssembly(assemblyFileName, Path.Combine("bin", "PublicAPI"));
 			}
 		}
 
@@ -283,7 +283,7 @@ namespace Siemens.Automation.Utilities.ApplicationConfiguration
 
 					foreach (var file in files)
 					{
-						if (dir.Rule.Use($@"{file.Replace(BuildGenFolderName, @"Meta\Model")}"))
+						if (dir.Rule.Use($@"{file.Replace(BuildGenFolderName, Path.Combine("Meta", "Model"))}"))
 						{
 							absoluteFiles.Add(Path.Combine(dir.AbsolutePath, file));
 						}
@@ -809,6 +809,6 @@ namespace Siemens.Automation.Utilities.ApplicationConfiguration
 		private readonly string m_ConfigName;
 		private readonly List<ConfigDirectory> m_Directories;
 		private readonly Lazy<CatalogValidator> m_FileValidator;
-		internal const string BuildGenFolderName = @"_BuildGen\Model";
+		internal static readonly string BuildGenFolderName = Path.Combine("_BuildGen", "Model");
 	}
 }

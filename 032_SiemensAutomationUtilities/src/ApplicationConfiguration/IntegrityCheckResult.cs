@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TypeForwarder.ApplicationConfiguration.Integrity;
 
 namespace Siemens.Automation.Utilities.ApplicationConfiguration
 {

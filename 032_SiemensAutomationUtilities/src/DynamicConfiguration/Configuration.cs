@@ -4,6 +4,7 @@ using Siemens.Automation.Utilities.ApplicationConfiguration;
 using Siemens.Automation.ComponentContracts;
 using Siemens.Automation.Utilities.IO;
 using Siemens.Automation.Utilities.PackagingService;
+using TypeForwarder.ApplicationConfiguration.Integrity;
 
 namespace Siemens.Automation.Utilities.DynamicConfiguration
 {

@@ -2,7 +2,6 @@
  using System.Collections.Generic;
  using System.IO;
  using Siemens.Automation.ComponentContracts;
- using Siemens.Automation.Utilities.Security;
 
  namespace Siemens.Automation.Utilities.IO
 {

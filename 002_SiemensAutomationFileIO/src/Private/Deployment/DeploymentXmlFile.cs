@@ -95,7 +95,7 @@ namespace Siemens.Automation.FileIO.Private.Deployment
             }
 
             // get the deployment path,
-            string rootPath = Path.Combine(BasePath.GetInstallRoot(), "meta\\Global\\");
+            string rootPath = Path.Combine(BasePath.GetInstallRoot(), "meta", "Global");
             // combine with fileName to get the full file path
             string path2Open = Path.Combine(rootPath, fileName);
 

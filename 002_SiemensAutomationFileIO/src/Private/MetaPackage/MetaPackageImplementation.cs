@@ -28,7 +28,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
         private const string s_Var2 = "<./>\r\n";
 
         private readonly string m_PackageFilePath;
-        private readonly IDirectory m_Package;
+        private readonly Siemens.Automation.Archiving.IDirectory m_Package;
         private Stream m_PackageStream;
         private readonly MetaPackageParameter m_PackagingParameter;
 
@@ -37,21 +37,26 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
 
 
         /// <summary>
-        /// Creates the target folder when it is missing, but only after the chained constructor has
-        /// already opened the package at the combined path.
+        /// Creates the target folder when it is missing, before the chained constructor opens the
+        /// package at the combined path.
         /// </summary>
         internal MetaPackageImplementation(string absolutePath, string packageName, MetaPackageParameter parameter
             , IDirectoryAccess directoryAccess
             , IFileAccess fileAccess
             )
             :
-                this(Path.Combine(absolutePath, packageName), parameter, fileAccess)
+                this(Path.Combine(CreateDirectoryIfMissing(absolutePath, directoryAccess), packageName), parameter, fileAccess)
+        {
+        }
+
+        private static string CreateDirectoryIfMissing(string absolutePath, IDirectoryAccess directoryAccess)
         {
             if (!directoryAccess.DirectoryExists(absolutePath))
 
             {
                 directoryAccess.CreateDirectory(absolutePath);
             }
+            return absolutePath;
         }
 
         /// <summary>
@@ -141,8 +146,9 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
             {
                 return;
             }
-            ((IDisposable)m_Package).Dispose();
-            m_PackageStream.Dispose();
+            // Either is null when the constructor failed before it was set; the finalizer still runs.
+            ((IDisposable)m_Package)?.Dispose();
+            m_PackageStream?.Dispose();
             m_Disposed = true;
         }
         #endregion
@@ -243,7 +249,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
                                           };
             }
 
-            using (IWriteableFile partStream = ((IWriteableDirectory)m_Package).CreateFile(fileName))
+            using (Siemens.Automation.Archiving.IWriteableFile partStream = ((Siemens.Automation.Archiving.IWriteableDirectory)m_Package).CreateFile(fileName))
             {
                       
                 using (Stream localStream =  partStream.OpenWrite())
@@ -264,7 +270,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
         /// - handled ZlibDeflate in the correct way
         /// - shortened by an common 'encapsulation'
         /// </summary>
-        private ReadableMetaPackageStream DoOpenStream(string entryName, Func<IFile> createFile)
+        private ReadableMetaPackageStream DoOpenStream(string entryName, Func<Siemens.Automation.Archiving.IFile> createFile)
         {
             if (m_Disposed)
             {

@@ -54,9 +54,9 @@ namespace Siemens.Automation.FileIO.Private.Utilities
             }
             catch (DeploymentXmlException)
             {
-                // A missing or unreadable deployment file gives null rather than an exception, so
-                // callers have to handle null.
-                return null;
+                // Without a usable deployment file the documented default applies, the user's
+                // roaming application data (...\AppData\Roaming\Siemens\Automation).
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Siemens", "Automation");
             }
         }
 
@@ -76,7 +76,9 @@ namespace Siemens.Automation.FileIO.Private.Utilities
             }
             catch (DeploymentXmlException)
             {
-                return null;
+                // Without a usable deployment file the documented default applies, the common
+                // application data (C:\ProgramData\Siemens\Automation).
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Siemens", "Automation");
             }
         }
 

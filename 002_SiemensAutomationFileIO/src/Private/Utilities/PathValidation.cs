@@ -43,15 +43,16 @@ namespace Siemens.Automation.FileIO.Private.Utilities
         }
 
         /// <summary>
-        /// Example: " a/./b/../c " gives "a\c"; a leading ".." throws instead of leaving the root.
+        /// Example: " a/./b/../c " gives "a\c" ("a/c" where '/' is the separator); a leading ".."
+        /// throws instead of leaving the root.
         /// </summary>
         internal static string NormalizePath(string value)
         {
             value = value.Trim();
-            value = value.Replace('/', '\\');
+            value = value.Replace('/', '\\').Replace('\\', System.IO.Path.DirectorySeparatorChar);
 
             // Empty segments from "a\\b" or a trailing separator are kept, so "a\" gives "a\".
-            string[] pathElements = value.Split(new char[] { '\\' });
+            string[] pathElements = value.Split(new char[] { System.IO.Path.DirectorySeparatorChar });
 
             List<string> normalizedPathElements = new List<string>(pathElements.Length);
             for (int i = 0; i < pathElements.Length; i++)
@@ -81,7 +82,7 @@ namespace Siemens.Automation.FileIO.Private.Utilities
                
             }
 
-            return string.Join("\\", normalizedPathElements.ToArray());
+            return string.Join(System.IO.Path.DirectorySeparatorChar.ToString(), normalizedPathElements.ToArray());
         }
 
         /// <summary>

@@ -34,8 +34,9 @@ namespace Siemens.Automation.Archiving.Private
     }
 
     /// <summary>
-    /// Order: the tree, then the open entry (CoreDispose), then the native archive. CloseArchive
-    /// also runs from the finalizer, because the handle is unmanaged. m_Disposed is set in finally,
+    /// Order: the tree, then the open entry (CoreDispose), then the native archive. The native
+    /// close calls back into the managed stream functions and their stream, which the finalizer
+    /// may already have collected, so it runs only on Dispose. m_Disposed is set in finally,
     /// so a throwing close is never attempted twice.
     /// </summary>
     protected virtual void Dispose( bool disposing )
@@ -51,8 +52,8 @@ namespace Siemens.Automation.Archiving.Private
               m_RootDirectory.Dispose( );
             }
             CoreDispose(); //Dispose other data here
+            CloseArchive( ); // Dispose unmanaged resources here
           }
-          CloseArchive( ); // Dispose unmanaged resources here
         }
         finally
         {
