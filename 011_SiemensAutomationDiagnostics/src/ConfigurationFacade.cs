@@ -432,6 +432,21 @@ namespace Siemens.Automation.Diagnostics
 		}
 
 		/// <summary>
+		/// The product edition, or null if none is known. [IGlobalConfiguration]
+		/// </summary>
+		public string ProductEdition
+		{
+			get 
+			{
+				if (!IsInitialized)
+				{
+					throw new InvalidOperationException("Not initialized");
+				}
+				return m_Report.ProductEdition;
+			}
+		}
+
+		/// <summary>
 		/// Reason why report gets generated. (-reason=SomeReason) [IGlobalConfiguration]
 		/// </summary>
 		public string Reason

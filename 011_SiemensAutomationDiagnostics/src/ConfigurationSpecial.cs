@@ -73,7 +73,11 @@ namespace Siemens.Automation.Diagnostics
 		/// </summary>
 		public bool Silent 
 		{
-			get { return m_Silent; }
+			get 
+			{
+				bool silent = String.Equals(this.GetGlobalAttribute ("Silent"), "true", StringComparison.InvariantCultureIgnoreCase);
+				return silent;
+			}
 		}
 		
 		/// <summary>

@@ -49,7 +49,7 @@ public static class XmlNamespaces
 	/// <summary>
 	/// The namespace for the report schema
 	/// </summary>
-	public const string Report = @"http://www.siemens.com/Automation/2004/09/Diagnostics/Report";
+	public const string ReportNamespace = @"http://www.siemens.com/Automation/2004/09/Diagnostics/Report";
 
 #endregion // "Namespaces"
 }

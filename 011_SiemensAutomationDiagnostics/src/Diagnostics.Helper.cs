@@ -80,6 +80,11 @@ namespace Siemens.Automation.Diagnostics
             get { return GlobalConfiguration.ProductName; }
         }
 
+        public string ProductEdition
+        {
+            get { return m_Report.ProductEdition; }
+        }
+
         public string Reason
         {
             // The reason comes from the command line that started reporting, not from the global
@@ -134,10 +139,9 @@ namespace Siemens.Automation.Diagnostics
         /// </summary>
         public string[] GetCommandLine()
         {
-            // The array is sized from items.Count before the null check, so a null
-            // CommandLineItems throws here; the check below never saves that case.
+            // A null CommandLineItems gives an empty array.
             System.Collections.IDictionary items=m_Report.CommandLineParameters.CommandLineItems;
-            String[] returnValue=new String[items.Count];
+            String[] returnValue=new String[items!=null ? items.Count : 0];
             if(items!=null)
             {
                 // Copies only the values, in dictionary order; the parameter names are lost, so

@@ -47,6 +47,11 @@ namespace Siemens.Automation.Diagnostics
         /// <param name="name">Name of the global attribute</param>
         /// <returns>Value of the global attribute</returns>
         string GetGlobalAttribute(string name);
+
+        /// <summary>
+        /// Getter for the product edition, or null if no edition is known.
+        /// </summary>
+        string ProductEdition { get; }
     }
     #endregion // IGlobalConfiguration
 }

@@ -85,7 +85,7 @@ namespace Siemens.Automation.Diagnostics
             reportXml.SetAttribute("Version", report.Version.ToString());
             reportXml.SetAttribute("Reason", report.CommandLineParameters.Reason);
             reportXml.SetAttribute("ReportID", report.Guid.ToString("D", CultureInfo.InvariantCulture));
-            reportXml.SetAttribute("DateTimeLocal", report.ReportingTime.ToString("s", CultureInfo.InvariantCulture));
+            reportXml.SetAttribute("DateTimeLocal", report.ReportingTime.ToLocalTime().ToString("s", CultureInfo.InvariantCulture));
             reportXml.SetAttribute("DateTimeUTC", report.ReportingTime.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture));
 
             XmlElement product = rootNode.OwnerDocument.CreateElement("Product", "http://www.siemens.com/Automation/2004/09/Diagnostics/ReportLog");

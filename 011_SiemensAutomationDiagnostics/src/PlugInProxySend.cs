@@ -4,10 +4,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml.XPath;
 
-using Siemens.Automation.Diagnostics.Interface;
-using IPlugInLibrary = Siemens.Automation.Diagnostics.Interface.IPlugIn;
-using IAttachmentReader = Siemens.Automation.Diagnostics.Interface.IAttachmentReader;
-using IAttachmentInfo = Siemens.Automation.Diagnostics.Interface.IAttachmentInfo;
 
 #endregion
 

@@ -484,6 +484,27 @@ namespace Siemens.Automation.Diagnostics
         return m_RelativeAttachmentBaseUrl;
       }
     }
+
+    /// <summary>
+    /// Gets the product edition that the deployment file named in the report path settings
+    /// (ReportPathHelper) gives, or null if it names none.
+    /// </summary>
+    public string ProductEdition
+    {
+      get
+      {
+        string edition = null;
+        try
+        {
+          Common.Diagnostics.ReportPathHelper.GetPath(m_GlobalConfiguration.FileVersion, m_CommandLineParameters.Reason, m_ConfigurationSpecial.ConfigurationFile, out edition);
+        }
+        catch (ConfigurationException ex)
+        {
+          EventLogHelper.WriteWarning("Reading the product edition failed! " + ex.Message);
+        }
+        return string.IsNullOrEmpty(edition) ? null : edition;
+      }
+    }
     #endregion Special properties
 
     #region Constructors
@@ -841,7 +862,7 @@ namespace Siemens.Automation.Diagnostics
         {
           //Default
           m_BaseFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-          m_BaseFolder = Path.Combine(m_BaseFolder, "Siemens\\Automation\\Diagnostics");
+          m_BaseFolder = Path.Combine(m_BaseFolder, "Siemens", "Automation", "Diagnostics");
           m_BaseFolder = Path.Combine(m_BaseFolder, Assembly.GetExecutingAssembly().GetName().Version.ToString());
 
           //create GUID folder

@@ -42,6 +42,10 @@ public enum ReportingPhase
 	/// <summary>
 	/// Closing the report and cancelling some plugins.
 	/// </summary>
-	Canceled
+	Canceled,
+	/// <summary>
+	/// Phase not known (Close and Cancel refuse to run in it).
+	/// </summary>
+	Unknown
 	}
 }

@@ -49,9 +49,9 @@ namespace Siemens.Automation.Diagnostics
                     builder.Append(inputString, startIndex, charPos - startIndex);
                 }
 
-                builder.Append("&#");
-                // Each control character becomes four upper-case hex digits, for example a tab (9)
-                // is written as &#0009; and a line feed (10) as &#000A;.
+                builder.Append("&#x");
+                // Each control character becomes a hex character reference with four upper-case
+                // digits, for example a tab (9) is written as &#x0009; and a line feed (10) as &#x000A;.
                 builder.Append(string.Format("{0:X4}", (int)inputString[charPos]));
                 builder.Append(";");
 

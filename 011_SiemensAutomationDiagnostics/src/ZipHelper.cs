@@ -68,7 +68,7 @@ namespace Siemens.Automation.Diagnostics
 				string tempName;
 				// Files are staged in a Diagnostics folder under pathToRemove; that folder becomes
 				// the zip root.
-				tempName = pathToRemove + "\\Diagnostics";
+				tempName = Path.Combine(pathToRemove, "Diagnostics");
 
 				Directory.CreateDirectory(tempName);
 
@@ -78,13 +78,13 @@ namespace Siemens.Automation.Diagnostics
 					string newFileName = tempName;
 
 					// Attachments outside pathToRemove are skipped without notice.
-					if (fileName.StartsWith(pathToRemove + "\\"))
+					if (fileName.StartsWith(pathToRemove + Path.DirectorySeparatorChar))
 					{
-						string copyFileName = fileName.Replace(pathToRemove + "\\", string.Empty);
-						newFileName = newFileName + "\\" + copyFileName;
+						string copyFileName = fileName.Replace(pathToRemove + Path.DirectorySeparatorChar, string.Empty);
+						newFileName = Path.Combine(newFileName, copyFileName);
 
 						//Subdirectories needs to be created beforehand.
-						string[] splitCopyFileName = copyFileName.Split('\\');
+						string[] splitCopyFileName = copyFileName.Split(Path.DirectorySeparatorChar);
 						// Builds each parent folder path cumulatively, for example a\b\c.txt gives
 						// a, then a\b, and creates each under tempName.
 						for (int i = 0; i < (splitCopyFileName.Length - 1); i++)
@@ -95,7 +95,7 @@ namespace Siemens.Automation.Diagnostics
 							}
 							if (!Directory.Exists(splitCopyFileName[i]))
 							{
-								Directory.CreateDirectory(tempName + "\\" + splitCopyFileName[i]);
+								Directory.CreateDirectory(Path.Combine(tempName, splitCopyFileName[i]));
 							}
 						}
 						// File.Copy throws if the target already exists, for example when an
@@ -133,6 +133,18 @@ namespace Siemens.Automation.Diagnostics
 
 			return success;
 
+		}
+
+		/// <summary>
+		/// Compresses the full data with compression rate 9.
+		/// </summary>
+		/// <param name="name">Path name of the created zip file.</param>
+		/// <param name="pathToRemove">Path to be removed during compression.</param>
+		/// <param name="attachments">Array of files that will be included into the zip file.</param>
+		/// <returns><i>true</i> if successful, otherwise <i>false</i>.</returns>
+		public static bool CreateZip(string name, string pathToRemove, string[] attachments)
+		{
+			return CreateZip(name, pathToRemove, attachments, 9);
 		}
 
         /// <summary>

@@ -475,10 +475,17 @@ namespace Siemens.Automation.Diagnostics.PlugIn
 
             foreach (Process p in pArray)
             {
-                // Read outside any try block, so a process that exits before this point throws out
-                // of the whole method. The name is also used as the sub-item name, so several
-                // instances of one program produce equal names.
-                pName = p.ProcessName;
+                // A process that exited after the snapshot has no name any more and is left out.
+                // The name is also used as the sub-item name, so several instances of one program
+                // produce equal names.
+                try
+                {
+                    pName = p.ProcessName;
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
                 pInfo = processes.CreateSubItem(pName);
 
                 try

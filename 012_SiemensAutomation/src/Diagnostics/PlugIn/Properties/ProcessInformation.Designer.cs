@@ -1,0 +1,25 @@
+namespace Siemens.Automation.Diagnostics.PlugIn.Properties
+{
+    /// <summary>
+    /// The strings of the ProcessInformation plug-in (display name, tooltip, descriptions), from ProcessInformation.resx.
+    /// </summary>
+    internal class ProcessInformation
+    {
+        private static global::System.Resources.ResourceManager s_ResourceManager;
+
+        /// <summary>
+        /// Gets the resource manager of these strings.
+        /// </summary>
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (s_ResourceManager == null)
+                {
+                    s_ResourceManager = new global::System.Resources.ResourceManager("Siemens.Automation.Diagnostics.PlugIn.Properties.ProcessInformation", typeof(ProcessInformation).Assembly);
+                }
+                return s_ResourceManager;
+            }
+        }
+    }
+}
