@@ -26,7 +26,7 @@ namespace Siemens.Automation.UI.Common.WPF.View
         /// Marks the column sorted ascending when the list view loads; the first marked column in
         /// the grid's column order wins.
         /// </summary>
-        public static readonly DependencyProperty IsDefaultColumnProperty = DependencyProperty.RegisterAttached("IsDefaultColumn", typeof(Boolean), typeof(ListViewSortingBehaviour), new FrameworkPropertyMetadata(null));
+        public static readonly DependencyProperty IsDefaultColumnProperty = DependencyProperty.RegisterAttached("IsDefaultColumn", typeof(Boolean), typeof(ListViewSortingBehaviour), new FrameworkPropertyMetadata(false));
 
         /// <summary>
         /// Setting this to true only subscribes to Loaded, and the behaviour is created there;

@@ -20,9 +20,9 @@ namespace Siemens.Automation.UI.Common.WPF.View
             {
                 switch (messageBoxButton)
                 {
-                    // The first button reads OK for both OkNo and OkCancel, and Yes for YesNo.
-                    case MessageBoxButtons.OkNo:
-                    case MessageBoxButtons.OkCancel:
+                    // The first button reads OK for both Ok and OKCancel, and Yes for YesNo.
+                    case MessageBoxButtons.Ok:
+                    case MessageBoxButtons.OKCancel:
                         return UITexts.OK;
                     case MessageBoxButtons.YesNo:
                         return UITexts.Yes;
@@ -30,11 +30,11 @@ namespace Siemens.Automation.UI.Common.WPF.View
             }
             else if ("Cancel".Equals(type, StringComparison.InvariantCultureIgnoreCase))
             {
-                // OkNo has no Cancel-side caption here, so it falls through to null like any
+                // Ok has no Cancel-side caption here, so it falls through to null like any
                 // unknown parameter.
                 switch (messageBoxButton)
                 {
-                    case MessageBoxButtons.OkCancel:
+                    case MessageBoxButtons.OKCancel:
                         return UITexts.Cancel;
                     case MessageBoxButtons.YesNo:
                         return UITexts.No;
