@@ -21,11 +21,12 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         /// <summary>
         /// The path is put into the connection string as it is (DbStorage.GetDbPath prepares it);
-        /// a missing file is created on first use.
+        /// a missing file is created on first use. Connections keep their own transactions and
+        /// never enlist in an ambient one.
         /// </summary>
         public static QueryExecutor ForDatabaseFile(string dbPath)
         {
-            return new QueryExecutor("Data Source=" + dbPath + ";Version=3;");
+            return new QueryExecutor("Data Source=" + dbPath + ";Version=3;Enlist=N;");
         }
 
         /// <summary>

@@ -66,6 +66,7 @@ namespace Siemens.Automation.Portal.Project.Server
                 .InSingletonScope();
 
             Bind<IProjectDeltaAccess>().To<ProjectDeltaAccess>();
+            Kernel.Load(new ProjectDeltaModule());
 
             Bind<IRevisionAccess>().To<RevisionAccess>().InSingletonScope();
             Bind<DbStorage>().To<ProjectDbStorage>();

@@ -26,6 +26,8 @@ using Siemens.Automation.Portal.Project.Server.UploadDownload.Exceptions;
 using Siemens.Automation.Portal.Project.Server.UploadDownload.RevisionManagement;
 using Siemens.Automation.Project.Server.ServiceContract;
 using ChangeType = Siemens.Automation.Project.Server.ServiceContract.ChangeType;
+using ProjectUserRoleFault = Siemens.Automation.Project.Server.ServiceContract.ProjectUserRoleFault;
+using UnknownProjectUserFault = Siemens.Automation.Project.Server.ServiceContract.UnknownProjectUserFault;
 
 namespace Siemens.Automation.Portal.Project.Server
 {
@@ -381,7 +383,7 @@ namespace Siemens.Automation.Portal.Project.Server
                 m_LockServer.SetRevision(modifiedGuids, revision);
                 m_WorkspaceServer.KeepZeroWorkspaceRevisionUpToDate(revision);
 
-                var modifiedGuidsChangeData = modifiedGuids.Select(id => new ChangeDataDo{ObjectId = id, ChangeType = ChangeType.Modification}).ToArray();
+                var modifiedGuidsChangeData = modifiedGuids.Select(id => new ChangeDataDo{ObjectId = id, ChangeType = ChangeType.Edit}).ToArray();
                 m_HistoryServer.QueueChangeData(clientWorkspaceId, modifiedGuidsChangeData);
                 m_HistoryServer.AddHistory(revision, clientWorkspaceId, commentJson);
 

@@ -130,7 +130,7 @@ namespace Siemens.Automation.Portal.Project.Server
             }
 
             EventWaitHandle eventWaitHandle;
-            if (!EventWaitHandle.TryOpenExisting(workerEventHandle, out eventWaitHandle))
+            if (!CrossProcessEvent.TryOpenExisting(workerEventHandle, out eventWaitHandle))
             {
                 this.Log.Error($"Unable to acknowledge start. Event handle [{workerEventHandle}] cannot be opened.");
                 return;

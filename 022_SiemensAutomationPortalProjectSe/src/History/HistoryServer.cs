@@ -211,16 +211,16 @@ namespace Siemens.Automation.Portal.Project.Server.History
         {
             switch (changeType)
             {
-                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.New:
-                    return ChangeType.New;
-                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Modify:
-                    return ChangeType.Modify;
+                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Create:
+                    return ChangeType.Create;
+                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Edit:
+                    return ChangeType.Edit;
                 case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Delete:
                     return ChangeType.Delete;
-                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Move:
-                    return ChangeType.Move;
-                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Rename:
-                    return ChangeType.Rename;
+                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.User:
+                    return ChangeType.User;
+                case Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Unknown:
+                    return ChangeType.Unknown;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(changeType), changeType, null);
             }
@@ -230,16 +230,16 @@ namespace Siemens.Automation.Portal.Project.Server.History
         {
             switch (changeType)
             {
-                case ChangeType.New:
-                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.New;
-                case ChangeType.Modify:
-                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Modify;
+                case ChangeType.Create:
+                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Create;
+                case ChangeType.Edit:
+                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Edit;
                 case ChangeType.Delete:
                     return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Delete;
-                case ChangeType.Move:
-                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Move;
-                case ChangeType.Rename:
-                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Rename;
+                case ChangeType.User:
+                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.User;
+                case ChangeType.Unknown:
+                    return Siemens.Automation.Multiuser.Server.DataAccess.ChangeType.Unknown;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(changeType), changeType, null);
             }

@@ -35,6 +35,8 @@ namespace Siemens.Automation.Multiuser.Server.Common.ErrorHandling
 
         public bool HandleError(Exception error)
         {
+            // Mono's dispatcher hands over the exception wrapped in the invocation's exception.
+            error = (error as System.Reflection.TargetInvocationException)?.InnerException ?? error;
             if (error is FaultException)
             {
                 return true;
