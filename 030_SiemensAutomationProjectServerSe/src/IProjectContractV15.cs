@@ -301,11 +301,15 @@ namespace Siemens.Automation.Project.Server.ServiceContract
         /// </summary>
         [OperationContract(Action = "http://tools.example/automation/multiuser/project/retainrevision")]
         [FaultContract(typeof(ProjectServerTooBusyFault), Action = "http://tools.example/automation/multiuser/servertoobusy")]
+        [FaultContract(typeof(ProjectLockRequiredFault))]
+        [FaultContract(typeof(WorkspaceNotFoundFault))]
         [FaultContract(typeof(RevisionNotFoundFault))]
         void RetainRevision(int clientWorkspaceid, int revision);
 
         [OperationContract(Action = "http://tools.example/automation/multiuser/project/releaserevision")]
         [FaultContract(typeof(ProjectServerTooBusyFault), Action = "http://tools.example/automation/multiuser/servertoobusy")]
+        [FaultContract(typeof(ProjectLockRequiredFault))]
+        [FaultContract(typeof(WorkspaceNotFoundFault))]
         [FaultContract(typeof(RevisionNotFoundFault))]
         void ReleaseRevision(int clientWorkspaceid, int revision);
 

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Siemens.Automation.Portal.Project.Server.Locking;
+using Siemens.Automation.Project.Server.ServiceContract;
+
+namespace Siemens.Automation.Multiuser.Communication.Facade.Project
+{
+    /// <summary>
+    /// The project server contract V14: workspaces without custom data tickets, modified objects
+    /// named at the end of an upload, and revision numbers only.
+    /// </summary>
+    internal sealed class ProjectChannelV14 : ProjectChannel
+    {
+        private readonly Proxy<IProjectContractV14> m_Proxy;
+
+        public ProjectChannelV14(Proxy<IProjectContractV14> proxy)
+            : base(Common.ProjectContractVersion.V14)
+        {
+            m_Proxy = proxy;
+        }
+
+        public override void Ping() => m_Proxy.Invoke(c => c.Ping());
+
+        public override int CreateWorkspace(WorkspaceInitDataDo initData) => m_Proxy.Invoke(c => c.CreateWorkspace(initData));
+
+        public override void MoveWorkspace(int workspaceId, WorkspaceInitDataDo initData) => m_Proxy.Invoke(c => c.MoveWorkspace(workspaceId, initData));
+
+        public override bool DeleteWorkspace(int workspaceId) => m_Proxy.Invoke(c => c.DeleteWorkspace(workspaceId));
+
+        public override IEnumerable<WorkspaceDataDoV15> GetWorkspaces() => m_Proxy.Invoke(c => c.GetWorkspaces().Select(ToV15).ToArray());
+
+        public override WorkspaceDataDoV15 GetWorkspace(int workspaceId) => m_Proxy.Invoke(c => ToV15(c.GetWorkspace(workspaceId)));
+
+        /// <summary>
+        /// V14 keeps no ticket, so the ticket is not sent.
+        /// </summary>
+        public override void UpdateWorkspaceCustomData(int workspaceId, string customData, Guid ticket) => m_Proxy.Invoke(c => c.UpdateWorkspaceCustomData(workspaceId, customData));
+
+        public override void UpdateWorkspaceRevision(int workspaceId, int revision) => m_Proxy.Invoke(c => c.UpdateWorkspaceRevision(workspaceId, revision));
+
+        public override byte[] StartUpload(int workspaceId, TransferOptions options) => m_Proxy.Invoke(c => c.StartUpload(workspaceId, options.DeltaVersion));
+
+        public override void PutChunk(int workspaceId, byte[] data) => m_Proxy.Invoke(c => c.PutChunk(workspaceId, data));
+
+        public override void CancelUpload(int workspaceId) => m_Proxy.Invoke(c => c.CancelUpload(workspaceId));
+
+        /// <summary>
+        /// V14 takes only the ids of the modified objects; the server records them as edits.
+        /// </summary>
+        public override int EndUpload(int workspaceId, ChangeDataDo[] changes, string commentJson) => m_Proxy.Invoke(c => c.EndUpload(workspaceId, changes.Select(x => x.ObjectId).ToArray(), commentJson));
+
+        public override void StartDownload(int workspaceId, byte[] fingerprints, int revision, TransferOptions options) => m_Proxy.Invoke(c => c.StartDownload(workspaceId, fingerprints, revision, options.DeltaVersion));
+
+        public override byte[] GetChunk(int workspaceId) => m_Proxy.Invoke(c => c.GetChunk(workspaceId));
+
+        public override void CancelDownload(int workspaceId) => m_Proxy.Invoke(c => c.CancelDownload(workspaceId));
+
+        public override int EndDownload(int workspaceId) => m_Proxy.Invoke(c => c.EndDownload(workspaceId));
+
+        public override bool TryAcquireProjectLock(int workspaceId) => m_Proxy.Invoke(c => c.TryAcquireProjectLock(workspaceId));
+
+        public override void ReleaseProjectLock(int workspaceId) => m_Proxy.Invoke(c => c.ReleaseProjectLock(workspaceId));
+
+        public override LockResultDo TryLockObjects(Guid[] guids, int workspaceId, LockConditionsDo conditions) => m_Proxy.Invoke(c => c.TryLockObjects(guids, workspaceId, conditions));
+
+        public override void ReleaseObjectLocks(Guid[] guids, int workspaceId) => m_Proxy.Invoke(c => c.ReleaseObjectLocks(guids, workspaceId));
+
+        public override Guid[] GetLockedObjects(int workspaceId) => m_Proxy.Invoke(c => c.GetLockedObjects(workspaceId));
+
+        public override LockInfoDo[] GetLockObjectInfos(Guid[] guids, int workspaceId) => m_Proxy.Invoke(c => c.GetLockObjectInfos(guids, workspaceId));
+
+        public override ProjectStateDo GetProjectState() => m_Proxy.Invoke(c => c.GetProjectState());
+
+        public override LockSyncResultDo SyncLockObjectInfos(int workspaceId, long fromJournalPosition) => m_Proxy.Invoke(c => c.SyncLockObjectInfos(workspaceId, fromJournalPosition));
+
+        /// <summary>
+        /// V14 knows no retained revisions, so none is reported retained.
+        /// </summary>
+        public override RevisionInfoDo[] GetRevisionInfos() => m_Proxy.Invoke(c => c.GetRevisions().Select(x => new RevisionInfoDo { Number = x, IsRetained = false }).ToArray());
+
+        public override int ChatPut(ChatMessageDo message) => m_Proxy.Invoke(c => c.ChatPut(message));
+
+        public override IEnumerable<ChatMessageDo> ChatGet(int fromId, string user) => m_Proxy.Invoke(c => c.ChatGet(fromId, user).ToArray());
+
+        public override HistoryDo[] GetHistory(int fromRevision, int toRevision) => m_Proxy.Invoke(c => c.GetHistory(fromRevision, toRevision));
+
+        public override long BatchAddCustomdata(CustomdataDo[] items) => m_Proxy.Invoke(c => c.BatchAddCustomdata(items));
+
+        public override long AddCustomdata(CustomdataDo item) => m_Proxy.Invoke(c => c.AddCustomdata(item));
+
+        public override void RemoveCustomdata(Guid guid) => m_Proxy.Invoke(c => c.RemoveCustomdata(guid));
+
+        public override void BatchRemoveCustomdata(CustomdataDo[] items) => m_Proxy.Invoke(c => c.BatchRemoveCustomdata(items));
+
+        public override CustomdataDo[] GetCustomdata(Guid guid) => m_Proxy.Invoke(c => c.GetCustomdata(guid));
+
+        public override CustomdataDo[] GetCustomdataSubset(Guid[] guids) => m_Proxy.Invoke(c => c.GetCustomdataSubset(guids));
+
+        public override CustomdataPageDo GetNextCustomdataPage(long currentId) => m_Proxy.Invoke(c => c.GetNextCustomdataPage(currentId));
+
+        public override void Dispose() => m_Proxy.Dispose();
+
+        private static WorkspaceDataDoV15 ToV15(WorkspaceDataDo data)
+        {
+            return data == null ? null : new WorkspaceDataDoV15
+            {
+                WorkspaceId = data.WorkspaceId,
+                InitData = data.InitData,
+                CustomData = data.CustomData,
+                Revision = data.Revision,
+                PreviousRevision = data.PreviousRevision,
+                CustomdataChangeTicket = Guid.Empty
+            };
+        }
+    }
+}
