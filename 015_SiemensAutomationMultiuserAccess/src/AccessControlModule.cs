@@ -1,3 +1,4 @@
+using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using Siemens.Automation.Multiuser.AccessControl.Configuration;
 using Siemens.Automation.Multiuser.AccessControl.ErrorHandling;
@@ -32,6 +33,7 @@ namespace Siemens.Automation.Multiuser.AccessControl
 
             Bind<IErrorHandler>().To<AccessControlServerErrorHandler>();
             Bind<IFaultProvider>().To<AccessControlServerFaultProvider>();
+            Bind<IServiceBehavior>().To<ErrorHandlerBehavior>();
 
             Bind<Program>().ToSelf();
         }

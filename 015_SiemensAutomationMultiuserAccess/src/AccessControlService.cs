@@ -201,7 +201,7 @@ namespace Siemens.Automation.Multiuser.AccessControl
 
                 if (!TryGetServerRoleFromSid(uniqueId, out serverRoleName))
                 {
-                    return;
+                    continue;
                 }
 
                 var userEntity = new UserEntity(uniqueId, (int)serverRoleName, "", -1, "", null);
@@ -283,7 +283,7 @@ namespace Siemens.Automation.Multiuser.AccessControl
 
                 if (!TryGetProjectRoleFromSid(uniqueId, projectId, out projectRoleName))
                 {
-                    return;
+                    continue;
                 }
 
                 var userEntity = new UserEntity(uniqueId, (int)projectRoleName, "", -1, projectId, null);

@@ -76,7 +76,7 @@ namespace Siemens.Automation.Multiuser.AccessControl
             }
 
             EventWaitHandle handle;
-            if (!EventWaitHandle.TryOpenExisting(acknowledgeEventName, out handle))
+            if (!CrossProcessEvent.TryOpenExisting(acknowledgeEventName, out handle))
             {
                 var errorMessage = "Unable to acknowledge start. Event handle [" + acknowledgeEventName + "] cannot be opened.";
                 Log.Error(errorMessage);

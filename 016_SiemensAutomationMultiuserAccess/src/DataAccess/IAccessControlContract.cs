@@ -50,6 +50,7 @@ namespace Siemens.Automation.Multiuser.AccessControl.ServiceContract.DataAccess
         [FaultContract(typeof(InvalidAccessControlArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(UnknownUserFault))]
         [FaultContract(typeof(UserRoleFault))]
+        [FaultContract(typeof(InvalidTransactionalFault))]
         void AddUsersToRole(User[] users, string roleName);
 
         /// <summary>
@@ -63,6 +64,7 @@ namespace Siemens.Automation.Multiuser.AccessControl.ServiceContract.DataAccess
         [FaultContract(typeof(InvalidAccessControlArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(UnknownUserFault))]
         [FaultContract(typeof(UserRoleFault))]
+        [FaultContract(typeof(InvalidTransactionalFault))]
         void AddProjectUsersToRole(string projectId, User[] users, string roleName);
 
         /// <summary>
@@ -75,6 +77,7 @@ namespace Siemens.Automation.Multiuser.AccessControl.ServiceContract.DataAccess
         [FaultContract(typeof(InvalidAccessControlArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(UnknownUserFault))]
         [FaultContract(typeof(RemoveAccessRuleFault))]
+        [FaultContract(typeof(InvalidTransactionalFault))]
         void RemoveUsersFromRole(User[] users, string roleName);
         
         /// <summary>
@@ -88,6 +91,7 @@ namespace Siemens.Automation.Multiuser.AccessControl.ServiceContract.DataAccess
         [FaultContract(typeof(InvalidAccessControlArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(UnknownUserFault))]
         [FaultContract(typeof(RemoveAccessRuleFault))]
+        [FaultContract(typeof(InvalidTransactionalFault))]
         void RemoveProjectUsersFromRole(string projectId, User[] users, string roleName);
 
         /// <summary>
