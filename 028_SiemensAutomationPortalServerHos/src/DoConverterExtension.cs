@@ -11,7 +11,7 @@ namespace Siemens.Automation.Portal.Server.Host
         /// </summary>
         public static ProjectDataDo ToDataObject(this ProjectRecord projectRecord)
         {
-            return new ProjectDataDo { JsonData = projectRecord.JsonData, ProjectName = projectRecord.ProjectName, State = projectRecord.State, ProjectContractVersion = projectRecord.ProjectContractVersion };
+            return new ProjectDataDo { JsonData = projectRecord.JsonData, ProjectName = projectRecord.ProjectName, State = (State)projectRecord.State, ProjectContractVersion = projectRecord.ProjectContractVersion };
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Siemens.Automation.Portal.Server.Host
         {
             // Only projects in Created or Paused state are listed; projects being deleted or in
             // other states are left out.
-            return m_ProjectDataAccess.GetProjects(ProjectState.Created, ProjectState.Paused);
+            return m_ProjectDataAccess.GetProjects(ProjectState.Created, ProjectState.ReadyToBeUsed);
         }
 
         [PrincipalPermission(SecurityAction.Demand, Role = "Member")]
@@ -293,16 +293,16 @@ namespace Siemens.Automation.Portal.Server.Host
             {
                 ProjectState state;
 
-                if (!m_ProjectDataAccess.VerifyState(projectName, new[] { ProjectState.Created, ProjectState.Paused }, out state))
+                if (!m_ProjectDataAccess.VerifyState(projectName, new[] { ProjectState.Created, ProjectState.ReadyToBeUsed }, out state))
                 {
                     // Unknown means no record exists; any other state means the project exists but
                     // cannot be started from that state.
-                    if (state == ProjectState.Unknown)
+                    if (state == ProjectState.None)
                     {
                         throw new FaultException<ProjectNotFoundFault>(new ProjectNotFoundFault { Name = projectName });
                     }
 
-                    throw new FaultException<InvalidTransitionRequestFault>(new InvalidTransitionRequestFault { CurrentState = state });
+                    throw new FaultException<InvalidTransitionRequestFault>(new InvalidTransitionRequestFault { CurrentState = (State)state });
                 }
 
                 // The contract version is stored only the first time; 0 means it has not been set
@@ -351,14 +351,14 @@ namespace Siemens.Automation.Portal.Server.Host
             ProjectState currentState;
             // The project is moved to Paused before the metadata is read, so an update is rejected
             // for a project in a state where that transition is not allowed.
-            if (!m_ProjectDataAccess.TryUpdateState(projectName, ProjectState.Paused, out currentState))
+            if (!m_ProjectDataAccess.TryUpdateState(projectName, ProjectState.ReadyToBeUsed, out currentState))
             {
-                if (currentState == ProjectState.Unknown)
+                if (currentState == ProjectState.None)
                 {
                     throw new FaultException<ProjectNotFoundFault>(new ProjectNotFoundFault { Name = projectName });
                 }
 
-                throw new FaultException<InvalidTransitionRequestFault>(new InvalidTransitionRequestFault { CurrentState = currentState });
+                throw new FaultException<InvalidTransitionRequestFault>(new InvalidTransitionRequestFault { CurrentState = (State)currentState });
             }
 
             // Send info to DataAccess
@@ -532,13 +532,13 @@ namespace Siemens.Automation.Portal.Server.Host
 
             if (!m_ProjectDataAccess.TryUpdateState(projectName, ProjectState.Deleting, out currentState))
             {
-                if (currentState == ProjectState.Unknown)
+                if (currentState == ProjectState.None)
                 {
                     return false;
                 }
 
                 throw new FaultException<InvalidTransitionRequestFault>(
-                    new InvalidTransitionRequestFault { CurrentState = currentState });
+                    new InvalidTransitionRequestFault { CurrentState = (State)currentState });
             }
 
             try
@@ -655,7 +655,7 @@ namespace Siemens.Automation.Portal.Server.Host
         {
             var projectCount = m_ProjectDataAccess.GetProjectInfos()
                 .Select(project => project.State)
-                .Count(state => state == ProjectState.Created || state == ProjectState.Paused);
+                .Count(state => state == ProjectState.Created || state == ProjectState.ReadyToBeUsed);
             Perfmon.SetNrOfProjects(projectCount);
             Perfmon.SetNrOfActiveProjects(0);
         }

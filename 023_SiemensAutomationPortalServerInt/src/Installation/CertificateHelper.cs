@@ -39,7 +39,7 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
                 m_Feedback.Info(Resources.You_have_selected_HTTPS_protocol_to_be_used_for_communication);
                 m_Feedback.Info(Resources.To_enable_secure_communication_you_must_provide_a_server_certificate);
 
-                string choice = m_Feedback.Choice(Resources.Choose_an_existing_certificate_from_the_list_below_or_generate_a_new_self_signed_certificate, userChoiceMap, defaultValue: "n");
+                string choice = m_Feedback.Choice(Resources.Choose_an_existing_certificate_from_the_list_below_or_generate_a_new_self_signed_certificate, userChoiceMap, defaultChoice: "n");
 
                 if (choice == "n")
                 {

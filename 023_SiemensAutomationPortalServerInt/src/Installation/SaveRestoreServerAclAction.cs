@@ -40,7 +40,7 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
                 return true;
             }
 
-            if (!m_Feedback.Decision(Resources.Backed_up_permissions_from_a_previous_server_installation_were_found__Do_you_want_to_restore_these_permissions, defaultValue:true))
+            if (!m_Feedback.Decision(Resources.Backed_up_permissions_from_a_previous_server_installation_were_found__Do_you_want_to_restore_these_permissions, defaultDecision:true))
             {
                 return true;
             }

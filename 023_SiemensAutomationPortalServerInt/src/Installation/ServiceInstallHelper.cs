@@ -39,6 +39,13 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             m_Feedback.Info(Resources.Uninstalling_service);
             using (m_Feedback.BeginScope())
             {
+                if (ServiceManagerStandIn.IsUsed)
+                {
+                    ServiceManagerStandIn.Uninstall();
+                    m_Feedback.Success(Resources.Service_successfully_uninstalled);
+                    return 0;
+                }
+
                 var serviceInstaller = CreateInstaller();
 
                 try
@@ -73,6 +80,18 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             return new InstallContext(string.Empty, new[] { assemblyPath, "/logtoconsole=false" });
         }
 
+        private int Success(string message)
+        {
+            m_Feedback.Success(message);
+            return 0;
+        }
+
+        private int Failure(string message)
+        {
+            m_Feedback.Error(message);
+            return 1;
+        }
+
         private int HandleException(Exception ex)
         {
             m_Feedback.Error(string.Format(Resources.Operation_failed_0, ex.Message));
@@ -90,6 +109,13 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             m_Feedback.Info(Resources.Installing_service);
             using (m_Feedback.BeginScope())
             {
+                if (ServiceManagerStandIn.IsUsed)
+                {
+                    ServiceManagerStandIn.Install(Assembly.GetExecutingAssembly().Location);
+                    m_Feedback.Success(Resources.Service_successfully_installed);
+                    return 0;
+                }
+
                 // The service runs under the product's own user account with a null password.
                 var serviceProcInstaller = new ServiceProcessInstaller
                 {
@@ -151,6 +177,11 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             m_Feedback.Info(Resources.Starting_service);
             using (m_Feedback.BeginScope())
             {
+                if (ServiceManagerStandIn.IsUsed)
+                {
+                    return ServiceManagerStandIn.Start(TimeSpan.FromMinutes(1)) ? Success(Resources.Service_successfully_started) : Failure(Resources.Service_could_not_be_started__See_Application_Event_Log_for_more_details);
+                }
+
                 var service = new ServiceController { ServiceName = ProductInfo.ServiceName };
 
                 try
@@ -254,12 +285,17 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
                 return 0;
             }
 
-            if (!m_Feedback.Decision(Resources.Do_you_really_want_to_stop_the_service, defaultYes: true))
+            if (!m_Feedback.Decision(Resources.Do_you_really_want_to_stop_the_service, defaultDecision: true))
                 return 1;
 
             m_Feedback.Info(Resources.Stopping_service);
             using (m_Feedback.BeginScope())
             {
+                if (ServiceManagerStandIn.IsUsed)
+                {
+                    return ServiceManagerStandIn.Stop(TimeSpan.FromSeconds(10)) ? Success(Resources.Service_successfully_stopped) : Failure(Resources.Service_could_not_be_stopped);
+                }
+
                 var service = new ServiceController { ServiceName = ProductInfo.ServiceName };
 
                 try
@@ -311,6 +347,11 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
         /// </summary>
         public static bool IsServiceInstalled()
         {
+            if (ServiceManagerStandIn.IsUsed)
+            {
+                return ServiceManagerStandIn.IsInstalled();
+            }
+
             return ServiceController.GetServices()
                 .Any(service => service.ServiceName == ProductInfo.ServiceName);
         }
@@ -321,6 +362,9 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             // throws.
             if (!IsServiceInstalled())
                 return false;
+
+            if (ServiceManagerStandIn.IsUsed)
+                return ServiceManagerStandIn.IsRunning();
 
             return new ServiceController { ServiceName = ProductInfo.ServiceName }
                 .Status == ServiceControllerStatus.Running;

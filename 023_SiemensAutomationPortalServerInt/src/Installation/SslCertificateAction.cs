@@ -74,7 +74,7 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             else
             {
                 m_Feedback.Warning(string.Format(Resources.Certificate_with_specified_thumbprint_0_can_not_be_found, certHash));
-                if (m_Feedback.Decision(Resources.Do_you_want_to_proceed_anyway, defaultYes: true))
+                if (m_Feedback.Decision(Resources.Do_you_want_to_proceed_anyway, defaultDecision: true))
                 {
                     return certHash;
                 }

@@ -159,7 +159,7 @@ namespace Siemens.Automation.Portal.Server.Host.Configuration
 
 			if (!path.IsAbsoluteUri)
 			{
-				throw new NotSupportedException($"Repository path [{repository}] is an absolute path. Please specify an absolute path for your repository");
+				throw new NotSupportedException($"Repository path [{repository}] is not an absolute path. Please specify an absolute path for your repository");
 			}
 		}
 
@@ -303,17 +303,17 @@ namespace Siemens.Automation.Portal.Server.Host.Configuration
 		/// <summary>
 		/// Specifies name of the folder where databases are stored.
 		/// </summary>
-		public const string DbFolderName = @"db\";
+		public const string DbFolderName = "db";
 
 		/// <summary>
 		/// Specifies name of the folder where projects are stored.
 		/// </summary>
-		public const string ProjectsFolderName = @"proj\";
+		public const string ProjectsFolderName = "proj";
 
 		/// <summary>
 		/// Specifies name of the folder where alert files are stored.
 		/// </summary>
-		public const string AlertsFolderName = @"alerts\";
+		public const string AlertsFolderName = "alerts";
 
 		/// <summary>
 		/// Specifies minimum amount of free disk space in the repository in GB.

@@ -72,7 +72,7 @@ namespace Siemens.Automation.Portal.Server.Host.ErrorHandling
             return Message.CreateMessage(
                     version,
                     fault,
-                    "http://vendor.example/automation/multiuser/invalidportalargument");
+                    FaultActions.InvalidArgumentAction);
         }
 
         private static Message CreateServerTooBusyMessage(Exception error, MessageVersion version)
@@ -86,7 +86,7 @@ namespace Siemens.Automation.Portal.Server.Host.ErrorHandling
             return Message.CreateMessage(
                     version,
                     fault,
-                    "http://vendor.example/automation/multiuser/servertoobusy");
+                    FaultActions.ServerTooBusyAction);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 
 		bool m_IsDisposed;
 		bool m_IsDisposing;
+		bool m_IsStopped;
 
 		readonly RedirectedOutput m_RedirectedOutput;
 
@@ -50,10 +51,11 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 				throw new ObjectDisposedException(GetType().Name);
 			}
 
-			// While Dispose is running it performs its own Stop, so repeated calls during disposal
-			// are ignored.
-			if (m_IsDisposing) { return; }
+			// While Dispose is running it performs its own Stop, so repeated calls during disposal,
+			// and calls after the mutex was released, are ignored.
+			if (m_IsDisposing || m_IsStopped) { return; }
 
+			m_IsStopped = true;
 
 			// Releasing the mutex signals the helper to shut down; Stop does not wait for it to
 			// exit.
@@ -113,10 +115,10 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 
 			if (m_IsDisposing) { return; }
 
-			// Set before Stop and WaitForStop so that a reentrant Dispose returns early.
-			m_IsDisposing = true;
-
+			// Set after Stop, so the helper is released and ends by itself instead of being killed,
+			// and before WaitForStop, so that a reentrant Dispose returns early.
 			Stop();
+			m_IsDisposing = true;
 			WaitForStop();
 
 			// Output forwarding is detached before the process is disposed, because detaching

@@ -36,7 +36,7 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 			// acknowledge startup.
 			string startRequest = Guid.NewGuid().ToString();
 
-			using (EventWaitHandle accessControlProcessStartWaitEvent = new EventWaitHandle(false, EventResetMode.ManualReset, startRequest))
+			using (EventWaitHandle accessControlProcessStartWaitEvent = new CrossProcessEvent(startRequest))
 			{
 				var mutexName = $"Global\\ACCESS_CONTROL_SERVER_{Guid.NewGuid()}";
 				// The mutex is held for as long as the helper should run; its name is passed to

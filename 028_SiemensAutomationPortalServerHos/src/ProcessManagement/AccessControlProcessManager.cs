@@ -32,8 +32,8 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 		{
 			if (m_Subprocess != null)
 			{
-				// Dispose calls Stop again; the second call returns early because disposal is
-				// already in progress.
+				// Dispose calls Stop again; the second call returns early because the mutex is
+				// already released.
 				m_Subprocess.Stop();
 				m_Subprocess.Dispose();
 				m_Subprocess = null;

@@ -44,7 +44,8 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
                 // removed in OnExit.
                 if (m_Subprocesses.Count >= m_MaxRunningProjectLimit)
                     throw new MaxRunnigProjectsLimitReachedException(
-                        "Maximum number of running projects exceeds resource limit");
+                        "Maximum number of running projects exceeds resource limit")
+                    { Name = processName, MaxRunningProjectNumber = m_MaxRunningProjectLimit };
 
                 subprocess = CreateSubprocess(processName);
             }
@@ -109,22 +110,23 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 
         /// <summary>
         /// This is the exit callback. It removes the entry, disposes the subprocess, and updates
-        /// the counters only when the Remove returned false.
+        /// the counters only when the Remove found the entry, so each started process counts down
+        /// once.
         /// </summary>
         public void OnExit(ISubprocess subprocess)
         {
             Log.InfoFormat("Project server for project [{0}] has been shut down or terminated.",
                 subprocess.ProjectName);
 
-            bool exitedDuringShutdown;
+            bool wasRegistered;
             lock (m_SyncRootObject)
             {
-                exitedDuringShutdown = m_Subprocesses.Remove(subprocess.ProjectName);
+                wasRegistered = m_Subprocesses.Remove(subprocess.ProjectName);
             }
 
             subprocess.Dispose();
 
-            if (exitedDuringShutdown)
+            if (!wasRegistered)
                 return;
 
             m_Perfmon.DecNrOfActiveProjects();

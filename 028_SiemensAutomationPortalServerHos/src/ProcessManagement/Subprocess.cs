@@ -49,19 +49,20 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
         public string ProjectName { get; }
 
         /// <summary>
-        /// Asks the child to stop by releasing the mutex it waits on. During Dispose this does
-        /// nothing, because Dispose calls it itself.
+        /// Asks the child to stop by releasing the mutex it waits on. During Dispose, and once the
+        /// mutex is released, this does nothing, because Dispose calls it itself.
         /// </summary>
         public void Stop()
         {
             if (m_IsDisposed)
                 throw new ObjectDisposedException(GetType().Name);
 
-            if (m_IsDisposing)
+            if (m_IsDisposing || m_IsStopped)
             {
                 return;
             }
 
+            m_IsStopped = true;
             m_Mutex.Release();
             m_Log.Debug("Mutex released. Project [" + ProjectName + "]");
         }
@@ -121,9 +122,11 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
                 return;
             if (m_IsDisposing)
                 return;
-            m_IsDisposing = true;
 
+            // Stop runs before the flag is set, so the child is released and ends by itself
+            // instead of being killed after the stop timeout.
             Stop();
+            m_IsDisposing = true;
             WaitForStop();
 
             // The handler is removed before the process is disposed, so no exit callback arrives
@@ -146,6 +149,7 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 
         private bool m_IsDisposed;
         private bool m_IsDisposing;
+        private bool m_IsStopped;
         private readonly RedirectedOutput m_RedirectedOutput;
     }
 }

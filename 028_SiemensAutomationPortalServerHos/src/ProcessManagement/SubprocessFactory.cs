@@ -21,8 +21,8 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
     internal class SubprocessFactory : ISubprocessFactory
     {
         private SubprocessFactory(
-            ILog log, string projectsFolder, Binding.BindingType bindingType,
-            PerformanceMonitoring.PerformanceProfile performanceProfile, bool enableDebugLog, int maxRevisionCount,
+            ILog log, string projectsFolder, Multiuser.Communication.Common.Binding.BindingType bindingType,
+            Multiuser.Communication.Common.PerformanceMonitoring.PerformanceProfile performanceProfile, bool enableDebugLog, int maxRevisionCount,
             AccessControlServerSettings accessControlServerSettings, TimeSpan startTimeout, string pathToExe)
         {
             m_Log = log;
@@ -38,7 +38,7 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
         public SubprocessFactory(
             ILog log, ServerFolders folders, ServerSettings settings,
             AccessControlServerSettings accessControlServerSettings, IPortPool portPool,
-            Timeout.TimeOutConfig timeOut, ProjectContractConfiguration contractConfig) :
+            Multiuser.Communication.Common.Timeout.TimeOutConfig timeOut, ProjectContractConfiguration contractConfig) :
             this(log, folders.GetProjectsFolder().TrimEnd('\\'), settings.BindingType, settings.PerformanceProfile,
                 settings.EnableDebugLog, settings.RevisionLimit,
                 accessControlServerSettings, TimeSpan.FromMilliseconds(timeOut.ProjectServerStartupTimeOut),
@@ -61,7 +61,7 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 
             // The event is disposed when this method returns. The child must signal it before
             // then, otherwise the wait below runs into the timeout.
-            using (var startupNotificationEvent = new EventWaitHandle(false, EventResetMode.ManualReset, startupNotificationEventName))
+            using (var startupNotificationEvent = new CrossProcessEvent(startupNotificationEventName))
             {
                 // The Global prefix places the mutex in the machine-wide namespace so the child
                 // process can open it by the name passed with -l.
@@ -171,8 +171,8 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
         private readonly ProjectContractConfiguration m_ContractConfig;
         private readonly ILog m_Log;
         private readonly string m_ProjectsFolder;
-        private readonly Binding.BindingType m_BindingType;
-        private readonly PerformanceMonitoring.PerformanceProfile m_PerformanceProfile;
+        private readonly Multiuser.Communication.Common.Binding.BindingType m_BindingType;
+        private readonly Multiuser.Communication.Common.PerformanceMonitoring.PerformanceProfile m_PerformanceProfile;
         private readonly bool m_EnableDebugLog;
         private readonly int m_MaxRevisionCount;
         private readonly AccessControlServerSettings m_AccessControlServerSettings;

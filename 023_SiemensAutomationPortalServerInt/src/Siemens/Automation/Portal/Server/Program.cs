@@ -25,8 +25,9 @@ namespace Siemens.Automation.Portal.Server {
         {
             // The service control manager starts the process without a user session, so a
             // non-interactive process is treated as the service, and its arguments are not passed
-            // on.
-            if (!Environment.UserInteractive)
+            // on. Under Mono no process is interactive; there the service host (mono-service) is
+            // told apart by the run hook it sets in ServiceBase before it calls Main.
+            if (!Environment.UserInteractive && (Type.GetType("Mono.Runtime") == null || typeof(System.ServiceProcess.ServiceBase).GetField("RunService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.GetValue(null) != null))
             {
                 return ServiceProgram.Main();
             }

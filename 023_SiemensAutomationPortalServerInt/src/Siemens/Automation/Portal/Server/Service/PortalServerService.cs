@@ -26,11 +26,11 @@ namespace Siemens.Automation.Portal.Server.Service
             {
                 // Assigning null falls back to a null logger, so the log calls never need a null
                 // check.
-                m_Log = value ?? new NullLog();
+                m_Log = value ?? NullLog.Instance;
             }
         }
 
-        private ILog m_Log = new NullLog();
+        private ILog m_Log = NullLog.Instance;
 
         public PortalServerService(RepositoryHostBox hostBox)
         {

@@ -74,6 +74,7 @@ namespace Siemens.Automation.Portal.Server.ServiceContract
         [OperationContract(Action = "http://siemens.com/automation/multiuser/projectrepository/deleteproject")]
         [FaultContract(typeof(InvalidPortalArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(PortalServerTooBusyFault), Action = FaultActions.ServerTooBusyAction)]
+        [FaultContract(typeof(InvalidTransitionRequestFault))]
         bool DeleteProject(string projectName);
 
         /// <summary>
@@ -88,6 +89,7 @@ namespace Siemens.Automation.Portal.Server.ServiceContract
         [FaultContract(typeof(InvalidPortalArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(PortalServerTooBusyFault), Action = FaultActions.ServerTooBusyAction)]
         [FaultContract(typeof(UnsupportedProjectContractVersionFault))]
+        [FaultContract(typeof(InvalidTransitionRequestFault))]
         int StartProjectService(string projectName, int contractVersion);
 
         /// <summary>
@@ -99,6 +101,7 @@ namespace Siemens.Automation.Portal.Server.ServiceContract
         [FaultContract(typeof(ProjectNotFoundFault))]
         [FaultContract(typeof(InvalidPortalArgumentFault), Action = FaultActions.InvalidArgumentAction)]
         [FaultContract(typeof(PortalServerTooBusyFault), Action = FaultActions.ServerTooBusyAction)]
+        [FaultContract(typeof(InvalidTransitionRequestFault))]
         void UpdateProjectInfo(string projectName, string commentJson);
 
         /// <summary>
