@@ -573,7 +573,9 @@ namespace Siemens.Automation.Diagnostics
 						DirectoryInfo dirInfo = null;
 						if (FileHelper.CreateDirectory(saveFileDialog.FileName, out dirInfo))
 						{
-							bool flag = false;
+							// Stays true when there are no attachments to copy, so the report file is
+							// still saved.
+							bool flag = true;
 							bool flag2 = false;
 							string text = Path.Combine(saveFileDialog.FileName, "Attachment");
 							flag2 = FileHelper.CreateDirectory(text, out dirInfo);
@@ -1040,7 +1042,7 @@ namespace Siemens.Automation.Diagnostics
 			{
 				string text = null;
 				text = ((e.PlugInDescription == null) ? string.Empty : e.PlugInDescription.DisplayName);
-				if (e.ReportingPhase == ReportingPhase.SendReport)
+				if (e.ReportingPhase == ReportingPhase.Send)
 				{
 					if (e.HasWarnings)
 					{

@@ -7,9 +7,7 @@ using System.Windows.Forms;
 using System.Resources;
 using System.Globalization;
 
-using Siemens.Automation.Diagnostics.Implementation;
 using Siemens.Automation.Diagnostics.Properties;
-using Siemens.Automation.Diagnostics.Reporting.Config;
 
 namespace Siemens.Automation.Diagnostics
 {

@@ -54,12 +54,6 @@ namespace Siemens.Automation.Diagnostics
             ReportGeneratingError = -5,
         };
         #endregion
-        #region constants
-        /// <summary>
-        /// Used verbatim as the displayed process name.
-        /// </summary>
-        private const string m_PEDisplayName = "Communication Settings";
-        #endregion
         #region static fields
         private static bool m_SilentTestMode;
         private const string semaphoreName = "NUnit_Test_{816ED9F2-B40C-4ee5-816B-403C7D053BCC}";
@@ -98,7 +92,7 @@ namespace Siemens.Automation.Diagnostics
         /// XPath for the root Exception element in the shared-memory XML.
         /// </summary>
         private const string m_GetRootElementException = "//Exception";
-        private const string m_SharedMemoryDefaultName = "Siemens.Automation.Diagnostics.StackTrace";
+        private const string m_SharedMemoryDefaultName = @"Local\Siemens.Automation.Diagnostics.2006.StackTrace";
         private const string m_Stack = "Stack";
         private const string m_InnerException = "InnerException";
         private const string m_DefaultReason = "crash";
@@ -474,9 +468,10 @@ namespace Siemens.Automation.Diagnostics
             }
             finally
             {
-                // Close is skipped only while the control is still in the Sending phase. Every
-                // other outcome, including exceptions thrown above, closes the control here.
-                if (reportControl != null && reportControl.CurrentReportingPhase != ReportingPhase.Sending) // if the reportcontrol is still sending we created a new process which needs some time to send
+                // Close is skipped while the control is still in the Sending phase, and when it is
+                // closed already (silent reporting closes it). Every other outcome, including
+                // exceptions thrown above, closes the control here.
+                if (reportControl != null && reportControl.CurrentReportingPhase != ReportingPhase.Send && reportControl.CurrentReportingPhase != ReportingPhase.Closed) // if the reportcontrol is still sending we created a new process which needs some time to send
                 {
                     reportControl.Close();
                 }
@@ -504,7 +499,7 @@ namespace Siemens.Automation.Diagnostics
 
                 if (result)
                 {
-                    reportControl.PreprocessData();
+                    result = reportControl.PreprocessData();
                     if (!result)
                     {
                         Environment.ExitCode = ((int)ReportForm.ReturnValue.ReportSendingError);
@@ -535,13 +530,12 @@ namespace Siemens.Automation.Diagnostics
                         Process.Start(reportControl.GlobalConfiguration.ProcessLocation);
                     }
                 }
+                reportControl.Close();
             }
             else
             {
                 Environment.ExitCode = ((int)ReportForm.ReturnValue.ReportInitializationError);
             }
-
-            reportControl.Close();
 
             return result;
         }
@@ -883,7 +877,7 @@ namespace Siemens.Automation.Diagnostics
                 throw new ArgumentNullException("control", "Value must not be null");
             }
             m_ReportControl = control;
-            string strProcessName = m_PEDisplayName;
+            string strProcessName = GetProcessDisplayName();
             // In case of an exception report activate the restart option
             if (  string.Compare(m_DefaultReason, m_ReportControl.ReportConfiguration.Reason.ToLower(CultureInfo.InvariantCulture)) != 0 )
             {
@@ -895,8 +889,7 @@ namespace Siemens.Automation.Diagnostics
                 checkBoxRestart.Checked = m_ReportControl.Restart;
                 checkBoxRestart.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture, strMessageTemplate, strProcessName);
             }
-            // The fixed m_PEDisplayName, not the crashed product's name, fills the {0} slot of the
-            // header and restart texts.
+            // The crashed product's name fills the {0} slot of the header and restart texts.
             labelHeader.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture, Properties.ReportResources.MsgGeneralHeader, strProcessName);
 
             // This runs last because it may enlarge the form and fill the panel.

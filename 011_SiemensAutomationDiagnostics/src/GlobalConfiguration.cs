@@ -189,6 +189,14 @@ namespace Siemens.Automation.Diagnostics
                     if (p.MainModule != null)
                         m_ProcessPath = p.MainModule.FileName;
                 }
+
+                // The executable named by /pe: wins over the process's main module, which is the
+                // runtime host where the program runs in one.
+                if (commandLineParameters.HasProcessExecutable)
+                {
+                    m_ProcessName = Path.GetFileNameWithoutExtension(commandLineParameters.ProcessExecutable);
+                    m_ProcessPath = commandLineParameters.ProcessExecutable;
+                }
                 p = null;
                 
                 if (Process.GetCurrentProcess().Id == m_ProcessId)
