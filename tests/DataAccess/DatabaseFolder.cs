@@ -54,7 +54,7 @@ namespace Siemens.Automation.Tests.DataAccess
         /// <summary>Runs SQL on a file of this folder directly (to make old schemas, or to look inside).</summary>
         public void Execute(string fileName, string sql)
         {
-            using (var connection = new SQLiteConnection("Data Source=" + File(fileName)))
+            using (var connection = new SQLiteConnection("Data Source=" + File(fileName) + ";Enlist=N"))
             {
                 connection.Open();
                 using (var command = connection.CreateCommand())
@@ -67,7 +67,7 @@ namespace Siemens.Automation.Tests.DataAccess
 
         public object Scalar(string fileName, string sql)
         {
-            using (var connection = new SQLiteConnection("Data Source=" + File(fileName)))
+            using (var connection = new SQLiteConnection("Data Source=" + File(fileName) + ";Enlist=N"))
             {
                 connection.Open();
                 using (var command = connection.CreateCommand())

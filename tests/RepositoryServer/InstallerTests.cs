@@ -170,7 +170,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
         private static void Execute(string file, string sql)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            using (var connection = new SQLiteConnection("Data Source=" + file))
+            using (var connection = new SQLiteConnection("Data Source=" + file + ";Enlist=N"))
             {
                 connection.Open();
                 using (var command = connection.CreateCommand())
@@ -183,7 +183,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
 
         private static object Scalar(string file, string sql)
         {
-            using (var connection = new SQLiteConnection("Data Source=" + file))
+            using (var connection = new SQLiteConnection("Data Source=" + file + ";Enlist=N"))
             {
                 connection.Open();
                 using (var command = connection.CreateCommand())
