@@ -76,5 +76,32 @@ namespace Siemens.Automation.Multiuser.Administration
       /// Deleting a revision
       /// </summary>
       DeleteRevisionData,
+
+      /// <summary>
+      /// The name the view models use for <see cref="DeleteSessions"/>; both are one setting.
+      /// </summary>
+      DeleteSession = DeleteSessions,
+
+      /// <summary>
+      /// The name the view models use for <see cref="DeleteAlert"/>; both are one setting.
+      /// </summary>
+      Delete = DeleteAlert,
+
+      /// <summary>
+      /// The name the view models use for <see cref="ExportRevisionToANonEmptyFolder"/>; both are
+      /// one setting.
+      /// </summary>
+      DeleteOrOverwriteFile = ExportRevisionToANonEmptyFolder,
+
+      /// <summary>
+      /// The name the view models use for <see cref="DeleteRevisionData"/>; both are one setting.
+      /// </summary>
+      HistoryDelete = DeleteRevisionData,
+
+      /// <summary>
+      /// The name the view models use for <see cref="UserManagement"/> (a change of the user
+      /// management); both are one setting.
+      /// </summary>
+      UserManagementChangeRestart = UserManagement,
    }
 }

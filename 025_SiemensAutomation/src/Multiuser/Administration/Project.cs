@@ -651,11 +651,12 @@ namespace Siemens.Automation.Multiuser.Administration
         }
 
         /// <summary>
-        /// Only TemporarilyUnavailable is rejected; other availability states go ahead.
+        /// Only a revision whose data is unavailable is rejected; available and retained ones go
+        /// ahead.
         /// </summary>
         private void EnsureRevisionIsAvailable(int revision)
         {
-            if (this.GetHistory().GetEntry(revision).Availability == RevisionAvailability.TemporarilyUnavailable)
+            if (this.GetHistory().GetEntry(revision).Availability == Availability.Unavailable)
             {
                 throw new RevisionUnavailableException(
                     $"Revision {revision} is not available for rollback");

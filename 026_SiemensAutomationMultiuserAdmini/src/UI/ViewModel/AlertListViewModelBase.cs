@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Siemens.Automation.Portal.Server.Administration;
 using Siemens.Automation.Portal.Server.Administration.ViewModel.Resources;
-using Siemens.Automation.UI.Common.Diagnostics;
 using Siemens.Automation.UI.Common.ViewModel;
-using Siemens.Automation.UI.Common.ViewModel.Commands;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 

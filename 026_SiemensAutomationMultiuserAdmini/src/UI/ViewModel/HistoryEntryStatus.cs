@@ -23,6 +23,16 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
         /// <summary>
         /// There is data available for this revision that is retained and the revision is marked as retained in its history. Rolling back is possible and recommended.
         /// </summary>
-        Retained
+        Retained,
+
+        /// <summary>
+        /// There is retained data for this revision, and rolling back to it is possible (a name the views know; the view models give Retained).
+        /// </summary>
+        RetainedAndRestorable,
+
+        /// <summary>
+        /// There is retained data for this revision, but rolling back to it is not possible (a name the views know; the view models do not give it).
+        /// </summary>
+        RetainedAndNotRestorable
     }
 }

@@ -42,6 +42,9 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 			// changes made through the mutable type.
 			Bind<IUserInfo>().ToMethod( context => context.Kernel.Get<MutableUserInfo>() );
 
+			// The login dialog answers the facade's credential requests (see CreateCommunicationFacade).
+			Bind<ICredentialProvider, IEnableCredentialCheck>().To<LoginCredentialProvider>().InSingletonScope();
+
 			var systemTimeWatcher = new SystemTimeWatcher();
 			Bind<ISystemTimeWatcher>().ToConstant( systemTimeWatcher );
 		}
@@ -49,8 +52,7 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 		private static ICommunicationFacade CreateCommunicationFacade( Ninject.Activation.IContext context )
 		{
 			var certificateValidator = context.Kernel.Get<CertificateValidator>();
-			// ICredentialProvider and IEnableCredentialCheck are not bound in this module and must
-			// be registered elsewhere before the facade is first resolved.
+			// ICredentialProvider and IEnableCredentialCheck are one LoginCredentialProvider.
 			var credentialProvider = context.Kernel.Get<ICredentialProvider>();
 			var cancelAwareCredentialProvider = context.Kernel.Get<IEnableCredentialCheck>();
 

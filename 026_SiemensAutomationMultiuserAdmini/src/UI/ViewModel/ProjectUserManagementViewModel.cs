@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using Siemens.Automation.UI.Common.ViewModel;
-using Utility = Siemens.Automation.UI.Common.ViewModel.Utility;
 #pragma warning disable 436
 
 namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Ninject.Syntax;
 using Siemens.Automation.Multiuser.Communication;
@@ -170,6 +171,32 @@ namespace Siemens.Automation.Multiuser.Administration.History
                 // The note is stamped with the local Windows user and the UTC time of this
                 // machine. The entry does not re-query the notes or CanAddNote afterwards.
                 m_CommunicationFacade.AddRevisionNote(ProjectHistory.Project.Address, Revision, Environment.UserName, DateTime.UtcNow, text);
+            }
+            catch (CommunicationFaultException ex)
+            {
+                throw ExceptionConverter.ToAdministrationException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Reads the notes of this revision page by page until the server has no more.
+        /// </summary>
+        public IEnumerable<INote> GetNotes()
+        {
+            try
+            {
+                var notes = new List<INote>();
+                long syncPosition = 0;
+                while (true)
+                {
+                    var page = m_CommunicationFacade.GetRevisionNotes(ProjectHistory.Project.Address, Revision, syncPosition);
+                    notes.AddRange(page.Notes.Select(note => new Note(note)));
+                    if (!page.HasMore)
+                    {
+                        return notes;
+                    }
+                    syncPosition = page.LastSyncPosition;
+                }
             }
             catch (CommunicationFaultException ex)
             {

@@ -13,7 +13,7 @@ namespace Siemens.Automation.Portal.Server.Administration
 		/// settings. For example, "15SP1" and "16" do not share files.
 		/// </summary>
 		private static readonly string s_Directory = 
-			System.IO.Path.Combine(@"Northwind\Automation\Multiuser Administration", ProductInfo.Version);
+			System.IO.Path.Combine("Northwind", "Automation", "Multiuser Administration", ProductInfo.Version);
 
 		/// <summary>
 		/// Gets the full name of the file
