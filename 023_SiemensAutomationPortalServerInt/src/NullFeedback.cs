@@ -1,4 +1,5 @@
 using System;
+using Siemens.Automation.Features.Core.Utils;
 using System.Collections.Generic;
 
 namespace Siemens.Automation.Portal.Server.Interactive
