@@ -30,9 +30,8 @@ namespace Siemens.Automation.Multiuser.Powertools
 			// only the Y key trusts it.
 			if (m_Force || AskUserToTrustCertificate(repositoryUri, certificate) == ConsoleKey.Y)
 			{
-				// Stored under ToString() while the lookup uses AbsoluteUri, so the two keys can
-				// differ for the same address.
-				AddOrUpdateValidCertificates(repositoryUri.ToString(), certificate2.Thumbprint, storedCertificateValidation);
+				// Stored under AbsoluteUri, the key the lookup above uses.
+				AddOrUpdateValidCertificates(repositoryUri.AbsoluteUri, certificate2.Thumbprint, storedCertificateValidation);
 				StoreCertificateValidationSetting(storedCertificateValidation);
 				return true;
 			}

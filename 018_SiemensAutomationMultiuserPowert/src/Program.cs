@@ -115,8 +115,10 @@ namespace Siemens.Automation.Multiuser.Powertools
 
 		private static string[] RemoveObjectFromArgs(string[] args, string objectName)
 		{
-			// Every argument equal to the object name is removed, not just the first occurrence.
-			return args.Where(value => !value.Equals(objectName)).ToArray();
+			// Only the object word itself (the first argument equal to it) is removed; an option
+			// value that happens to equal it stays.
+			var objectIndex = Array.IndexOf(args, objectName);
+			return args.Where((value, index) => index != objectIndex).ToArray();
 		}
 
 		private static int GlobalErrorCallbak(BaseException e, ILogger logger)

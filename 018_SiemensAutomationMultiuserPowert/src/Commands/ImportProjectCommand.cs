@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Siemens.Automation.Multiuser.Communication;
+using Siemens.Automation.Multiuser.Communication.Utilities;
 using Siemens.Automation.Multiuser.Powertools.Exceptions;
 using Siemens.Automation.Multiuser.Powertools.Resources;
 using Siemens.Automation.Multiuser.Powertools.Utilities;

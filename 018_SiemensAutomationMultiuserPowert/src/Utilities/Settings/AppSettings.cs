@@ -33,9 +33,8 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Settings
                 | IsolatedStorageScope.Domain
                 | IsolatedStorageScope.Assembly, typeof(System.Security.Policy.Url), typeof(System.Security.Policy.Url)))
             {
-                // OpenOrCreate does not truncate the file. When the new data is shorter, old
-                // trailing bytes stay after it.
-                using (var stream = new IsolatedStorageFileStream(m_FileName, System.IO.FileMode.OpenOrCreate, isoStore))
+                // FileMode.Create truncates the file, so shorter data leaves no old bytes behind.
+                using (var stream = new IsolatedStorageFileStream(m_FileName, System.IO.FileMode.Create, isoStore))
                 {
                     var formatter = new BinaryFormatter();
                     formatter.Serialize(stream, allData);

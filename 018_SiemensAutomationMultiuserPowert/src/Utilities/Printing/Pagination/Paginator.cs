@@ -43,7 +43,14 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Pagination
         {
             // Widening the buffer to the largest window width stops long rows from wrapping and
             // breaking the line counts. It can throw if the window is wider than that.
-            Console.SetBufferSize(Console.LargestWindowWidth, Console.BufferHeight);
+            try
+            {
+                Console.SetBufferSize(Console.LargestWindowWidth, Console.BufferHeight);
+            }
+            catch (NotImplementedException)
+            {
+                // A terminal (Mono's console) has no buffer apart from its window: nothing to widen.
+            }
         }
 
         /// <summary>
@@ -55,8 +62,9 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Pagination
             var cursorY = Console.CursorTop;
             int writabledisplaySize;
 
-            // A cursor below the window height means the console has already scrolled.
-            if (cursorY > windowHeight)
+            // A cursor below the window height means the console has already scrolled. A terminal
+            // (Mono's console, whose buffer is its window) keeps the cursor on its last line then.
+            if (cursorY > windowHeight || (cursorY == windowHeight - 1 && Console.BufferHeight == windowHeight))
             {
                 writabledisplaySize = GetAvailableRowPageWhenCursorHigherThanWindowSize(windowHeight, numberOfSkippedLines);
             }

@@ -17,7 +17,9 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Style
         internal Style(Filter filter, bool isPaginationEnabled)
         {
             Filter = filter;
-            if (isPaginationEnabled)
+            // Output redirected to a file has no window to fill page by page (Mono reports a window
+            // height of 0 there), so it is printed at once.
+            if (isPaginationEnabled && !Console.IsOutputRedirected)
                 Paginator = new Paginator();
         }
 
