@@ -275,6 +275,11 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
             {
                 return call();
             }
+            catch (System.Net.WebException e) when (e.Status == System.Net.WebExceptionStatus.TrustFailure)
+            {
+                // The certificate callback refused the server's certificate.
+                throw new OperationCanceledException(e.Message, e);
+            }
             catch (Exception e)
             {
                 var translated = FaultTranslator.Translate(e);

@@ -109,6 +109,9 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
                 case System.Net.Sockets.SocketException _:
                     // Mono's net.tcp channel lets a refused or broken connection through as is.
                     return new ServerUnreachableException(e.Message, e);
+                case System.Net.WebException _:
+                    // Mono's http channel lets a refused or dropped connection through as is.
+                    return new ServerUnreachableException(e.Message, e);
                 default:
                     return null;
             }
