@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -43,7 +41,7 @@ namespace Siemens.Automation.Tests.AccessControl
                 Seed(seed);
             }
 
-            Port = GetFreePort();
+            Port = TestPlaces.GetFreePort();
             var id = Guid.NewGuid().ToString("N");
             var ackName = "ACCESS_CONTROL_ACK_" + id;
             var mutexName = "Global\\ACCESS_CONTROL_SERVER_" + id;
@@ -193,15 +191,6 @@ namespace Siemens.Automation.Tests.AccessControl
             {
                 throw new InvalidOperationException("The access control database could not be seeded.", failure);
             }
-        }
-
-        private static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -1,19 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Ninject;
 using Siemens.Automation.Multiuser.Communication;
-using Siemens.Automation.Multiuser.Communication.Common;
-using Siemens.Automation.Multiuser.Communication.Common.Binding;
-using Siemens.Automation.Multiuser.Communication.Common.PerformanceMonitoring;
-using Siemens.Automation.Multiuser.Communication.Common.Timeout;
 using Siemens.Automation.Multiuser.Communication.Facade;
-using Siemens.Automation.Multiuser.Server.DataAccess;
 using Siemens.Automation.Portal.Server.Host;
-using Siemens.Automation.Portal.Server.Host.Configuration;
 using Xunit;
 
 namespace Siemens.Automation.Tests.Administration
@@ -36,10 +28,8 @@ namespace Siemens.Automation.Tests.Administration
         {
             SaveSettingsAside();
 
-            Repository = NewFolder("admin-test-");
-            Directory.CreateDirectory(Path.Combine(Repository, "alerts"));
-            File.WriteAllText(Path.Combine(Repository, "alerts", "DiskFull.alert"), "Disk space for repository is critically low.");
-            Port = GetFreePort();
+            Repository = TestPlaces.NewRepository("admin-test-");
+            Port = TestPlaces.GetFreePort();
             // The server gets an application domain of its own: Mono's WCF client leaves an
             // ambient transaction on the thread of a call, and the view models call from the
             // thread pool, whose threads the server's operations run on too; thread statics are
@@ -83,7 +73,7 @@ namespace Siemens.Automation.Tests.Administration
         /// </summary>
         public void CheckInMany(ProjectAddress project, int count, System.Func<int, IDictionary<string, string>> files, string projectVersion = "V17")
         {
-            var folder = NewFolder("admin-checkin-");
+            var folder = TestPlaces.NewFolder("admin-checkin-");
             var workspace = new WorkspaceAddress(0, project);
             Assert.True(Client.TryAcquireProjectLock(workspace));
             try
@@ -105,41 +95,8 @@ namespace Siemens.Automation.Tests.Administration
             finally
             {
                 Client.ReleaseProjectLock(workspace);
-                TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
-        }
-
-        public static string NewFolder(string prefix)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 12));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        public static void TryDelete(string folder)
-        {
-            try
-            {
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
-        }
-
-        public static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>Deletes the administration's settings files (the tests start without any).</summary>
@@ -171,7 +128,7 @@ namespace Siemens.Automation.Tests.Administration
             Client.Dispose();
             m_Host.Stop();
             AppDomain.Unload(m_ServerDomain);
-            TryDelete(Repository);
+            TestPlaces.TryDelete(Repository);
             ClearSettings();
             foreach (var file in m_SavedSettings)
             {
@@ -191,22 +148,7 @@ namespace Siemens.Automation.Tests.Administration
 
         public void Start(string repository, int port)
         {
-            var settings = new ServerSettings
-            {
-                RepositoryPath = repository,
-                ServerPortNumber = port,
-                BindingType = BindingType.NetTcp,
-                PerformanceProfile = PerformanceProfile.Fast,
-                RevisionLimit = 1000,
-            };
-            m_Kernel = new StandardKernel(
-                new TimeOutModule(),
-                new RepositoryModule(settings, ProjectContractConfiguration.Default),
-                new ProjectRepositoryDataAccessModule(),
-                new DatabaseUpgradeModule());
-            m_Kernel.Bind<PerformanceProfile>().ToConstant(settings.PerformanceProfile);
-            m_HostBox = m_Kernel.Get<RepositoryHostBox>();
-            m_HostBox.Open();
+            m_Kernel = TestPlaces.StartRepositoryServer(repository, port, 1000, out m_HostBox);
         }
 
         public void Stop()

@@ -132,7 +132,7 @@ namespace Siemens.Automation.Tests.Administration
             var address = m_Server.NewProject("Export");
             var sessionFile = address.Name + ".amc17";
             m_Server.CheckInMany(address, 3, i => new Dictionary<string, string> { { sessionFile, "session " + i }, { "a.txt", i.ToString() } });
-            var target = AdministrationServer.NewFolder("admin-export-");
+            var target = TestPlaces.NewFolder("admin-export-");
             try
             {
                 using (var app = new AdministrationApp())
@@ -176,7 +176,7 @@ namespace Siemens.Automation.Tests.Administration
             }
             finally
             {
-                AdministrationServer.TryDelete(target);
+                TestPlaces.TryDelete(target);
             }
         }
 
@@ -185,7 +185,7 @@ namespace Siemens.Automation.Tests.Administration
         {
             var address = m_Server.NewProject("Rollback");
             m_Server.CheckInMany(address, 3, i => new Dictionary<string, string> { { "a.txt", i.ToString() }, { "b" + i + ".txt", "b" } });
-            var folder = AdministrationServer.NewFolder("admin-rollback-");
+            var folder = TestPlaces.NewFolder("admin-rollback-");
             try
             {
                 using (var app = new AdministrationApp())
@@ -224,7 +224,7 @@ namespace Siemens.Automation.Tests.Administration
             }
             finally
             {
-                AdministrationServer.TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace Siemens.Automation.Tests.Administration
         [Fact]
         public void ServersAreAddedEditedAndRemovedAndTheListIsSavedAndReadBack()
         {
-            var otherPort = AdministrationServer.GetFreePort();
+            var otherPort = TestPlaces.GetFreePort();
             using (var app = new AdministrationApp())
             {
                 var serverList = app.Factory.CreateMainViewModel().ServerListViewModel;

@@ -192,7 +192,7 @@ namespace Siemens.Automation.Tests.Administration
         [Fact]
         public void AServerThatIsNotThereShowsAsUnreachable()
         {
-            var nowhere = new ServerAddress(new Uri("net.tcp://127.0.0.1:" + AdministrationServer.GetFreePort() + "/"));
+            var nowhere = new ServerAddress(new Uri("net.tcp://127.0.0.1:" + TestPlaces.GetFreePort() + "/"));
             using (var app = new AdministrationApp())
             {
                 var server = app.Factory.CreateServerViewModel(nowhere);

@@ -24,7 +24,7 @@ namespace Siemens.Automation.Tests.Client
         {
             using (var facade = new CommunicationFacade(null, null))
             {
-                var nowhere = new ServerAddress(new Uri($"net.tcp://127.0.0.1:{RepositoryServerHost.GetFreePort()}/"));
+                var nowhere = new ServerAddress(new Uri($"net.tcp://127.0.0.1:{TestPlaces.GetFreePort()}/"));
                 Assert.Throws<ServerUnreachableException>(() => facade.Ping(nowhere));
                 Assert.Throws<ServerUnreachableException>(() => facade.GetProjectState(new ProjectAddress("Any", nowhere)));
                 Assert.Throws<BadRequestException>(() => facade.Ping(new ServerAddress(new Uri("ftp://127.0.0.1/"))));
@@ -46,7 +46,7 @@ namespace Siemens.Automation.Tests.Client
         {
             var facade = m_Server.Facade;
             var project = m_Server.NewProjectWithRevision();
-            var folder = RepositoryServerHost.NewFolder("client-fault-");
+            var folder = TestPlaces.NewFolder("client-fault-");
             try
             {
                 Assert.Throws<ProjectExistsException>(() => facade.CreateProject(m_Server.Address, project.Name));
@@ -61,7 +61,7 @@ namespace Siemens.Automation.Tests.Client
             }
             finally
             {
-                RepositoryServerHost.TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
         }
 
@@ -71,7 +71,7 @@ namespace Siemens.Automation.Tests.Client
             var facade = m_Server.Facade;
             var project = m_Server.NewProject();
             var workspace = new WorkspaceAddress(0, project);
-            var folder = RepositoryServerHost.NewFolder("client-cancel-");
+            var folder = TestPlaces.NewFolder("client-cancel-");
             try
             {
                 File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
@@ -87,7 +87,7 @@ namespace Siemens.Automation.Tests.Client
             }
             finally
             {
-                RepositoryServerHost.TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
         }
     }

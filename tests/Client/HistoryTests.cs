@@ -13,7 +13,7 @@ namespace Siemens.Automation.Tests.Client
     public class HistoryTests : IDisposable
     {
         private readonly RepositoryServerHost m_Server;
-        private readonly string m_Folder = RepositoryServerHost.NewFolder("client-history-");
+        private readonly string m_Folder = TestPlaces.NewFolder("client-history-");
 
         public HistoryTests(RepositoryServerHost server)
         {
@@ -22,7 +22,7 @@ namespace Siemens.Automation.Tests.Client
 
         public void Dispose()
         {
-            RepositoryServerHost.TryDelete(m_Folder);
+            TestPlaces.TryDelete(m_Folder);
         }
 
         private int Upload(ICommunicationFacade facade, WorkspaceAddress workspace, string text, params ChangeData[] changes)

@@ -63,7 +63,7 @@ namespace Siemens.Automation.Tests.Client
             var facade = m_Server.Facade;
             var project = m_Server.NewProject();
             var workspace = facade.CreateWorkspace(project, new WorkspaceInitData("PC1", "/one"));
-            var folder = RepositoryServerHost.NewFolder("client-nolock-");
+            var folder = TestPlaces.NewFolder("client-nolock-");
             try
             {
                 File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
@@ -72,7 +72,7 @@ namespace Siemens.Automation.Tests.Client
             }
             finally
             {
-                RepositoryServerHost.TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
         }
     }

@@ -1,18 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Ninject;
 using Siemens.Automation.Multiuser.Communication;
-using Siemens.Automation.Multiuser.Communication.Common;
-using Siemens.Automation.Multiuser.Communication.Common.Binding;
-using Siemens.Automation.Multiuser.Communication.Common.PerformanceMonitoring;
-using Siemens.Automation.Multiuser.Communication.Common.Timeout;
 using Siemens.Automation.Multiuser.Communication.Facade;
-using Siemens.Automation.Multiuser.Server.DataAccess;
 using Siemens.Automation.Portal.Server.Host;
-using Siemens.Automation.Portal.Server.Host.Configuration;
 using Siemens.Automation.Portal.Server.Host.ProcessManagement;
 
 namespace Siemens.Automation.Tests.Client
@@ -30,28 +22,9 @@ namespace Siemens.Automation.Tests.Client
 
         public RepositoryServerHost()
         {
-            Repository = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N").Substring(0, 12));
-            Directory.CreateDirectory(Repository);
-            // An alert left by an earlier run of the server, read when it starts.
-            Directory.CreateDirectory(Path.Combine(Repository, "alerts"));
-            File.WriteAllText(Path.Combine(Repository, "alerts", "DiskFull.alert"), "Disk space for repository is critically low.");
-            Port = GetFreePort();
-            var settings = new ServerSettings
-            {
-                RepositoryPath = Repository,
-                ServerPortNumber = Port,
-                BindingType = BindingType.NetTcp,
-                PerformanceProfile = PerformanceProfile.Fast,
-                RevisionLimit = 100,
-            };
-            m_Kernel = new StandardKernel(
-                new TimeOutModule(),
-                new RepositoryModule(settings, ProjectContractConfiguration.Default),
-                new ProjectRepositoryDataAccessModule(),
-                new DatabaseUpgradeModule());
-            m_Kernel.Bind<PerformanceProfile>().ToConstant(settings.PerformanceProfile);
-            m_HostBox = m_Kernel.Get<RepositoryHostBox>();
-            m_HostBox.Open();
+            Repository = TestPlaces.NewRepository("client-test-");
+            Port = TestPlaces.GetFreePort();
+            m_Kernel = TestPlaces.StartRepositoryServer(Repository, Port, 100, out m_HostBox);
 
             Address = new ServerAddress(new Uri($"net.tcp://127.0.0.1:{Port}/"));
             Facade = new CommunicationFacade(null, null);
@@ -81,7 +54,7 @@ namespace Siemens.Automation.Tests.Client
         public ProjectAddress NewProjectWithRevision(string prefix = "Project")
         {
             var project = NewProject(prefix);
-            var folder = NewFolder("client-first-");
+            var folder = TestPlaces.NewFolder("client-first-");
             try
             {
                 File.WriteAllText(Path.Combine(folder, "first.txt"), "first");
@@ -93,41 +66,8 @@ namespace Siemens.Automation.Tests.Client
             }
             finally
             {
-                TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
-        }
-
-        public static string NewFolder(string prefix)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 12));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        public static void TryDelete(string folder)
-        {
-            try
-            {
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
-        }
-
-        public static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()
@@ -147,7 +87,7 @@ namespace Siemens.Automation.Tests.Client
                     repository.Shutdown();
                 }
             }
-            TryDelete(Repository);
+            TestPlaces.TryDelete(Repository);
         }
     }
 }

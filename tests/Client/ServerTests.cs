@@ -43,7 +43,7 @@ namespace Siemens.Automation.Tests.Client
         public void ImportMakesAProjectOfTheFolderWithItsFirstRevision()
         {
             var facade = m_Server.Facade;
-            var local = RepositoryServerHost.NewFolder("client-import-");
+            var local = TestPlaces.NewFolder("client-import-");
             try
             {
                 var folder = Path.Combine(local, "Imported " + Guid.NewGuid().ToString("N").Substring(0, 6));
@@ -81,7 +81,7 @@ namespace Siemens.Automation.Tests.Client
             }
             finally
             {
-                RepositoryServerHost.TryDelete(local);
+                TestPlaces.TryDelete(local);
             }
         }
     }

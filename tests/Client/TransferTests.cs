@@ -11,7 +11,7 @@ namespace Siemens.Automation.Tests.Client
     public class TransferTests : IDisposable
     {
         private readonly RepositoryServerHost m_Server;
-        private readonly string m_Local = RepositoryServerHost.NewFolder("client-local-");
+        private readonly string m_Local = TestPlaces.NewFolder("client-local-");
 
         public TransferTests(RepositoryServerHost server)
         {
@@ -20,7 +20,7 @@ namespace Siemens.Automation.Tests.Client
 
         public void Dispose()
         {
-            RepositoryServerHost.TryDelete(m_Local);
+            TestPlaces.TryDelete(m_Local);
         }
 
         private string NewFolder(string name)

@@ -42,7 +42,7 @@ namespace Siemens.Automation.Tests.Powertools
             }
             finally
             {
-                PowertoolsServer.TryDelete(Path.GetDirectoryName(source));
+                TestPlaces.TryDelete(Path.GetDirectoryName(source));
             }
         }
 

@@ -1,18 +1,10 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Ninject;
 using Siemens.Automation.Multiuser.Communication;
-using Siemens.Automation.Multiuser.Communication.Common;
-using Siemens.Automation.Multiuser.Communication.Common.Binding;
-using Siemens.Automation.Multiuser.Communication.Common.PerformanceMonitoring;
-using Siemens.Automation.Multiuser.Communication.Common.Timeout;
 using Siemens.Automation.Multiuser.Communication.Facade;
-using Siemens.Automation.Multiuser.Server.DataAccess;
 using Siemens.Automation.Portal.Server.Host;
-using Siemens.Automation.Portal.Server.Host.Configuration;
 
 namespace Siemens.Automation.Tests.Powertools
 {
@@ -30,42 +22,22 @@ namespace Siemens.Automation.Tests.Powertools
 
         public PowertoolsServer()
         {
-            Repository = NewFolder("mupt-repo-");
-            Directory.CreateDirectory(Path.Combine(Repository, "alerts"));
-            File.WriteAllText(Path.Combine(Repository, "alerts", "DiskFull.alert"), "Disk space for repository is critically low.");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var settings = new ServerSettings
-            {
-                RepositoryPath = Repository,
-                ServerPortNumber = port,
-                BindingType = BindingType.NetTcp,
-                PerformanceProfile = PerformanceProfile.Fast,
-                RevisionLimit = 100,
-            };
-            m_Kernel = new StandardKernel(
-                new TimeOutModule(),
-                new RepositoryModule(settings, ProjectContractConfiguration.Default),
-                new ProjectRepositoryDataAccessModule(),
-                new DatabaseUpgradeModule());
-            m_Kernel.Bind<PerformanceProfile>().ToConstant(settings.PerformanceProfile);
-            m_HostBox = m_Kernel.Get<RepositoryHostBox>();
+            Repository = TestPlaces.NewRepository("mupt-repo-");
             // Opened without the test's synchronization context, as in the service process: the
             // host would otherwise dispatch its operations to the test runner's threads.
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             try
             {
-                m_HostBox.Open();
+                var port = TestPlaces.GetFreePort();
+                m_Kernel = TestPlaces.StartRepositoryServer(Repository, port, 100, out m_HostBox);
+                Url = "net.tcp://127.0.0.1:" + port + "/";
             }
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(context);
             }
 
-            Url = "net.tcp://127.0.0.1:" + port + "/";
             Address = new ServerAddress(new Uri(Url));
             Facade = new CommunicationFacade(null, null);
         }
@@ -83,7 +55,7 @@ namespace Siemens.Automation.Tests.Powertools
         /// </summary>
         public static string NewProjectFolder(string prefix, string content)
         {
-            var folder = Path.Combine(NewFolder("mupt-src-"), prefix + Guid.NewGuid().ToString("N").Substring(0, 6));
+            var folder = Path.Combine(TestPlaces.NewFolder("mupt-src-"), prefix + Guid.NewGuid().ToString("N").Substring(0, 6));
             Directory.CreateDirectory(Path.Combine(folder, "Program blocks"));
             File.WriteAllText(Path.Combine(folder, Path.GetFileName(folder) + ".amc15"), "project file");
             File.WriteAllText(Path.Combine(folder, "Program blocks", "Main.txt"), content);
@@ -107,37 +79,13 @@ namespace Siemens.Automation.Tests.Powertools
             }
         }
 
-        public static string NewFolder(string prefix)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 12));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        public static void TryDelete(string folder)
-        {
-            try
-            {
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
-        }
-
         public void Dispose()
         {
             Facade.Dispose();
             // Closing the host does not stop the project servers; the process manager does.
             m_HostBox.Close();
             m_Kernel.Dispose();
-            TryDelete(Repository);
+            TestPlaces.TryDelete(Repository);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Siemens.Automation.Tests.Powertools
             var url = m_Server.Url;
             var source = PowertoolsServer.NewProjectFolder("Line", "first");
             var name = Path.GetFileName(source);
-            var target = PowertoolsServer.NewFolder("mupt-export-");
+            var target = TestPlaces.NewFolder("mupt-export-");
             try
             {
                 // import: the folder's name is the project's name
@@ -93,8 +93,8 @@ namespace Siemens.Automation.Tests.Powertools
             }
             finally
             {
-                PowertoolsServer.TryDelete(Path.GetDirectoryName(source));
-                PowertoolsServer.TryDelete(target);
+                TestPlaces.TryDelete(Path.GetDirectoryName(source));
+                TestPlaces.TryDelete(target);
             }
         }
 
@@ -130,7 +130,7 @@ namespace Siemens.Automation.Tests.Powertools
             }
             finally
             {
-                PowertoolsServer.TryDelete(Path.GetDirectoryName(source));
+                TestPlaces.TryDelete(Path.GetDirectoryName(source));
             }
         }
     }

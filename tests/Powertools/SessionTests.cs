@@ -24,7 +24,7 @@ namespace Siemens.Automation.Tests.Powertools
             var name = Path.GetFileName(source);
             var other = PowertoolsServer.NewProjectFolder("Target", "content");
             var otherName = Path.GetFileName(other);
-            var target = PowertoolsServer.NewFolder("mupt-sessions-");
+            var target = TestPlaces.NewFolder("mupt-sessions-");
             try
             {
                 Assert.Equal((int)ErrorCode.OK, Mupt.Run(out var output, "project", "import", "-s", url, "-t", source));
@@ -71,9 +71,9 @@ namespace Siemens.Automation.Tests.Powertools
             }
             finally
             {
-                PowertoolsServer.TryDelete(Path.GetDirectoryName(source));
-                PowertoolsServer.TryDelete(Path.GetDirectoryName(other));
-                PowertoolsServer.TryDelete(target);
+                TestPlaces.TryDelete(Path.GetDirectoryName(source));
+                TestPlaces.TryDelete(Path.GetDirectoryName(other));
+                TestPlaces.TryDelete(target);
             }
         }
     }

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Siemens.Automation.Multiuser.Powertools.Exceptions;
 using Xunit;
 
@@ -13,11 +11,7 @@ namespace Siemens.Automation.Tests.Powertools
     {
         private static string UnreachableServer()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return "net.tcp://127.0.0.1:" + port + "/";
+            return "net.tcp://127.0.0.1:" + TestPlaces.GetFreePort() + "/";
         }
 
         [Fact]

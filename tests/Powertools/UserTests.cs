@@ -72,7 +72,7 @@ namespace Siemens.Automation.Tests.Powertools
             }
             finally
             {
-                PowertoolsServer.TryDelete(Path.GetDirectoryName(source));
+                TestPlaces.TryDelete(Path.GetDirectoryName(source));
             }
         }
     }

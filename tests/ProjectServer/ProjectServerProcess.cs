@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using Siemens.Automation.Multiuser.Communication.Common;
@@ -46,7 +44,7 @@ namespace Siemens.Automation.Tests.ProjectServer
             }
 
             ProjectName = "Project " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Port = GetFreePort();
+            Port = TestPlaces.GetFreePort();
             var ackName = "PROJECT_SERVER_ACK_" + m_Id;
             var mutexName = "Global\\PROJECT_SERVER_" + m_Id;
 
@@ -164,15 +162,6 @@ namespace Siemens.Automation.Tests.ProjectServer
             {
                 communicationObject.Abort();
             }
-        }
-
-        private static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -13,11 +13,11 @@ namespace Siemens.Automation.Tests.RepositoryServer
     [Collection(RepositoryServerCollection.Name)]
     public class ConfigTests : System.IDisposable
     {
-        private readonly string m_Folder = Musrv.NewTempFolder("musrv-config-");
+        private readonly string m_Folder = TestPlaces.NewFolder("musrv-config-");
 
         private string ConfigPath => Path.Combine(m_Folder, "ServiceSettings", "musrv.config");
 
-        public void Dispose() => Musrv.TryDelete(m_Folder);
+        public void Dispose() => TestPlaces.TryDelete(m_Folder);
 
         [Fact]
         public void ConfigShowsTheSettingsAndTheServersUris()

@@ -28,12 +28,12 @@ namespace Siemens.Automation.Tests.RepositoryServer
         [Fact]
         public void DisposingAProjectServerReleasesItInsteadOfKillingIt()
         {
-            var repository = Musrv.NewTempFolder("musrv-host-");
+            var repository = TestPlaces.NewFolder("musrv-host-");
             try
             {
                 var settings = new ServerSettings { RepositoryPath = repository, BindingType = Multiuser.Communication.Common.Binding.BindingType.NetTcp, PerformanceProfile = PerformanceProfile.Fast };
                 var folders = new ServerFolders(settings, new AlertService(NullLog.Instance));
-                var port = Musrv.GetFreePort();
+                var port = TestPlaces.GetFreePort();
                 var factory = new SubprocessFactory(NullLog.Instance, folders, settings, new AccessControlServerSettings(), new PortRangePool(port, 1, NullLog.Instance), new TimeOutConfig(PerformanceProfile.Fast), ProjectContractConfiguration.Default);
                 var exited = 0;
 
@@ -49,7 +49,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
             }
             finally
             {
-                Musrv.TryDelete(repository);
+                TestPlaces.TryDelete(repository);
             }
         }
 

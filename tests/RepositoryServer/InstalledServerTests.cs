@@ -23,11 +23,11 @@ namespace Siemens.Automation.Tests.RepositoryServer
 
         public InstalledServer()
         {
-            Repository = Musrv.NewTempFolder("musrv-repo-");
+            Repository = TestPlaces.NewFolder("musrv-repo-");
             // An alert left by an earlier run of the server.
             Directory.CreateDirectory(Path.Combine(Repository, "alerts"));
             File.WriteAllText(Path.Combine(Repository, "alerts", "DiskFull.alert"), "Disk space for repository is critically low.");
-            Port = Musrv.GetFreePort();
+            Port = TestPlaces.GetFreePort();
 
             InstallExitCode = Musrv.Run(out var output, "install", "-r", Repository, "-p", Port.ToString(), "-b", "nettcp", "-t", "fast", "-f");
             InstallOutput = output;
@@ -48,7 +48,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
         {
             Musrv.Run(out _, "uninstall", "-f");
             m_Backup.Dispose();
-            Musrv.TryDelete(Repository);
+            TestPlaces.TryDelete(Repository);
         }
     }
 
@@ -293,7 +293,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
             }
             finally
             {
-                Musrv.TryDelete(Path.Combine(m_Server.Repository, "proj", "Zipped"));
+                TestPlaces.TryDelete(Path.Combine(m_Server.Repository, "proj", "Zipped"));
             }
         }
 

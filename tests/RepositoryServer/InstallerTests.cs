@@ -19,8 +19,8 @@ namespace Siemens.Automation.Tests.RepositoryServer
         [Fact]
         public void UninstallStopsAndUnregistersTheServiceAndReleasesTheRepository()
         {
-            var repository = Musrv.NewTempFolder("musrv-repo-");
-            var port = Musrv.GetFreePort();
+            var repository = TestPlaces.NewFolder("musrv-repo-");
+            var port = TestPlaces.GetFreePort();
             using (new RealConfigBackup())
             {
                 try
@@ -47,7 +47,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
                 finally
                 {
                     Musrv.Run(out _, "uninstall", "-f");
-                    Musrv.TryDelete(repository);
+                    TestPlaces.TryDelete(repository);
                 }
             }
         }
@@ -59,7 +59,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
         [Fact]
         public void InstallUpgradesTheDatabasesOfAnExistingRepository()
         {
-            var repository = Musrv.NewTempFolder("musrv-repo-");
+            var repository = TestPlaces.NewFolder("musrv-repo-");
             try
             {
                 var feedback = new RecordingFeedback();
@@ -85,19 +85,19 @@ namespace Siemens.Automation.Tests.RepositoryServer
             }
             finally
             {
-                Musrv.TryDelete(repository);
+                TestPlaces.TryDelete(repository);
             }
         }
 
         [Fact]
         public void InstallRefusesARelativePathAndARepositoryInUse()
         {
-            var folder = Musrv.NewTempFolder("musrv-install-");
+            var folder = TestPlaces.NewFolder("musrv-install-");
             var configFile = new ConfigFile(Path.Combine(folder, "musrv.config"));
             try
             {
                 var feedback = new RecordingFeedback();
-                var options = new InstallExOptions { RepositoryPath = "relative/repo", ServerPortNumber = Musrv.GetFreePort(), Binding = BindingType.NetTcp, Force = true };
+                var options = new InstallExOptions { RepositoryPath = "relative/repo", ServerPortNumber = TestPlaces.GetFreePort(), Binding = BindingType.NetTcp, Force = true };
 
                 Assert.Equal(1, new Installer(feedback, configFile, new ResourceLimits()).Install(options));
                 Assert.Contains("Repository path [relative/repo] is not an absolute path.", feedback.Errors);
@@ -116,7 +116,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
             }
             finally
             {
-                Musrv.TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
         }
 
@@ -128,7 +128,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
         [Fact]
         public void ChangeCertificateOfAnHttpsServerRebindsThePort()
         {
-            var folder = Musrv.NewTempFolder("musrv-certificate-");
+            var folder = TestPlaces.NewFolder("musrv-certificate-");
             var configFile = new ConfigFile(Path.Combine(folder, "musrv.config"));
             try
             {
@@ -146,7 +146,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
             }
             finally
             {
-                Musrv.TryDelete(folder);
+                TestPlaces.TryDelete(folder);
             }
         }
 

@@ -100,36 +100,6 @@ namespace Siemens.Automation.Tests.RepositoryServer
             }
         }
 
-        public static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        public static string NewTempFolder(string prefix)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 12));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        public static void TryDelete(string folder)
-        {
-            try
-            {
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
-            catch (IOException)
-            {
-            }
-        }
-
         /// <summary>
         /// A client channel to one endpoint of the repository host on 127.0.0.1; dispose it (as
         /// IDisposable) after use.

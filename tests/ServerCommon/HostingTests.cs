@@ -73,15 +73,6 @@ namespace Siemens.Automation.Tests.ServerCommon
 
     internal static class Ports
     {
-        public static int GetFree()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         public static bool IsFree(int port)
         {
             try
@@ -124,7 +115,7 @@ namespace Siemens.Automation.Tests.ServerCommon
         [Fact]
         public void HostBoxServesOnNetTcpMapsFaultsAndFreesThePort()
         {
-            int port = Ports.GetFree();
+            int port = TestPlaces.GetFreePort();
             var faultProvider = new TestFaultProvider();
             // The behaviors the servers bind: the error handler and the security audit.
             var audit = (IServiceBehavior)((IProvider)new SecurityAuditBehaviorProvider()).Create(null);
@@ -149,7 +140,7 @@ namespace Siemens.Automation.Tests.ServerCommon
         [Fact]
         public void UnknownErrorsAreNotMappedAndLeaveTheHostServing()
         {
-            int port = Ports.GetFree();
+            int port = TestPlaces.GetFreePort();
             var hostBox = CreateHostBox(port, new ErrorHandlerBehavior(new ErrorHandler(typeof(ITestService), new NoFaults())));
             hostBox.Open();
             try

@@ -102,7 +102,7 @@ namespace Siemens.Automation.Tests.ServerCommon
                 object policy = Activator.CreateInstance(typeof(AclRolesPolicy), roles);
                 var provider = (IProvider)Activator.CreateInstance(typeof(ServiceAuthorizationBehaviorProvider), policy, NullLog.Instance);
                 var authorization = (IServiceBehavior)provider.Create(null);
-                int port = Ports.GetFree();
+                int port = TestPlaces.GetFreePort();
                 var hostBox = HostingTests.CreateHostBox(port, authorization);
                 hostBox.Open();
                 try

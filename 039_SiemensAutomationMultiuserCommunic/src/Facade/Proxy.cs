@@ -78,7 +78,6 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
                     {
                         ((ICommunicationObject)m_Channel).CloseOrAbort();
                     }
-                    m_Channel = null;
                     m_Channel = OpenChannel();
                 }
                 return m_Channel;
