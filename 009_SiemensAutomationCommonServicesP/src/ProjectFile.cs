@@ -54,9 +54,9 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
         public virtual long FileSize => this.m_FileInfo.Length;
 
         /// <summary>
-        /// metadata
+        /// metadata, to the whole microsecond: the precision at which a file time can be set again
         /// </summary>
-        public virtual DateTime LastWrite => this.m_FileInfo.LastWriteTimeUtc;
+        public virtual DateTime LastWrite => new DateTime(this.m_FileInfo.LastWriteTimeUtc.Ticks / 10 * 10, DateTimeKind.Utc);
 
         public override string ToString()
         {

@@ -48,7 +48,7 @@ namespace Siemens.Automation.Tests.Delta
             return File.Exists(path) || Directory.Exists(path);
         }
 
-        /// <summary>Every file: relative path ('/') to a hash of its content and its last write ticks.</summary>
+        /// <summary>Every file: relative path ('/') to a hash of its content and its last write time in microseconds.</summary>
         public SortedDictionary<string, string> Snapshot()
         {
             var result = new SortedDictionary<string, string>(StringComparer.Ordinal);
@@ -58,7 +58,7 @@ namespace Siemens.Automation.Tests.Delta
                 {
                     var relative = file.Substring(Root.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
                     var hash = BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(file)));
-                    result[relative] = hash + "|" + File.GetLastWriteTimeUtc(file).Ticks;
+                    result[relative] = hash + "|" + File.GetLastWriteTimeUtc(file).Ticks / 10;
                 }
             }
             return result;

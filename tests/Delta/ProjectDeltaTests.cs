@@ -26,6 +26,8 @@ namespace Siemens.Automation.Tests.Delta
             target.Write("old/sub/gone.txt", "gone", 9);
             // A handler-owned folder is one item: it is removed whole.
             target.Write("XRef/x.db", "xref", 10);
+            // Written now: the file system keeps a time finer than the microsecond an apply can set.
+            File.WriteAllText(source.FullPath("written-now.txt"), "now");
         }
 
         [Fact]
