@@ -40,7 +40,9 @@ namespace Siemens.Automation.Tests.Diagnostics
             string program = Path.Combine(m_Work.Root, "target");
             File.Copy("/bin/sleep", program);
             m_Work.WriteAdr("target.adr", ">" + "<CollectPlugIns>" + ReportWorkspace.PlugIn("CollectPlugIn", "ProcessInformation") + "</CollectPlugIns>");
-            using (Process target = Process.Start(program, "60"))
+            // Started through a shell, so that the target is no child of this process, as a crashed program is none of the report program's.
+            using (Process shell = Process.Start(new ProcessStartInfo("/bin/sh", "-c '\"" + program + "\" 60 & echo $!'") { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (Process target = Process.GetProcessById(int.Parse(shell.StandardOutput.ReadLine())))
             {
                 try
                 {
@@ -55,7 +57,10 @@ namespace Siemens.Automation.Tests.Diagnostics
                     Assert.NotNull(Item(data, "RegionInfo"));
                     Assert.Equal(target.Id.ToString(), Property(Item(data, "Processes/target"), "ProcessId"));
                     Assert.Equal(target.Id.ToString(), Property(Item(data, "Process information"), "Id"));
+                    Assert.NotNull(Property(Item(data, "Process information"), "WorkingSet"));
                     Assert.Equal(program, Property(Item(data, "Modules/target"), "FileName"));
+                    Assert.NotNull(Property(Item(data, "Threads/Thread"), "Id"));
+                    Assert.DoesNotContain("Target process does not run", File.ReadAllText(Path.Combine(host.ReportFolder, "ErrorReport.xml")));
                 }
                 finally
                 {

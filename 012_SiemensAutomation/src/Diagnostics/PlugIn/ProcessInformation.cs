@@ -231,8 +231,24 @@ namespace Siemens.Automation.Diagnostics.PlugIn
 			processInformation.CreateProperty("HandleCount", process.HandleCount.ToString(CultureInfo.InvariantCulture));
 			processInformation.CreateProperty("Id", process.Id.ToString(CultureInfo.InvariantCulture));
 			processInformation.CreateProperty("MachineName", process.MachineName);
-			processInformation.CreateProperty("MaxWorkingSet", process.MaxWorkingSet.ToString());
-			processInformation.CreateProperty("MinWorkingSet", process.MinWorkingSet.ToString());
+			try
+			{
+				processInformation.CreateProperty("MaxWorkingSet", process.MaxWorkingSet.ToString());
+			}
+			catch (Exception)
+			{
+				processInformation.CreateProperty("MaxWorkingSet", m_AccessDenied);
+				m_WarningWriter.AddProperty(m_AccessDenied, process.ProcessName, "MaxWorkingSet");
+			}
+			try
+			{
+				processInformation.CreateProperty("MinWorkingSet", process.MinWorkingSet.ToString());
+			}
+			catch (Exception)
+			{
+				processInformation.CreateProperty("MinWorkingSet", m_AccessDenied);
+				m_WarningWriter.AddProperty(m_AccessDenied, process.ProcessName, "MinWorkingSet");
+			}
 			processInformation.CreateProperty("NonpagedSystemMemorySize", process.NonpagedSystemMemorySize64.ToString(CultureInfo.InvariantCulture));
 			processInformation.CreateProperty("PagedMemorySize", process.PagedMemorySize64.ToString(CultureInfo.InvariantCulture));
 			processInformation.CreateProperty("PeakPagedMemorySize", process.PeakPagedMemorySize64.ToString(CultureInfo.InvariantCulture));
@@ -287,6 +303,13 @@ namespace Siemens.Automation.Diagnostics.PlugIn
 			ProcessThreadCollection processThreads = process.Threads;
 			foreach(ProcessThread thread in processThreads)
 			{
+				// Mono lists the threads of a process without their details (null entries).
+				if(thread == null)
+				{
+					threads.CreateSubItem(m_ThreadElement).CreateProperty("Id", m_AccessDenied);
+					m_WarningWriter.AddProperty(m_AccessDenied, process.ProcessName, m_ThreadElement);
+					continue;
+				}
 				DumpThreadInfo(thread, threads);
 			}
 		}
