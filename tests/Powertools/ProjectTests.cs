@@ -59,8 +59,18 @@ namespace Siemens.Automation.Tests.Powertools
                 var copy = Path.Combine(target, "copies", name + "-copy");
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 Directory.Move(Path.Combine(target, "complete", name), copy);
+                // without its database the export is refused before a project is made
+                File.Move(Path.Combine(copy, "Database.zip"), Path.Combine(target, "Database.zip"));
+                Assert.Equal((int)ErrorCode.ProjectFileNotFound, Mupt.Run(out output, "project", "import", "-s", url, "-t", copy));
+                Assert.DoesNotContain(name + "-copy", m_Server.Facade.GetProjects(m_Server.Address));
+                File.Move(Path.Combine(target, "Database.zip"), Path.Combine(copy, "Database.zip"));
                 Assert.Equal((int)ErrorCode.OK, Mupt.Run(out output, "project", "import", "-s", url, "-t", copy));
-                Assert.Contains(name + "-copy", m_Server.Facade.GetProjects(m_Server.Address));
+                // the copy has the revisions and the history of the project
+                Assert.Equal((int)ErrorCode.OK, Mupt.Run(out output, "checkin", "show", "-s", url, "-p", name + "-copy"));
+                Assert.Contains("Initial Upload", output);
+                Assert.Contains("second check-in", output);
+                Assert.Equal((int)ErrorCode.OK, Mupt.Run(out output, "project", "export", "-s", url, "-p", name + "-copy", "-t", Path.Combine(target, "copy-rev1"), "-v", "1"));
+                Assert.Equal("first", File.ReadAllText(Path.Combine(target, "copy-rev1", name + "-copy", "Program blocks", "Main.txt")));
 
                 // commissioning
                 Assert.Equal((int)ErrorCode.OK, Mupt.Run(out output, "project", "commissioning", "-s", url, "-p", name, "-m", "enabled"));

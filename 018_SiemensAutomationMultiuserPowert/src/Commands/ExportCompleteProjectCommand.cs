@@ -13,7 +13,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
 {
     /// <summary>
     /// "project export -m": writes the server project into &lt;path&gt;\&lt;project&gt; in the form
-    /// "project import" takes back (its info file and its last revision), asking before an
+    /// "project import" takes back (its info file, its revisions and its database), asking before an
     /// existing folder is replaced.
     /// </summary>
     internal class ExportCompleteProjectCommand : TemplateCommand

@@ -25,6 +25,8 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
     {
         private const string c_ExportInfoFileName = "ProjectInfo.json";
         private const string c_ExportRevisionFolderName = "Project";
+        private const string c_ExportRevisionsFolderName = "Revisions";
+        private const string c_ExportDatabaseFileName = "Database.zip";
         private const string c_SessionFilePattern = "Session*.json";
 
         public int Download(WorkspaceAddress workspaceAddress, DirectoryInfo localDirectory, CancellationToken cancellationToken, IProgress<string> progress)
@@ -114,8 +116,9 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
         }
 
         /// <summary>
-        /// Writes into the folder the project's info (ProjectInfo.json) and its last revision
-        /// (folder Project), the form ImportProject takes back.
+        /// Writes into the folder the project's info (ProjectInfo.json), its last revision
+        /// (folder Project), each revision the server keeps (folder Revisions/&lt;number&gt;) and
+        /// its database with the history (Database.zip), the form ImportProject takes back.
         /// </summary>
         public void ExportProject(ProjectAddress projectAddress, DirectoryInfo localDirectory, CancellationToken cancellationToken, IProgress<string> progress)
         {
@@ -131,13 +134,23 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
                 File.WriteAllText(Path.Combine(localDirectory.FullName, c_ExportInfoFileName), info ?? string.Empty);
                 return localDirectory.CreateSubdirectory(c_ExportRevisionFolderName);
             });
-            Download(new WorkspaceAddress(0, projectAddress), revisionDirectory, cancellationToken, progress);
+            var workspace = new WorkspaceAddress(0, projectAddress);
+            Download(workspace, revisionDirectory, cancellationToken, progress);
+            foreach (var revision in GetRevisionInfos(projectAddress))
+            {
+                var directory = FileSystemExceptionHandler.TryFunction(() => localDirectory.CreateSubdirectory(Path.Combine(c_ExportRevisionsFolderName, revision.Number.ToString())));
+                DownloadRevision(workspace, directory, revision.Number, cancellationToken, progress);
+            }
+            var database = OnProject(projectAddress, p => ExportDatabase(p.Channel));
+            FileSystemExceptionHandler.TryAction(() => File.WriteAllBytes(Path.Combine(localDirectory.FullName, c_ExportDatabaseFileName), database));
         }
 
         /// <summary>
         /// Makes a new project of the folder: creates it, gives it the comment as its info and
         /// uploads the folder as its first revision through workspace 0. A folder written by
-        /// ExportProject is taken in its form: its Project folder is uploaded.
+        /// ExportProject is taken in its form: its Project folder is uploaded, or, where it holds
+        /// Revisions, each revision under its own number (numbers the server no longer kept are
+        /// made and deleted again), and then its database brings back the history.
         /// </summary>
         public void ImportProject(ProjectAddress projectAddress, string localDirectoryPath, string commentJson, CancellationToken cancellationToken, IProgress<string> progress)
         {
@@ -171,6 +184,34 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
                     throw new ProjectRevisionNotFoundException($"The exported project in '{localDirectoryPath}' holds no revision (folder '{c_ExportRevisionFolderName}').");
                 }
             }
+            var revisionsPath = Path.Combine(localDirectoryPath, c_ExportRevisionsFolderName);
+            var revisions = new SortedDictionary<int, DirectoryInfo>();
+            byte[] database = null;
+            if (File.Exists(infoFile) && Directory.Exists(revisionsPath))
+            {
+                // Revision 0 is the empty one every new project starts with.
+                foreach (var directory in new DirectoryInfo(revisionsPath).GetDirectories())
+                {
+                    if (int.TryParse(directory.Name, out var number) && number > 0)
+                    {
+                        revisions[number] = directory;
+                    }
+                }
+                if (revisions.Count == 0)
+                {
+                    throw new ProjectRevisionNotFoundException($"The exported project in '{localDirectoryPath}' holds no revision (folder '{c_ExportRevisionsFolderName}').");
+                }
+                var databaseFile = Path.Combine(localDirectoryPath, c_ExportDatabaseFileName);
+                if (!File.Exists(databaseFile))
+                {
+                    throw new ProjectFileNotFoundException($"The exported project in '{localDirectoryPath}' holds no database (file '{c_ExportDatabaseFileName}').");
+                }
+                database = FileSystemExceptionHandler.TryFunction(() => File.ReadAllBytes(databaseFile));
+            }
+            if (revisions.Count == 0)
+            {
+                revisions.Add(1, sourceDirectory);
+            }
 
             CreateProject(projectAddress.ServerAddress, projectAddress.Name);
             UpdateProjectInfo(projectAddress, commentJson);
@@ -180,13 +221,30 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
             {
                 throw new ProjectLockRequiredException($"The lock of the new project '{projectAddress.Name}' could not be taken.");
             }
+            var missing = new List<int>();
             try
             {
-                Upload(workspace, sourceDirectory, new ChangeData[0], commentJson, cancellationToken, progress);
+                var last = 0;
+                foreach (var revision in revisions)
+                {
+                    while (last + 1 < revision.Key)
+                    {
+                        missing.Add(last = Upload(workspace, revision.Value, new ChangeData[0], commentJson, cancellationToken, progress));
+                    }
+                    last = Upload(workspace, revision.Value, new ChangeData[0], commentJson, cancellationToken, progress);
+                }
             }
             finally
             {
                 ReleaseProjectLock(workspace);
+            }
+            if (missing.Count > 0)
+            {
+                DeleteRevisions(projectAddress, missing);
+            }
+            if (database != null)
+            {
+                OnProject(projectAddress, p => ImportDatabase(p.Channel, database));
             }
         }
 
@@ -399,6 +457,49 @@ namespace Siemens.Automation.Multiuser.Communication.Facade
             }
             options.DeltaVersion = common.Max();
             return true;
+        }
+
+        private static byte[] ExportDatabase(ProjectChannel channel)
+        {
+            channel.StartExportProjectDatabase();
+            try
+            {
+                using (var database = new MemoryStream())
+                {
+                    byte[] chunk;
+                    while ((chunk = channel.GetExportProjectDatabaseChunk() ?? new byte[0]).Length > 0)
+                    {
+                        database.Write(chunk, 0, chunk.Length);
+                    }
+                    channel.EndExportProjectDatabase();
+                    return database.ToArray();
+                }
+            }
+            catch (Exception e) when (!(e is FaultException<OperationNotRunningFault>))
+            {
+                CancelQuietly(() => channel.CancelExportProjectDatabase());
+                throw;
+            }
+        }
+
+        private void ImportDatabase(ProjectChannel channel, byte[] database)
+        {
+            channel.StartImportProjectDatabase();
+            try
+            {
+                for (var offset = 0; offset < database.Length; offset += m_CompressionStrategy.MaximumChunkSize)
+                {
+                    var chunk = new byte[Math.Min(m_CompressionStrategy.MaximumChunkSize, database.Length - offset)];
+                    Buffer.BlockCopy(database, offset, chunk, 0, chunk.Length);
+                    channel.PutImportProjectDatabaseChunk(chunk);
+                }
+                channel.EndImportProjectDatabase();
+            }
+            catch (Exception e) when (!(e is FaultException<OperationNotRunningFault>))
+            {
+                CancelQuietly(() => channel.CancelImportProjectDatabase());
+                throw;
+            }
         }
 
         private static void CancelQuietly(Action cancel)

@@ -122,6 +122,22 @@ namespace Siemens.Automation.Multiuser.Communication.Facade.Project
 
         public virtual bool DeleteRevisions(IEnumerable<int> revisionNumbers) => throw NotSupported();
 
+        public virtual void StartExportProjectDatabase() => throw NotSupported();
+
+        public virtual byte[] GetExportProjectDatabaseChunk() => throw NotSupported();
+
+        public virtual void EndExportProjectDatabase() => throw NotSupported();
+
+        public virtual void CancelExportProjectDatabase() => throw NotSupported();
+
+        public virtual void StartImportProjectDatabase() => throw NotSupported();
+
+        public virtual void PutImportProjectDatabaseChunk(byte[] data) => throw NotSupported();
+
+        public virtual void EndImportProjectDatabase() => throw NotSupported();
+
+        public virtual void CancelImportProjectDatabase() => throw NotSupported();
+
         public abstract void Dispose();
 
         protected NotSupportedException NotSupported()

@@ -8,7 +8,7 @@ namespace Siemens.Automation.Multiuser.Communication.Facade.Project
 {
     /// <summary>
     /// The project server contract V30: V15 with transfer options (delta version and chunk
-    /// compression) and revision deletion.
+    /// compression), revision deletion and the project database's export and import.
     /// </summary>
     internal class ProjectChannelV30 : ProjectChannel
     {
@@ -128,6 +128,22 @@ namespace Siemens.Automation.Multiuser.Communication.Facade.Project
         public override bool AcknowledgeAlert(string alert) => m_Proxy.Invoke(c => c.AcknowledgeAlert(alert));
 
         public override bool DeleteRevisions(IEnumerable<int> revisionNumbers) => m_Proxy.Invoke(c => c.DeleteRevisions(revisionNumbers.ToArray()));
+
+        public override void StartExportProjectDatabase() => m_Proxy.Invoke(c => c.StartExportProjectDatabase());
+
+        public override byte[] GetExportProjectDatabaseChunk() => m_Proxy.Invoke(c => c.GetExportProjectDatabaseChunk());
+
+        public override void EndExportProjectDatabase() => m_Proxy.Invoke(c => c.EndExportProjectDatabase());
+
+        public override void CancelExportProjectDatabase() => m_Proxy.Invoke(c => c.CancelExportProjectDatabase());
+
+        public override void StartImportProjectDatabase() => m_Proxy.Invoke(c => c.StartImportProjectDatabase());
+
+        public override void PutImportProjectDatabaseChunk(byte[] data) => m_Proxy.Invoke(c => c.PutImportProjectDatabaseChunk(data));
+
+        public override void EndImportProjectDatabase() => m_Proxy.Invoke(c => c.EndImportProjectDatabase());
+
+        public override void CancelImportProjectDatabase() => m_Proxy.Invoke(c => c.CancelImportProjectDatabase());
 
         public override void Dispose() => m_Proxy.Dispose();
     }
