@@ -196,7 +196,7 @@ namespace Siemens.Automation.Diagnostics.Client.CallStack
             // Single-byte opcodes are found directly by their byte value.
             byte op = ilBytes[position++];
 
-            if (s_Opcodes.Value.ContainsKey(op))
+            if (op != 0xFE && s_Opcodes.Value.ContainsKey(op))
             {
                 return s_Opcodes.Value[op];
             }
