@@ -78,7 +78,9 @@ namespace Siemens.Automation.FileIO.Private
 
         IWriteableDirectory IFileService.CreatePackageForWrite(VirtualFileSystem fileSystem, string relativePath, string packageName)
         {
-            // Unlike the other entry points, relativePath is not checked for being rooted here.
+            // Like the other entry points, relativePath is checked for being rooted here.
+            PathValidation.CheckNotRooted(relativePath);
+
             if (fileSystem == VirtualFileSystem.Installation)
             {
                 throw new NotSupportedException("Cannot write within the installation directory.");
