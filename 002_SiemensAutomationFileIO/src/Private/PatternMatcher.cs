@@ -60,7 +60,7 @@ namespace Siemens.Automation.FileIO.Private
 
             // Use a faster algorithm if the expression matches the "EndsWith" pattern.
             // e. g. "*.gif"
-            if (IsEndsWithExpr(expression))
+            if (IsEndsWithExpr(expression) && expression.IndexOfAny(new[] { '?', '>', '<', '"' }, 1) == -1)
             {
                 // Example: "*.gif" gives ".gif", matching "Logo.GIF".
                 var checkExpr = expression.Substring(1);
@@ -69,10 +69,10 @@ namespace Siemens.Automation.FileIO.Private
 
             // Use a faster algorithm if the expression matches the "StartsWith" pattern.
             // e. g. "abc*"
-            if (IsStartsWithExpr(expression))
+            if (IsStartsWithExpr(expression) && expression.IndexOfAny(new[] { '?', '>', '<', '"' }) == -1)
             {
-                // Example: "abc*" gives "abc", matching "ABCdef"; any '?' in the prefix is
-                // compared literally.
+                // Example: "abc*" gives "abc", matching "ABCdef"; a prefix holding other
+                // wildcards is left to the general matcher.
                 var checkExpr = expression.Substring(0, expression.Length - 1);
                 return input.StartsWith(checkExpr, StringComparison.OrdinalIgnoreCase);
             }
@@ -153,7 +153,7 @@ namespace Siemens.Automation.FileIO.Private
                         l = 1;
                         // Each step adds at most two tokens, so both stacks are grown before index
                         // 16 could be passed.
-                        if (j >= 14)
+                        if (j >= myStack1.Length - 2)
                         {
                             // Double the buffer size, making new arrays
                             var newLength = myStack1.Length * 2;
