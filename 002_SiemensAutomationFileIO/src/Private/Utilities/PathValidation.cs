@@ -101,7 +101,7 @@ namespace Siemens.Automation.FileIO.Private.Utilities
         internal static string GetRelativePath(string absoluteBasePath, string absolutePath)
         {
             // Equal paths give an empty string, not ".".
-            if (string.Equals(absoluteBasePath, absolutePath, StringComparison.InvariantCultureIgnoreCase))
+            if (string.Equals(absoluteBasePath.TrimEnd('\\', '/'), absolutePath.TrimEnd('\\', '/'), StringComparison.InvariantCultureIgnoreCase))
             {
                 return string.Empty;
             }
