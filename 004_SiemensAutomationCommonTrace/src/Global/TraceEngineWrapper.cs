@@ -620,7 +620,7 @@ namespace Siemens.Automation.CommonTrace.Global
         public void SendCommand(uint traceEngineCommand, string objectToBeUpdated)
         {
             // if the provided command is not known, return without action.
-            if ((traceEngineCommand <= (uint)TraceEngineCommands.None) || (traceEngineCommand >= (uint)TraceEngineCommands.TrcCommandForwardTimestamp))
+            if ((traceEngineCommand <= (uint)TraceEngineCommands.None) || (traceEngineCommand > (uint)TraceEngineCommands.TrcCommandForwardTimestamp))
             {
                 return;
             }
