@@ -281,6 +281,16 @@ namespace Siemens.Automation.CommonTrace.Global
 
             try
             {
+                // The reader only moves forward, so a fresh one is opened to reach the root node.
+                if (m_XmlReader != null)
+                {
+                    m_XmlReader.Close();
+                }
+                if (m_FileStream != null)
+                {
+                    m_FileStream.Close();
+                }
+                m_Initialized = false;
                 Initialize();
 
                 m_XmlReader.IsStartElement(TraceMetaInfoFileElements.RootNode, TraceMetaInfoFileElements.Namespace);
