@@ -212,7 +212,14 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
             lock (this)
             {
                 string settingFile = traceSettingFile as string;
-                ReadSettingFile(settingFile, true);
+                try
+                {
+                    ReadSettingFile(settingFile, true);
+                }
+                catch (IOException)
+                {
+                    // The file is still held by its writer; this reload is skipped.
+                }
                 // Bumping the global counter makes each tracer fetch its filter level again on its
                 // next check.
                 ComponentTracer.TraceMetaFileWasChanged();
