@@ -104,6 +104,12 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 
             bool continueOuterLoop = true;
 
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                continueOuterLoop = false;
+            }
+
             while (continueOuterLoop && (reader.EOF == false))
             {
                 // Only rule elements nested below the profile are read; ExceptionRule.Deserialize
@@ -145,7 +151,7 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
                 {
                     errorMessage = "Wrong base profile!";
                 }
-                else if (profile.IsBaseProfile(this, false) == true)
+                else if (ReferenceEquals(profile, this) || (profile.IsBaseProfile(this, false) == true))
                 {
                     errorMessage = "Circular profile reference detected, Exception Service may not work as expected!";
                 }
