@@ -227,6 +227,12 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
                 s_Tracer.Warning("Deserialize", m_XmlElementName,
                     "Missing settings file for exception service: {0}", exc.Message);
             }
+            catch (DirectoryNotFoundException exc)
+            {
+                // The settings folder is not installed; like a missing file, the default rule applies.
+                s_Tracer.Warning("Deserialize", m_XmlElementName,
+                    "Missing settings file for exception service: {0}", exc.Message);
+            }
             catch (Exception exc)
             {
                 s_Tracer.Warning("Deserialize", m_XmlElementName,
@@ -338,6 +344,10 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
         static private FileSystemWatcher CreateFileWatcher()
         {
             string metaFileName = GetMetaFileName();
+            if (Directory.Exists(Path.GetDirectoryName(metaFileName)) == false)
+            {
+                return null;
+            }
             FileSystemWatcher fw = new FileSystemWatcher()
             {
                 Path = Path.GetDirectoryName(metaFileName),
