@@ -192,7 +192,13 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 
             int elementDepth = reader.Depth;
 
-            bool continueOuterLoop = true;
+            bool continueOuterLoop = (reader.IsEmptyElement == false);
+
+            if (continueOuterLoop == false)
+            {
+                // A self-closing element has no end element; step past it directly.
+                reader.Read();
+            }
 
             while (continueOuterLoop && (reader.EOF == false))
             {
