@@ -287,6 +287,16 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 					noModuleFound = true;
 					OnTraceSettingFileModuleNode();
 				}
+
+				// Return to the element and pass over its content up to its own end tag.
+				m_Reader.MoveToElement();
+				if (m_Reader.NodeType == XmlNodeType.Element && !m_Reader.IsEmptyElement)
+				{
+					int depth = m_Reader.Depth;
+					while (m_Reader.Read() &&
+						!(m_Reader.NodeType == XmlNodeType.EndElement && m_Reader.Depth == depth))
+					{ }
+				}
 			}
 
 			if (noModuleFound == false && m_OuterTracer != null && m_OuterTracer.IsWarningAllowed)
@@ -384,6 +394,16 @@ namespace Siemens.Automation.CommonTrace.TraceIntegrationDotNet
 
 				}
 				catch (ArgumentException ex)
+				{
+					if (m_OuterTracer != null && m_OuterTracer.IsWarningAllowed)
+					{
+						string warning = string.Format(
+							"The trace setting file '{0}' contains errors. The config data of tracer '{1}' couldn't be read successfully. The '{2}' cannot be transferred in a valid TraceFilterLevel. Following execption was caught: {3}.",
+							new object[] {m_FileToBeRead, moduleName, traceFilterLevelString, ex});
+						m_OuterTracer.Warning("OnTraceSettingFileModuleNode", warning);
+					}
+				}
+				catch (FormatException ex)
 				{
 					if (m_OuterTracer != null && m_OuterTracer.IsWarningAllowed)
 					{
