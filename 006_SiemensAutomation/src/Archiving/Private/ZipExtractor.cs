@@ -39,10 +39,15 @@ namespace Siemens.Automation.Archiving.Private
 
                     // read zip entry name
                     byte[] fileNameArray = new byte[512];
-                    // The name buffer holds 512 bytes, so longer names come back cut short, and
-                    // SizeFilename may be larger than the buffer.
+                    // The name buffer holds 512 bytes; when SizeFilename is larger, the name is
+                    // read again into a buffer of that size.
                     ZlibDllWrapper.UnzipFileInfo unzipFileInfo;
                     result = NativeMethods.UnzGetCurrentFileInfo(ArchiveHandle, out unzipFileInfo, fileNameArray, 512, IntPtr.Zero, 0, IntPtr.Zero, 0);
+                    if (result >= 0 && (int)unzipFileInfo.SizeFilename > fileNameArray.Length)
+                    {
+                        fileNameArray = new byte[(int)unzipFileInfo.SizeFilename];
+                        result = NativeMethods.UnzGetCurrentFileInfo(ArchiveHandle, out unzipFileInfo, fileNameArray, (uint)fileNameArray.Length, IntPtr.Zero, 0, IntPtr.Zero, 0);
+                    }
                     if (result < 0)
                     {
                         throw new InvalidOperationException("Could not read the name of the current zip entry.");
