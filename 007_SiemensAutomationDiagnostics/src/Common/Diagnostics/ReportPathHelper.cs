@@ -128,7 +128,7 @@ namespace Siemens.Automation.Diagnostics.Common.Diagnostics
         {
             // Opens the config file that belongs to this DLL, not the host executable's config.
             ConfigurationSection configurationSection = ConfigurationManager
-                            .OpenExeConfiguration(Assembly.GetExecutingAssembly().GetName().Name + ".dll")
+                            .OpenExeConfiguration(Assembly.GetExecutingAssembly().Location)
                             .GetSection(sectionName);
             if (configurationSection == null)
             {
