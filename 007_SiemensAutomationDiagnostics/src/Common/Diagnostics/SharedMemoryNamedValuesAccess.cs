@@ -23,9 +23,9 @@ namespace Siemens.Automation.Diagnostics.Common.Diagnostics
 			string aXmlString = dictionarySerializer.ToXmlString(namedValues);
 
 			// The mapping name includes the target process id so each process reads only its own
-			// values; the size is chars times the system character size, which covers UTF-8 output
-			// only while most characters are single-byte.
-			Stream memoryStream = SharedMemoryStream.Create("Local\\Siemens.Automation.Diagnostics.2020.NamedValue" + processId.ToString(CultureInfo.InvariantCulture), aXmlString.Length * Marshal.SystemDefaultCharSize);
+			// values; the size is chars times the system character size, or the UTF-8 byte count
+			// of the text when that is larger.
+			Stream memoryStream = SharedMemoryStream.Create("Local\\Siemens.Automation.Diagnostics.2020.NamedValue" + processId.ToString(CultureInfo.InvariantCulture), Math.Max(aXmlString.Length * Marshal.SystemDefaultCharSize, System.Text.Encoding.UTF8.GetByteCount(aXmlString)));
 
 			// The writer is flushed but never closed, so the stream stays open for the reader
 			// process to open by name.
