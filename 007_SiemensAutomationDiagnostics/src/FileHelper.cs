@@ -713,18 +713,18 @@ namespace Siemens.Automation.Diagnostics
             {
                 try
                 {
-                    // Each delete overwrites the flag, so only the last file or subdirectory
-                    // decides the result and earlier failures are lost.
+                    // Each delete is combined into the flag, so any failed file or subdirectory
+                    // makes the result false.
                     returnValue = true;
                     string[] files = Directory.GetFiles(path);
                     foreach (string file in files)
                     {
-                        returnValue = FileDelete(file);
+                        returnValue &= FileDelete(file);
                     }
                     string[] directories = Directory.GetDirectories(path);
                     foreach (string directory in directories)
                     {
-                        returnValue = DeleteDirectory(directory, true);
+                        returnValue &= DeleteDirectory(directory, true);
                     }
                 }
                 catch (ArgumentException)
@@ -829,9 +829,9 @@ namespace Siemens.Automation.Diagnostics
                             string name = Path.GetFileName(directory);
                             name = Path.Combine(destinationDirectory, name);
 
-                            // The recursive result is ignored, so a failure in a subdirectory does
-                            // not turn this call's result to false.
-                            CopyDirectory(directory, name, deep);
+                            // The recursive result is combined, so a failure in a subdirectory
+                            // turns this call's result to false.
+                            returnValue &= CopyDirectory(directory, name, deep);
                         }
                     }
                 }
