@@ -331,7 +331,12 @@ namespace Siemens.Automation.Diagnostics.Service.Client {
       try {
         // The mutex keeps each command and response exchange in the single shared buffer exclusive
         // between client processes.
-        accessMutexSucceeded = m_Mutex.WaitOne(m_MutexTimeout, false);
+        try {
+          accessMutexSucceeded = m_Mutex.WaitOne(m_MutexTimeout, false);
+        } catch (AbandonedMutexException) {
+          // The previous owner ended without releasing it; this thread now owns the mutex.
+          accessMutexSucceeded = true;
+        }
         if (accessMutexSucceeded) {
           try {
             // Update command with a unique id
