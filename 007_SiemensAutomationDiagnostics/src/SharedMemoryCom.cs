@@ -17,9 +17,14 @@ namespace Siemens.Automation.Diagnostics
         internal IntPtr lpMinimumApplicationAddress;
         internal IntPtr lpMaximumApplicationAddress;
         /// <summary>
-        /// The native field is pointer-sized; int matches it only in a 32-bit process.
+        /// The native field is pointer-sized; it is stored as IntPtr and exposed as int.
         /// </summary>
-        internal int dwActiveProcessorMask;
+        private IntPtr activeProcessorMask;
+        internal int dwActiveProcessorMask
+        {
+            get { return unchecked((int)activeProcessorMask.ToInt64()); }
+            set { activeProcessorMask = new IntPtr(value); }
+        }
         internal int dwNumberOfProcessors;
         internal int dwProcessorType;
         internal int dwAllocationGranularity;
