@@ -112,6 +112,13 @@ namespace Siemens.Automation.Diagnostics
             if (safeMemoryMappedViewHandle.IsInvalid)
                 return null;
 
+            if (GetMappedSize(name) < ulActualSize)
+            {
+                safeMemoryMappedViewHandle.Dispose();
+                safeMemoryMappedFileHandle.Dispose();
+                return null;
+            }
+
             // The header is written before any other process can open the stream and validate
             // nSize. A nMaxSizeUsed of 0 gives the new stream Length 0, even if an existing
             // mapping of that name held data.
