@@ -84,8 +84,9 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
         {
             if (other == null) throw new ArgumentNullException("other");
 
-            // Data is compared byte by byte; two fingerprints without data make SequenceEqual
-            // throw.
+            // Data is compared byte by byte; fingerprints without data are equal only to each
+            // other.
+            if (GetData() == null || other.GetData() == null) return GetData() == other.GetData();
             return GetData().SequenceEqual(other.GetData());
         }
 
