@@ -179,9 +179,9 @@ namespace Siemens.Automation.Diagnostics
                 if (m_RenderClassName.Length == 0 || m_RenderClassAssembly.Length == 0)
                 {
                     m_RenderClassName = "Siemens.Automation.Diagnostics.DefaultPlugInRenderer";
-                    // GetFullPath resolves against the current working directory, not the location
-                    // of the executing assembly.
-                    m_RenderClassAssembly = System.IO.Path.GetFullPath("Siemens.Automation.Diagnostics.Implementation.dll");
+                    // Resolved against the location of the executing assembly, not the current
+                    // working directory.
+                    m_RenderClassAssembly = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Siemens.Automation.Diagnostics.Implementation.dll");
                 }
 			}
 			
