@@ -829,7 +829,7 @@ namespace Siemens.Automation.Diagnostics
                             String subname = Path.GetFileName(subdirsrc);
                             subname = Path.Combine(destinationDirectory, subname);
 
-                            CopyDirectory(subdirsrc, subname, deep);
+                            ret &= CopyDirectory(subdirsrc, subname, deep);
                         }
                     }
                 }
