@@ -88,7 +88,7 @@ namespace Siemens.Automation.Diagnostics
 				XPathNavigator myData = m_GenericData.CreateNavigator();
 				// Children are matched in the data's own namespace, not the one registered in the
 				// manager.
-				XPathNodeIterator plugIns = myData.SelectChildren("adr:PlugIn", myData.NamespaceURI);
+				XPathNodeIterator plugIns = myData.SelectChildren("PlugIn", myData.NamespaceURI);
 				if (plugIns != null && plugIns.Count > 0)
 				{
 					ArrayList validPlugIns = new ArrayList();
