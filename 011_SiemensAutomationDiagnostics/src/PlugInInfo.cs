@@ -100,7 +100,7 @@ namespace Siemens.Automation.Diagnostics
             if (!success)
             {
                 typeName = "Siemens.Automation.Diagnostics.DefaultPlugInRenderer";
-                assemblyPath = Path.GetFullPath("Siemens.Automation.Diagnostics.Implementation.dll");
+                assemblyPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Siemens.Automation.Diagnostics.Implementation.dll");
             }
 
             try
@@ -108,6 +108,11 @@ namespace Siemens.Automation.Diagnostics
                 Assembly assembly = Assembly.LoadFrom(assemblyPath);
 
                 m_Renderer = assembly.CreateInstance(typeName) as IPlugInRendering;
+
+                if (m_Renderer == null)
+                {
+                    m_Renderer = new DefaultPlugInRenderer();
+                }
             }
             catch (Exception exc)
             {
