@@ -49,7 +49,10 @@ namespace Siemens.Automation.Diagnostics
                     XPathNavigator configNagivator = m_Report.ConfigurationSpecial.ConfigurationRoot.CreateNavigator();
                     XPathNavigator collectPlugIns = configNagivator.SelectSingleNode("adr:CollectPlugIns", m_Report.XmlNamespaceManagerConfig);
                     if (collectPlugIns == null)
-                        configNagivator.PrependChildElement(configNagivator.Prefix, "adr:CollectPlugIns", configNagivator.LookupNamespace(configNagivator.Prefix), null);
+                    {
+                        configNagivator.PrependChildElement(configNagivator.Prefix, "CollectPlugIns", configNagivator.LookupNamespace(configNagivator.Prefix), null);
+                        collectPlugIns = configNagivator.SelectSingleNode("adr:CollectPlugIns", m_Report.XmlNamespaceManagerConfig);
+                    }
 
                     XmlDocument xmlReportDoc = m_Report.ReportLogNode.OwnerDocument;
                     XmlNode plugInsNode = null;
