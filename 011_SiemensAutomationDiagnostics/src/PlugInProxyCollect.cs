@@ -174,7 +174,9 @@ namespace Siemens.Automation.Diagnostics
         /// </summary>
         private void ModifyAttachments(XPathNavigator plugInNode)
         {
-            XPathNodeIterator attachments = plugInNode.SelectChildren("adr:Attachments/adr:Attachment", plugInNode.NamespaceURI);
+            XmlNamespaceManager nsManager = new XmlNamespaceManager(plugInNode.NameTable);
+            nsManager.AddNamespace("adr", plugInNode.NamespaceURI);
+            XPathNodeIterator attachments = plugInNode.Select("adr:Attachments/adr:Attachment", nsManager);
             if (attachments != null && attachments.Count > 0)
             {
                 // Declared outside the loop, so a failure stays set for every later attachment
@@ -205,12 +207,12 @@ namespace Siemens.Automation.Diagnostics
                             string uniqueFileName = FileHelper.GetUniqueFileName(fullFilePath, m_Report.AttachmentFolder);
                             newFileName = Path.GetFileName(uniqueFileName);
                             newFilePath = Path.GetDirectoryName(uniqueFileName);
-                            attachment.CreateAttribute(null, "OriginalName", null, fileName);
-                            attachment.CreateAttribute(null, "OriginalPath", null, filePath);
-                            attachment.CreateAttribute(null, "FileName", null, newFileName);
-                            attachment.CreateAttribute(null, "FilePath", null, newFilePath);
+                            SetAttribute(attachment, "OriginalName", fileName);
+                            SetAttribute(attachment, "OriginalPath", filePath);
+                            SetAttribute(attachment, "FileName", newFileName);
+                            SetAttribute(attachment, "FilePath", newFilePath);
                             // Each copied attachment is marked as included.
-                            attachment.CreateAttribute(null, "Excluded", null, bool.FalseString.ToLowerInvariant());
+                            SetAttribute(attachment, "Excluded", bool.FalseString.ToLowerInvariant());
 
                             copyAttachmentIsSuccessful = FileHelper.FileCopy(fullFilePath, uniqueFileName, true, out errorString);
                         }
@@ -224,15 +226,32 @@ namespace Siemens.Automation.Diagnostics
                     {
                         if (!copyAttachmentIsSuccessful && attachment != null)
                         {
-                            plugInNode.PrependChildElement(plugInNode.Prefix, "Error", plugInNode.NamespaceURI, string.Empty);
-                            // The navigator stays on the new Error element, so an Error added for
-                            // a later failure is nested inside this one.
-                            plugInNode.MoveToChild("Error", plugInNode.NamespaceURI);
-                            plugInNode.CreateAttribute(null, "Type", null, HttpUtility.HtmlEncode("Copy attachment " + fullFilePath + " failed"));
-                            plugInNode.PrependChildElement(plugInNode.Prefix, "Message", plugInNode.NamespaceURI, HttpUtility.HtmlEncode(errorString));
+                            XPathNavigator errorNav = plugInNode.Clone();
+                            errorNav.PrependChildElement(plugInNode.Prefix, "Error", plugInNode.NamespaceURI, string.Empty);
+                            // A copy of the navigator moves to the new Error element, so the
+                            // caller's navigator stays on the plug-in node.
+                            errorNav.MoveToChild("Error", plugInNode.NamespaceURI);
+                            errorNav.CreateAttribute(null, "Type", null, HttpUtility.HtmlEncode("Copy attachment " + fullFilePath + " failed"));
+                            errorNav.PrependChildElement(plugInNode.Prefix, "Message", plugInNode.NamespaceURI, HttpUtility.HtmlEncode(errorString));
                         }
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Sets an attribute the element already has, or creates it.
+        /// </summary>
+        private static void SetAttribute(XPathNavigator element, string name, string value)
+        {
+            XPathNavigator attribute = element.Clone();
+            if (attribute.MoveToAttribute(name, string.Empty))
+            {
+                attribute.SetValue(value);
+            }
+            else
+            {
+                element.CreateAttribute(null, name, null, value);
             }
         }
         
