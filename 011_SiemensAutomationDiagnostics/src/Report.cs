@@ -192,7 +192,7 @@ namespace Siemens.Automation.Diagnostics
         XPathNavigator customDataNavigator = value.CreateNavigator();
 
         XmlNode node = m_ReportCollectDoc.CreateElement(customDataNavigator.Name, customDataNavigator.NamespaceURI);
-        node.Value = customDataNavigator.Value;
+        node.InnerText = customDataNavigator.Value;
 
         if (customDataNavigator.MoveToFirstAttribute())
         {
@@ -832,7 +832,7 @@ namespace Siemens.Automation.Diagnostics
             }
             else
             {
-              valueSet = true;
+              valueSet = false;
             }
 
             if (!valueSet)
@@ -1126,11 +1126,21 @@ namespace Siemens.Automation.Diagnostics
       {
         XmlNodeList attachments = m_ConfigurationDynamicPlugInNode.SelectNodes("adr:Attachments/adr:Attachment", XmlNamespaceManagerReport);
         XmlNodeList dataItems = m_ConfigurationDynamicPlugInNode.SelectNodes("adr:Data/adr:Item/adr:Property", XmlNamespaceManagerReport);
+        List<XmlElement> oldAttachments = new List<XmlElement>();
+        foreach (XmlElement oldAttachment in attachments)
+        {
+          oldAttachments.Add(oldAttachment);
+        }
+        List<XmlElement> oldDataItems = new List<XmlElement>();
+        foreach (XmlElement oldDataItem in dataItems)
+        {
+          oldDataItems.Add(oldDataItem);
+        }
 
         // The dynamic set is replaced as a whole, not extended. Each earlier copy in the
         // attachment folder is deleted and its Attachment node and matching Property node are
         // removed before the new list is added.
-        foreach (XmlElement attachment in attachments)
+        foreach (XmlElement attachment in oldAttachments)
         {
           // Remove attachment file first
           string fileName = attachment.GetAttribute("FileName");
@@ -1148,7 +1158,7 @@ namespace Siemens.Automation.Diagnostics
           filePath = attachment.GetAttribute("FilePath");
           shortFileName = Path.Combine(filePath, fileName);
 
-          foreach (XmlElement dataItem in dataItems)
+          foreach (XmlElement dataItem in oldDataItems)
           {
             string dataItemValue = dataItem.GetAttribute("Value");
 
