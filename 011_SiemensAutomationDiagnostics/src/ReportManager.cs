@@ -1457,6 +1457,10 @@ namespace Siemens.Automation.Diagnostics
         /// <param name="plugIns">The PlugIns to raise the events</param>
         private void UnRegisterEventHandlers(PlugInProxies plugIns)
         {
+            if (plugIns == null)
+            {
+                return;
+            }
             // Removal works with new delegate instances because delegates compare equal by target
             // and method.
             plugIns.PlugInProcessing -= new EventHandler<PlugInProcessingEventArgs>(OnPlugInProcessing);
