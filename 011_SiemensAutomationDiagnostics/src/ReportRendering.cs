@@ -160,28 +160,28 @@ namespace Siemens.Automation.Diagnostics
             nsManager.AddNamespace("adr", reportNode.NamespaceURI);
 
             // select possible plugin files
-            XmlNode plugins = reportNode.SelectSingleNode("adr:PlugIns", nsManager);
+            XmlNodeList plugins = reportNode.SelectNodes("adr:PlugIns/*", nsManager);
 
             string[] result = null;
             if (plugins != null)
             {
-                result = new string[plugins.ChildNodes.Count + 1];
+                result = new string[plugins.Count + 1];
 
                 // Create path to main html file.
                 string mainFile = Path.Combine(targetDirectory, reportHtmlFileName);
                 result[0] = reportHtmlFileName;
 
                 // Use arrays, because we need them in both cases below.
-                string[] htmlPlugInFileNames = new string[plugins.ChildNodes.Count];
-                string[] htmlPlugInDisplayNames = new string[plugins.ChildNodes.Count];
-                XPathNavigator[] navigator = new XPathNavigator[plugins.ChildNodes.Count];
-                IPlugInRendering[] pir = new IPlugInRendering[plugins.ChildNodes.Count];
-                StreamWriter[] htmlPlugInFiles = new StreamWriter[plugins.ChildNodes.Count];
+                string[] htmlPlugInFileNames = new string[plugins.Count];
+                string[] htmlPlugInDisplayNames = new string[plugins.Count];
+                XPathNavigator[] navigator = new XPathNavigator[plugins.Count];
+                IPlugInRendering[] pir = new IPlugInRendering[plugins.Count];
+                StreamWriter[] htmlPlugInFiles = new StreamWriter[plugins.Count];
 
                 // for each plugin
-                for (int i = 0; i < plugins.ChildNodes.Count; i++)
+                for (int i = 0; i < plugins.Count; i++)
                 {
-                    XmlElement plugIn = (XmlElement)plugins.ChildNodes[i];
+                    XmlElement plugIn = (XmlElement)plugins[i];
 
                     // Creation of new HTML report plugin filenames.
                     string filename = m_PlugInFileName + i + m_HtmlExtension;
@@ -221,7 +221,7 @@ namespace Siemens.Automation.Diagnostics
                 report.Close();
 
                 // close plugin html file stream
-                for (int i = 0; i < plugins.ChildNodes.Count; i++)
+                for (int i = 0; i < plugins.Count; i++)
                 {
                     htmlPlugInFiles[i].Flush();
                     htmlPlugInFiles[i].Close();
@@ -304,7 +304,7 @@ namespace Siemens.Automation.Diagnostics
             if (reportRenderer == null)
             {
                 reportNode.SetAttribute("RenderClassName", "Siemens.Automation.Diagnostics.DefaultReportRenderer");
-                reportNode.SetAttribute("RenderAssemblyName", Path.GetFullPath("Siemens.Automation.Diagnostics.Implementation.dll"));
+                reportNode.SetAttribute("RenderAssemblyName", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Siemens.Automation.Diagnostics.Implementation.dll"));
 
                 reportRenderer = new DefaultReportRenderer();
             }
@@ -347,7 +347,7 @@ namespace Siemens.Automation.Diagnostics
             if (pluginRendering == null)
             {
                 plugIn.SetAttribute("RenderClassName", "Siemens.Automation.Diagnostics.DefaultPlugInRenderer");
-                plugIn.SetAttribute("RenderAssemblyName", Path.GetFullPath("Siemens.Automation.Diagnostics.Implementation.dll"));
+                plugIn.SetAttribute("RenderAssemblyName", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Siemens.Automation.Diagnostics.Implementation.dll"));
                 pluginRendering = new DefaultPlugInRenderer();
             }
 
