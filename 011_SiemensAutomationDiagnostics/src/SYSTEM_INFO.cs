@@ -18,7 +18,7 @@ namespace Siemens.Automation.Diagnostics
 		internal int dwPageSize;
 		internal IntPtr lpMinimumApplicationAddress;
 		internal IntPtr lpMaximumApplicationAddress;
-		internal int dwActiveProcessorMask;
+		internal IntPtr dwActiveProcessorMask;
 		internal int dwNumberOfProcessors;
 		internal int dwProcessorType;
 		internal int dwAllocationGranularity;
