@@ -63,9 +63,9 @@ namespace Siemens.Automation.Diagnostics
 				throw new ArgumentException("Value must be between 0 and 9", "compression");
 			}
 
+			string tempName = pathToRemove + "\\Diagnostics";
 			try
 			{
-				string tempName;
 				// Files are staged in a Diagnostics folder under pathToRemove; that folder becomes
 				// the zip root.
 				tempName = Path.Combine(pathToRemove, "Diagnostics");
@@ -129,6 +129,15 @@ namespace Siemens.Automation.Diagnostics
 
 				// All failures are logged and reported as false instead of thrown.
 				EventLogHelper.WriteError("Creation of Zip file failed!", ex);
+
+				try
+				{
+					if (Directory.Exists(tempName))
+					{
+						DeleteAllFolders(new DirectoryInfo(tempName));
+					}
+				}
+				catch { }
 			}
 
 			return success;
