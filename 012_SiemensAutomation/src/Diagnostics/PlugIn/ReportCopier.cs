@@ -143,14 +143,13 @@ namespace Siemens.Automation.Diagnostics.PlugIn
                         compareFolder = Path.Combine(destinationFolder, Path.GetFileName(sourceFolder));
                     }
 
-                    // The comparison is exact string equality: a trailing separator or a different
-                    // letter case lets an equivalent path pass this check.
-                    if (destinationFolder == Directory.GetCurrentDirectory() ||
-                        destinationFolder == sourceFolder ||
-                        destinationFolder == processLocation ||
-                        compareFolder == Directory.GetCurrentDirectory() ||
-                        compareFolder == sourceFolder ||
-                        compareFolder == processLocation)
+                    // The comparison uses full paths, ignores letter case and trailing separators.
+                    if (SamePath(destinationFolder, Directory.GetCurrentDirectory()) ||
+                        SamePath(destinationFolder, sourceFolder) ||
+                        SamePath(destinationFolder, processLocation) ||
+                        SamePath(compareFolder, Directory.GetCurrentDirectory()) ||
+                        SamePath(compareFolder, sourceFolder) ||
+                        SamePath(compareFolder, processLocation))
                     {
                         m_WarningWriter.AddProperty(m_Name, m_Warning, ReportCopier.m_ErrorStringFolder);
                         return;
@@ -326,7 +325,7 @@ namespace Siemens.Automation.Diagnostics.PlugIn
             // The archive is named after the report folder, for example folder "Report_01" gives
             // "Report_01.zip" in destDir.
             string zipFilename = Path.GetFileName(GlobalConfiguration.ReportFolder);
-            zipFilename = Path.ChangeExtension(zipFilename, ReportCopier.m_ZipFileExtension);
+            zipFilename = zipFilename + ReportCopier.m_ZipFileExtension;
             zipFilename = Path.Combine(destDir, zipFilename);
 
             string filePath = Path.Combine(sourceDir, Path.GetFileName(base.ReportConfiguration.ReportFileSend));
@@ -353,6 +352,17 @@ namespace Siemens.Automation.Diagnostics.PlugIn
             string rootFolder = Path.GetDirectoryName(GlobalConfiguration.ReportFolder);
             // 9 is passed as the compression level.
             ZipHelper.CreateZip(zipFilename, rootFolder, (string[])files.ToArray(typeof(String)), 9);
+        }
+
+        private static bool SamePath(string first, string second)
+        {
+            if (first == null || second == null)
+            {
+                return first == second;
+            }
+            string a = Path.GetFullPath(first).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            string b = Path.GetFullPath(second).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            return string.Compare(a, b, true, CultureInfo.InvariantCulture) == 0;
         }
         #endregion
     }
