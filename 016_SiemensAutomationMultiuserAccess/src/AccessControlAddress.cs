@@ -62,10 +62,10 @@ namespace Siemens.Automation.Multiuser.AccessControl.ServiceContract
                 return true;
             }
 
-            // Only Port and Scheme are compared, so addresses that differ only in Host are equal.
+            // Port, Scheme and Host are compared.
             // Scheme must be non-null on this instance or the comparison throws; the scheme match
             // is case-sensitive ordinal.
-            bool isEqual = this.Port.Equals(other.Port) && this.Scheme.Equals(other.Scheme);
+            bool isEqual = this.Port.Equals(other.Port) && this.Scheme.Equals(other.Scheme) && string.Equals(this.Host, other.Host);
             return isEqual;
         }
 
