@@ -125,7 +125,13 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
         private static Task Delay(int milliseconds)
         {
             var tcs = new TaskCompletionSource<object>();
-            new Timer(_ => tcs.SetResult(null)).Change(milliseconds, -1);
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                timer.Dispose();
+                tcs.SetResult(null);
+            });
+            timer.Change(milliseconds, -1);
             return tcs.Task;
         }
     }
