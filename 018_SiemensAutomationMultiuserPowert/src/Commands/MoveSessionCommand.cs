@@ -145,12 +145,11 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
         }
 
         /// <summary>
-        /// Casting a null session id throws InvalidOperationException here, not the invalid-id
-        /// message.
+        /// A missing session id is reported with the invalid-id message.
         /// </summary>
         void ValidateSessionId()
         {
-            if (!IsSessionIdValid((int)m_SessionId))
+            if (!m_SessionId.HasValue || !IsSessionIdValid(m_SessionId.Value))
             {
                 throw
                     new
