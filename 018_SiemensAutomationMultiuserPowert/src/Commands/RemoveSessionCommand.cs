@@ -101,11 +101,14 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
         }
 
         /// <summary>
-        /// Reading Value throws InvalidOperationException when no session id was given, not the
-        /// command's own argument exception.
+        /// A missing session id raises the command's own argument exception, as an out-of-range id does.
         /// </summary>
         private void ValidateSessionId()
         {
+            if (!m_SessionId.HasValue)
+            {
+                throw new Exceptions.ArgumentException(MissingSessionID + " " + InformMessages.Help, ErrorCode.MissingArgument);
+            }
             if (!IsSessionIdValid(m_SessionId.Value))
             {
                 throw new Exceptions.ArgumentException(InvalidSessionID, ErrorCode.InvalidArgument);
