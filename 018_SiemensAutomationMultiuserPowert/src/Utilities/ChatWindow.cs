@@ -31,7 +31,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities
 			for (var i = m_SeparatorY - 1; i < Console.WindowHeight; i++)
 			{
 				Console.SetCursorPosition(0, i);
-				Console.Write(emptystring);
+				Console.Write(i == Console.WindowHeight - 1 ? emptystring.Substring(1) : emptystring);
 			}
 
 			Console.SetCursorPosition(0, m_SeparatorY);
