@@ -41,6 +41,11 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
             }
 
             var windowsIdentity = GetWindowsIdentity(evaluationContext);
+            if (windowsIdentity == null)
+            {
+                // No identities yet; ask the framework to evaluate this policy again later.
+                return false;
+            }
             // WCF takes the thread principal from the "Principal" property when
             // PrincipalPermissionMode is Custom, so the access-list roles apply to role checks.
             evaluationContext.Properties["Principal"] = new AclPrincipal(GetWindowsIdentity(evaluationContext), m_RoleResolver);
