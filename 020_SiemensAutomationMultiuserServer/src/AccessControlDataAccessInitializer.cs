@@ -38,19 +38,22 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             var defaultUsers = new List<UserEntity>();
 
             Account defaultUser;
-            // The return value is ignored. If the lookup fails, defaultUser stays null and the
-            // next line throws NullReferenceException.
-            m_AccountManager.TryGetAccountFromName(WindowsIdentity.GetCurrent().Name, out defaultUser);
-            // Role id 3 is Manager in the seeded Role table. The user type comes from the account
-            // name.
-            var user = new UserEntity(defaultUser.Sid.ToString(), 3, defaultUser.Name, (int) UserTypeResolver.ResolveUserType(defaultUser.Name), string.Empty, null);
-            defaultUsers.Add(user);
+            // If the lookup fails, the current process account is not seeded.
+            if (m_AccountManager.TryGetAccountFromName(WindowsIdentity.GetCurrent().Name, out defaultUser))
+            {
+                // Role id 3 is Manager in the seeded Role table. The user type comes from the account
+                // name.
+                var user = new UserEntity(defaultUser.Sid.ToString(), 3, defaultUser.Name, (int) UserTypeResolver.ResolveUserType(defaultUser.Name), string.Empty, null);
+                defaultUsers.Add(user);
+            }
 
             Account administratorsGroup;
-            m_AccountManager.TryGetAccountFromName("Administrators", out administratorsGroup);
-            // Role 3 is Manager, and user type 2 is LocalUserGroup in the seeded UserType table.
-            var anotherUser = new UserEntity(administratorsGroup.Sid.ToString(), 3, administratorsGroup.Name, 2, string.Empty, null);    
-            defaultUsers.Add(anotherUser);
+            if (m_AccountManager.TryGetAccountFromName("Administrators", out administratorsGroup))
+            {
+                // Role 3 is Manager, and user type 2 is LocalUserGroup in the seeded UserType table.
+                var anotherUser = new UserEntity(administratorsGroup.Sid.ToString(), 3, administratorsGroup.Name, 2, string.Empty, null);    
+                defaultUsers.Add(anotherUser);
+            }
 
             m_AccessControlDataAccess.AddDefaultUsers(defaultUsers);
         }
