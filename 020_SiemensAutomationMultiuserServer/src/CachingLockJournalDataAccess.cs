@@ -92,9 +92,9 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         private void ClearCache()
         {
             m_LastNonEmptySyncStartPosition = Int64.MinValue;
-            // This clears the list in place. A list already handed out by an earlier GetFrom call
-            // becomes empty too, because callers hold that same list.
-            m_LastNonEmptySyncResultList.Clear();
+            // This replaces the list instead of clearing it in place. A list already handed out by
+            // an earlier GetFrom call stays as it was, because callers hold that same list.
+            m_LastNonEmptySyncResultList = new List<LockJournalRecordV14>();
         }
     }
 }
