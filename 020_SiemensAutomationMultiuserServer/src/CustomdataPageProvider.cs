@@ -121,13 +121,13 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
             var returnedRecords = records.Take(MaxAllowedPageSize).ToArray();
 
-            // LastSyncPosition is one past the last returned record with a non-empty guid.
+            // LastSyncPosition is one past the last returned record.
             // Example: records 10..15 give 16.
             var customdataPage = new CustomdataPage
             {
                 Succeeded = true,
                 HasMore = records.Length > MaxAllowedPageSize,
-                LastSyncPosition = returnedRecords.Length == 0 ? currentId : returnedRecords.Where(r => !r.Guid.IsEmpty()).Last().Id + 1,
+                LastSyncPosition = returnedRecords.Length == 0 ? currentId : returnedRecords.Last().Id + 1,
                 Records = returnedRecords
             };
             
