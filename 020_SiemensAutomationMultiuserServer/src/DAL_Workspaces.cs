@@ -199,10 +199,10 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 changeTicket = projectDataReader.GetGuid(changeTicketOrdinal);
             }
-            // A default of 1 applies only when the reader returns null, and that null check is
-            // repeated for each column.
-            var revision = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)] != null ? Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) : DefaultRevisionNumber;
-            var previousRevision = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)] != null ? Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) : DefaultRevisionNumber;
+            // A default of 1 applies only when the reader returns null or a database null, and
+            // that check is repeated for each column.
+            var revision = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)] != null && !Convert.IsDBNull(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) ? Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) : DefaultRevisionNumber;
+            var previousRevision = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)] != null && !Convert.IsDBNull(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) ? Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) : DefaultRevisionNumber;
 
             return new WorkspaceRecordV15
             {
