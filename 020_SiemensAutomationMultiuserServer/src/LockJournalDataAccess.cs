@@ -82,15 +82,18 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         /// </summary>
         public LockJournalMinMaxPositionInfo Flatten(IEnumerable<LockJournalRecordV14> allLockData)
         {
-            var positions = QueryExecuter.ExecuteScalar<long>(FlattenQueries(allLockData));
+            // The first result belongs to the delete query, which has no scalar and reads as 0.
+            var positions = QueryExecuter.ExecuteScalar<long>(FlattenQueries(allLockData)).Skip(1);
 
-            // Both start at 0 and Math.Min keeps the lower value, so the minimum stays 0 for
-            // positive row ids; with rows 5, 6, 7 the result is (0, 7).
+            // Both stay 0 when nothing is written, otherwise the minimum starts from the first
+            // position; with rows 5, 6, 7 the result is (5, 7).
             long minPostion = 0;
             long maxPosition = 0;
+            bool isFirstPosition = true;
             foreach (long position in positions)
             {
-                minPostion = Math.Min(minPostion, position);
+                minPostion = isFirstPosition ? position : Math.Min(minPostion, position);
+                isFirstPosition = false;
                 maxPosition = Math.Max(maxPosition, position);
             }
 
