@@ -114,7 +114,16 @@ namespace Siemens.Automation.Portal.Project.Server
             // The session is registered before the database is compressed, so the
             // concurrent-download limit is applied before the costly work starts.
             m_Sessions.AddSession(projectName, new DatabaseDelataJob(projectName, exp), m_MaxExportCount);
-            byte[] zippedDb = m_ExportAllDatabase.GetCompressedBytesOfAllDatabese(projectName);
+            byte[] zippedDb;
+            try
+            {
+                zippedDb = m_ExportAllDatabase.GetCompressedBytesOfAllDatabese(projectName);
+            }
+            catch
+            {
+                m_Sessions.RemoveSession(projectName);
+                throw;
+            }
             exp.Start(zippedDb);
         }
 
