@@ -77,6 +77,7 @@ namespace Siemens.Automation.Portal.Project.Server.Locking
                             var upgradableResult = m_ReaderWriterLock.TryEnterUpgradeableReadLock(m_Timeout);
                             if (!upgradableResult)
                             {
+                                locksToBeEntered.Set();
                                 throw new ServerTooBusyException(ServerTooBusyExceptionMessage);
                             }
                         try
@@ -84,6 +85,7 @@ namespace Siemens.Automation.Portal.Project.Server.Locking
                             var writeResult = m_ReaderWriterLock.TryEnterWriteLock(m_Timeout);
                             if (!writeResult)
                             {
+                                locksToBeEntered.Set();
                                 throw new ServerTooBusyException(ServerTooBusyExceptionMessage);
                             }
 
@@ -193,7 +195,7 @@ namespace Siemens.Automation.Portal.Project.Server.Locking
                 return new LockResultDo()
                 {
                     Accuired = canLock,
-                    LockInfos = GetLockInfosEnum(guids, workspaceId, workspaceRevision)
+                    LockInfos = GetLockInfosEnum(guids, workspaceId, workspaceRevision).ToArray()
                 };
             }
             finally
