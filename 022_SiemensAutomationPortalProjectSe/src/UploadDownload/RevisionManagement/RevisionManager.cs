@@ -267,6 +267,7 @@ internal class RevisionManager : IRevisionManager, IInitializable
             }
             catch (AggregateException ex)
             {
+                m_PrepareInboxTask = null;
                 throw ex.GetBaseException();
             }
         }
@@ -276,7 +277,15 @@ internal class RevisionManager : IRevisionManager, IInitializable
         if (!TryGetPreparedInboxName(revisions, out var name))
         {
             StartPrepareInboxTask(revisions);
-            name = m_PrepareInboxTask.Result;
+            try
+            {
+                name = m_PrepareInboxTask.Result;
+            }
+            catch (AggregateException)
+            {
+                m_PrepareInboxTask = null;
+                throw;
+            }
             Log.DebugFormat("Prepare new Inbox Task has been finished successfully. Inbox name: {0}", name);
         }
         Log.DebugFormat("WaitForPreparedInbox has been finished successfully. Inbox name: {0}", name);
@@ -319,8 +328,7 @@ internal class RevisionManager : IRevisionManager, IInitializable
         var revisions = RevisionAccess.GetRevisions(m_Path);
         try
         {
-            // Every "_" or "#" folder is deleted here, including inboxes that might still be in
-            // use.
+            // Every "_" folder and every "#" folder of an older revision is deleted here.
             DeleteCrashedRevisions(revisions);
             DeleteOldRevisions(revisions.Where(IsRevision).ToList());
         }
@@ -344,10 +352,15 @@ internal class RevisionManager : IRevisionManager, IInitializable
 
     private void DeleteCrashedRevisions(IEnumerable<string> revisions)
     {
+        var lastRevision = GetLastRevision(revisions);
         foreach (var revision in revisions)
         {
             if (HasNamePrefix(revision))
             {
+                if (revision.StartsWith(GetRevisionName(s_StartInboxPrefix.ToString(), lastRevision, string.Empty)))
+                {
+                    continue;
+                }
                 Log.DebugFormat("Try to delete crashed revision {0}.", revision);
                 RevisionAccess.DeleteRevision(GetRevisionPath(revision));
             }
@@ -367,6 +380,10 @@ internal class RevisionManager : IRevisionManager, IInitializable
             if (IsRetained(revisionNumber))
             {
                 Log.DebugFormat("Revision {0} is retained and will not be deleted", revision);
+                continue;
+            }
+            if (IsRevisionInUse(revisionNumber))
+            {
                 continue;
             }
             Log.DebugFormat("Try to delete old revision {0}.", revision);
