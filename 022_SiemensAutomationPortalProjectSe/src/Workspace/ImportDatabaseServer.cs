@@ -59,8 +59,9 @@ namespace Siemens.Automation.Portal.Project.Server.Workspace
 
         public void CancelImportProjectDatabase(string projectName)
         {
-            // Cancel stops the job, and the session stays registered under this name.
+            // Cancel stops the job, and the session is then removed from this name.
             m_Sessions.GetSession(projectName).Job.Cancel();
+            m_Sessions.RemoveSession(projectName);
         }
     }
 }
