@@ -52,7 +52,7 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
                 }
 
                 m_Feedback.Error(Resources.SSL_certificates_could_not_be_added);
-                return true;
+                return false;
             }
         }
 
