@@ -93,9 +93,14 @@ namespace Siemens.Automation.Multiuser.Administration.History
 
         private IHistoryEntry LoadHistoryEntry(int revision)
         {
-            // The check outside the lock reads the dictionary without synchronisation; the second
-            // check inside the lock prevents a duplicate load.
-            if (!m_LoadedEntries.ContainsKey(revision))
+            // The first check reads the dictionary under the lock; the second check inside the
+            // lock prevents a duplicate load.
+            bool loaded;
+            lock (this)
+            {
+                loaded = m_LoadedEntries.ContainsKey(revision);
+            }
+            if (!loaded)
             {
                 lock (this)
                 {
@@ -106,13 +111,13 @@ namespace Siemens.Automation.Multiuser.Administration.History
                         var end = start + s_RangeSize;
                         try
                         {
-                            // Whether end is inclusive depends on GetHistory. Add throws if an
-                            // entry already present comes back again, for example revision 300
-                            // after the block from 200 to 300 added it.
+                            // Whether end is inclusive depends on GetHistory. An entry already
+                            // present that comes back again, for example revision 300 after the
+                            // block from 200 to 300 added it, is replaced.
                             var history = m_CommunicationFacade.GetHistory(Project.Address, start, end);
                             foreach (var item in history)
                             {
-                                m_LoadedEntries.Add(item.Revision, m_ResolutionRoot.CreateHistoryEntry(this, item));
+                                m_LoadedEntries[item.Revision] = m_ResolutionRoot.CreateHistoryEntry(this, item);
                             }
                         }
                         catch (CommunicationFaultException ex)
@@ -122,7 +127,7 @@ namespace Siemens.Automation.Multiuser.Administration.History
                         // Revisions in the block that the server did not return become
                         // placeholders, limited to at most LastRevision, so the lookup on the last
                         // line finds them.
-                        for (var transEnd = start; transEnd <= end && transEnd <= LastRevision; transEnd++)
+                        for (var transEnd = start; transEnd < end && transEnd <= LastRevision; transEnd++)
                         {
                             if (!m_LoadedEntries.ContainsKey(transEnd))
                             {
@@ -132,7 +137,10 @@ namespace Siemens.Automation.Multiuser.Administration.History
                     }
                 }
             }
-            return m_LoadedEntries[revision];
+            lock (this)
+            {
+                return m_LoadedEntries[revision];
+            }
         }
     }
 }
