@@ -98,9 +98,9 @@ namespace Siemens.Automation.Multiuser.Administration.Sessions
             try
             {
                 m_CommunicationFacade.MoveWorkspace(m_WorkspaceData.Address, data);
-                // Set only after the move succeeds, so a failure leaves the old value. Path is not
-                // updated here and keeps the old directory.
+                // Set only after the move succeeds, so a failure leaves the old values.
                 ComputerName = computerName;
+                Path = localPath;
             }
             catch (CommunicationFaultException ex)
             {
