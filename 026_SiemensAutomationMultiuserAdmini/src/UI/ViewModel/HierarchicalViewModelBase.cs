@@ -40,16 +40,20 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 		{
 			if ( m_Items.Remove( item ) )
 			{
-				// Only the property handler is detached here; the error collection handlers stay
-				// attached.
+				// The property handler and, if attached, the error collection handlers are
+				// detached here.
 				item.PropertyChanged -= HandleChildViewModelPropertyChanged;
+
+				if ( m_IncludeChildErrors )
+				{
+					item.Errors.CollectionChanged -= HandleChildErrorsChanged;
+					item.Errors.CollectionReset -= HandleChildErrorsCollectionReset;
+				}
 			}
 
-			// Error state is only reset once no children remain; busy state is not recomputed.
-			if ( !m_Items.Any() )
-			{
-				HasChildNodeErrors = false;
-			}
+			// Error and busy state are recomputed over the remaining children.
+			HasChildNodeErrors = m_Items.Any( x => x.HasErrors );
+			IsChildNodeBusy = m_Items.Any( x => x.IsBusy );
 		}
 
 		protected void UnregisterAllItems()
