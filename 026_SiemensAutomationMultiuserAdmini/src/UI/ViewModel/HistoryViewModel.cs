@@ -203,12 +203,12 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
         private void RollbackCommandExecute()
         {
             ResetErrors();
+            // SelectedEntry is read before the task starts, so a selection change after the
+            // command started does not change which revision is rolled back.
+            int revision = SelectedEntry.Revision;
             this.RunBackgroundTask(
                 () =>
                 {
-                    // SelectedEntry is read on the background thread, so a selection change after
-                    // the command started changes which revision is rolled back.
-                    int revision = SelectedEntry.Revision;
                     ProjectHistory.Project.Rollback(revision);
                 },
                 LoadAsync);
@@ -258,10 +258,10 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                 }
 
                 ResetErrors();
+                int revision = SelectedEntry.Revision;
                 this.RunBackgroundTask(
                     () =>
                     {
-                        int revision = SelectedEntry.Revision;
                         m_ProjectHistory.Project.ExportAsSingleUserProject(revision, selectedPath);
                     });
             }
@@ -353,8 +353,9 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                 if (!m_InformationProvider.InformationOnAction(UITexts.DeleteRevision, UITexts.DeleteRevisionsInformationMessage))
                     return;
 
+            var selectedRevisions = GetSelectedRevisionsNumbers().ToArray();
             this.RunBackgroundTask(
-                () => m_Project.DeleteRevisions(GetSelectedRevisionsNumbers()),
+                () => m_Project.DeleteRevisions(selectedRevisions),
                 LoadAsync);
         }
 
