@@ -28,6 +28,7 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
         private readonly ObservableDictionary<string, ProjectViewModel> m_Projects = new ObservableDictionary<string, ProjectViewModel>(vm => vm.Name);
 
         private bool m_ProjectsLoaded;
+        private int m_LoadVersion;
         private IServer m_Server;
         private readonly TaskScheduler m_UiTaskScheduler;
 
@@ -104,6 +105,8 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 
         private Task LoadAsync()
         {
+            this.m_ProjectsLoaded = true;
+            var loadVersion = ++this.m_LoadVersion;
             // Disposed in the continuation, so the busy state covers both the background fetch and
             // the rebuild.
             var loadingIndicator = this.CreateBusyIndicator();
@@ -139,6 +142,10 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                 {
                     using (loadingIndicator)
                     {
+                        if (loadVersion != this.m_LoadVersion)
+                        {
+                            return;
+                        }
                         // On failure CheckTask handles the error and the list stays empty.
                         if (!this.CheckTask(t))
                         {
