@@ -71,7 +71,18 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 				// AccessControlProcess.
 				if (!accessControlProcessStartWaitEvent.WaitOne(m_StartTimeout))
 				{
+					try
+					{
+						process.Kill();
+					}
+					catch (InvalidOperationException)
+					{
+						// The helper has already exited.
+					}
+
 					redirectedOutput.Dispose();
+					process.Dispose();
+					mutex.Dispose();
 					portAllocation.Dispose();
 
 					throw new TimeoutException($"Access Control server start acknowledgment was not received during {m_StartTimeout} from Access Control server.");
