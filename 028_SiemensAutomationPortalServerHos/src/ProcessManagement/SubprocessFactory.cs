@@ -113,7 +113,16 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
                 // wait begins is still seen.
                 if (!startupNotificationEvent.WaitOne(m_StartTimeout))
                 {
-                    redirectedOutput.Dispose();
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The process has already exited.
+                    }
+                    new Subprocess(projectName, port.Port, _ => { }, process, mutex, port, m_StartTimeout,
+                        m_Log, redirectedOutput).Dispose();
                     throw new TimeoutException(
                         string.Format(
                             "Project server start acknowledgment was not received during {0} from project server [{1}].",
