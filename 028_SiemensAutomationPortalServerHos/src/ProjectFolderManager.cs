@@ -45,8 +45,8 @@ namespace Siemens.Automation.Portal.Server.Host
         }
 
         /// <summary>
-        /// Removes every folder whose name starts with "~", which is the prefix MarkAsDeleted
-        /// gives; a project whose own name starts with "~" would also be removed.
+        /// Removes every folder whose name starts with "~" and ends with "-" and a GUID, which is
+        /// the form MarkAsDeleted gives.
         /// </summary>
         public void PurgeDeletedProjectFolders()
         {
@@ -56,6 +56,13 @@ namespace Siemens.Automation.Portal.Server.Host
 
             foreach (var dir in tempDirs)
             {
+                var dirName = Path.GetFileName(dir);
+                Guid suffix;
+                if (dirName.Length < 39 || dirName[dirName.Length - 37] != '-'
+                    || !Guid.TryParseExact(dirName.Substring(dirName.Length - 36), "D", out suffix))
+                {
+                    continue;
+                }
                 Directory.Delete(dir, true);
             }
         }
