@@ -179,9 +179,10 @@ namespace Siemens.Automation.Portal.Server.Host
                 var jsonData = JsonConvert.SerializeObject(createDto);
 
                 // A false result means the project limit was reached; the folder created above is
-                // left in place in that case.
+                // marked as deleted in that case.
                 if (!m_ProjectDataAccess.TryCreateProject(projectName, jsonData))
                 {
+                    RemoveCreatedProjectDirectory(projectName);
                     throw new FaultException<MaxProjectsLimitReachedFault>(new MaxProjectsLimitReachedFault
                     {
                         Name = projectName,
@@ -191,6 +192,7 @@ namespace Siemens.Automation.Portal.Server.Host
             }
             catch (DatabaseConstraintException)
             {
+                RemoveCreatedProjectDirectory(projectName);
                 throw new FaultException<ProjectExistsFault>(new ProjectExistsFault
                 {
                     Name = projectName
@@ -562,6 +564,21 @@ namespace Siemens.Automation.Portal.Server.Host
         {
             ProjectState currentState;
             m_ProjectDataAccess.TryUpdateState(projectName, state, out currentState);
+        }
+
+        /// <summary>
+        /// Best effort: marks the folder made by CreateProject as deleted when no record was stored.
+        /// </summary>
+        private void RemoveCreatedProjectDirectory(string projectName)
+        {
+            try
+            {
+                m_ProjectFolderManager.MarkAsDeleted(projectName);
+            }
+            catch (ProjectFolderDeletingException exception)
+            {
+                Log.WarnFormat("Removing folder of project {0} failed with message: {1}", projectName, exception.Message);
+            }
         }
 
         private JsonDataDto GetCurrentJsonData(string projectName)
