@@ -33,6 +33,7 @@ namespace Siemens.Automation.UI.Common.WPF.View
             ICloseable dataContext = DataContext as ICloseable;
             if (dataContext != null)
             {
+                dataContext.CloseViewRequested -= HandleCloseViewRequested;
                 dataContext.OnViewClosed();
             }
         }
