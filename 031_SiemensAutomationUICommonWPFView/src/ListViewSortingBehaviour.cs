@@ -359,7 +359,7 @@ namespace Siemens.Automation.UI.Common.WPF.View
         {
             // Sorting acts on the shared default view of ItemsSource, so other controls bound to
             // the same source see the same order.
-            ICollectionView dataView = CollectionViewSource.GetDefaultView(this.m_ListView.ItemsSource);
+            ICollectionView dataView = CollectionViewSource.GetDefaultView(this.m_ListView.ItemsSource) ?? this.m_ListView.Items;
 
             // Only one sort key is kept; clicking another column replaces the previous order
             // instead of adding a secondary key.
