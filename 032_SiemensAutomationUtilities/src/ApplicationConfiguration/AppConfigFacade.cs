@@ -182,7 +182,11 @@ namespace Siemens.Automation.Utilities.ApplicationConfiguration {
             const string token = "TIA-Configuration-*.xml";
 
             // .. now we look if we find an overlay in that directory and set it on success.
-            var overlayCandidates = Directory.GetFiles(Path.Combine(basePath, firstDirectoryPath), token, SearchOption.TopDirectoryOnly);
+            var overlayDirectory = Path.Combine(basePath, firstDirectoryPath);
+            if (!Directory.Exists(overlayDirectory)) {
+                return true;
+            }
+            var overlayCandidates = Directory.GetFiles(overlayDirectory, token, SearchOption.TopDirectoryOnly);
             
             // There can be only one active overlay.
             if (overlayCandidates.Length != 1) {
