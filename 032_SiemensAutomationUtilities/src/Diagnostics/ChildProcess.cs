@@ -74,15 +74,21 @@ namespace Siemens.Automation.Utilities.Diagnostics {
 
                     // Kills a still-running child first, so the EndInvoke below does not wait for
                     // it indefinitely.
-                    if (!this.Process.HasExited) {
-                        Process.Kill();
+                    try {
+                        if (!this.Process.HasExited) {
+                            Process.Kill();
+                        }
+                    } catch (InvalidOperationException) {
+                        // The child never started; its start failure comes from EndInvoke below.
                     }
-
-                    Process.Dispose();
                 }
 
                 if (ExecAction != null) {
                     ExecAction.EndInvoke(ExecAsyncResult);
+                }
+
+                if (Process != null) {
+                    Process.Dispose();
                 }
 
                 // Marks the object disposed, so later Dispose calls do nothing.
