@@ -35,7 +35,7 @@ namespace Siemens.Automation.Utilities.Diagnostics {
 
         /// <summary>
         /// Static, so it is shared by every instance in the process: once set, line reading stops
-        /// after the current line in all of them.
+        /// after the current line in all of them until the next child begins executing.
         /// </summary>
         protected static bool IsFailed {
 
@@ -157,6 +157,8 @@ namespace Siemens.Automation.Utilities.Diagnostics {
 
         private void Execute() {
 
+            IsFailed = false;
+
             ProcessStartInfo processStartInfo = new ProcessStartInfo {
                 FileName = this.m_ExePath,
                 Arguments = this.m_Arguments ?? string.Empty,
@@ -172,11 +174,14 @@ namespace Siemens.Automation.Utilities.Diagnostics {
                 StartInfo = processStartInfo
             };
 
+            bool started = false;
+
             try {
 
                 // Must come before the redirects, since the streams exist only after the process
                 // has started.
                 ProcessStart();
+                started = true;
 
                 Action<StreamReader, Action<string>> outHandler;
                 IAsyncResult outResult;
@@ -223,7 +228,9 @@ namespace Siemens.Automation.Utilities.Diagnostics {
                 
 
             } finally {
-                ProcessCloseStandardHandlers(processStartInfo);
+                if (started) {
+                    ProcessCloseStandardHandlers(processStartInfo);
+                }
             }
         }
 
