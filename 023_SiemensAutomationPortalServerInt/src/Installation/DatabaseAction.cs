@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -52,8 +53,18 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
 
             return Directory.GetDirectories(projectsFolder)
                 .Select(Path.GetFileName)
-                .Where(name => !name.StartsWith(s_DeletedProjectPrefix))
+                .Where(name => !IsDeletedProjectFolder(name))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// A deleted project's folder is "~", its name, "-" and a GUID, as the server marks it.
+        /// </summary>
+        private static bool IsDeletedProjectFolder(string name)
+        {
+            Guid suffix;
+            return name.StartsWith(s_DeletedProjectPrefix) && name.Length >= 39 && name[name.Length - 37] == '-'
+                && Guid.TryParseExact(name.Substring(name.Length - 36), "D", out suffix);
         }
 
         protected string GetProjectDatabaseFolder(string projectName)
