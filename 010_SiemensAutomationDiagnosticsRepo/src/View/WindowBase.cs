@@ -138,6 +138,12 @@ namespace Siemens.Automation.Diagnostics.Report.Viewer.View
 
         private void HandleClosed(object sender, EventArgs e)
         {
+            ICloseable closeable = DataContext as ICloseable;
+            if (closeable != null)
+            {
+                closeable.CloseViewRequested -= HandleCloseViewRequested;
+            }
+
             if (m_NotifyViewClosedViewModel != null)
             {
                 m_NotifyViewClosedViewModel.OnViewClosed();
