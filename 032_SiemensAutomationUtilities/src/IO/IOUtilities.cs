@@ -65,7 +65,7 @@
         /// </summary>
         internal static string GetRelativePath(string absoluteBasePath, string absolutePath)
         {
-            if (String.Equals(absoluteBasePath, absolutePath, StringComparison.InvariantCultureIgnoreCase))
+            if (String.Equals(absoluteBasePath.TrimEnd('\\', '/'), absolutePath.TrimEnd('\\', '/'), StringComparison.InvariantCultureIgnoreCase))
                 return string.Empty;
             if (!absoluteBasePath.EndsWith("/") && !absoluteBasePath.EndsWith("\\"))
                 absoluteBasePath += @"\";
