@@ -141,7 +141,9 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
         {
             if (other == null) throw new ArgumentNullException("other");
 
-            // Order matters: the same children in a different order are not equal.
+            // Order matters: the same children in a different order are not equal. Aggregates
+            // without children are equal only to each other.
+            if (GetFingerprints() == null || other.GetFingerprints() == null) return GetFingerprints() == other.GetFingerprints();
             return GetFingerprints().SequenceEqual(other.GetFingerprints());
         }
 
