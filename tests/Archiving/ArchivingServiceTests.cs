@@ -93,6 +93,22 @@ namespace Siemens.Automation.Tests.Archiving
         }
 
         [Fact]
+        public void EntryNamesLongerThanTheNameBufferAreRead()
+        {
+            var stream = new MemoryStream();
+            string name = new string('n', 600) + ".txt";
+            using (IWriteableDirectory zip = Service.CreateNew(new StreamBasedArchiveInfo(stream, ArchiveFormat.Zip)))
+            {
+                WriteFile(zip, name, s_Binary);
+            }
+            stream.Position = 0;
+            using (IDirectory zip = Service.OpenRead(new StreamBasedArchiveInfo(stream, ArchiveFormat.Zip)))
+            {
+                Assert.Equal(name, zip.GetFiles().Single().Name);
+            }
+        }
+
+        [Fact]
         public void CreateRefusesAnExistingFileAndAppendAMissingOne()
         {
             string path = Path.Combine(m_Dir, "exists.zip");

@@ -83,6 +83,10 @@ namespace Siemens.Automation.Tests.DataAccess
                 Assert.Equal(1L, folder.Scalar("Customdata.db", "SELECT COUNT(*) FROM Customdata"));
                 folder.Project().Get<ICustomdataPageProvider>().Initialize();
                 Assert.Equal(0L, folder.Scalar("Customdata.db", "SELECT COUNT(*) FROM Customdata"));
+
+                // A page whose last record has no object id still moves the position past it.
+                var blank = customdata.Add(new CustomdataRecord(0, Guid.Empty, "blank"));
+                Assert.Equal(blank + 1, customdata.GetNext(blank).LastSyncPosition);
             }
         }
     }

@@ -99,6 +99,25 @@ namespace Siemens.Automation.Tests.Diagnostics
         }
 
         [Fact]
+        public void ReportCopierKeepsTheReportFolderAndItsDottedName()
+        {
+            string folder = Path.Combine(m_Work.Root, "report.2024-01-02");
+            string zips = Path.Combine(m_Work.Root, "Zips");
+            string adr = m_Work.WriteAdr("app.adr", "><CollectPlugIns>" + ReportWorkspace.PlugIn("CollectPlugIn", "StackTrace") + "</CollectPlugIns><SendPlugIns>"
+                + ReportWorkspace.PlugIn("SendPlugIn", "ReportCopier", "<PathInfo CreateReportFolder=\"false\" ClearFolderBeforeCopy=\"true\">" + folder + "/</PathInfo><ZipSettings ZipAttachments=\"false\" />")
+                + ReportWorkspace.PlugIn("SendPlugIn", "ReportCopier", "<PathInfo CreateReportFolder=\"false\">" + zips + "</PathInfo><ZipSettings ZipAttachments=\"true\" IncludeReport=\"true\" />")
+                + "</SendPlugIns>");
+            ReportHost host = m_Work.CreateHost();
+            Assert.True(host.Initialize(new[] { "/pe:" + m_Work.ProgramFile, "/r:Crash", "/c:" + adr, "/rfo:" + folder }));
+            Assert.True(host.CollectData());
+            host.SendReport();
+
+            // The report folder, named with a trailing separator, is not cleared; the zip keeps the whole dotted name.
+            Assert.True(File.Exists(Path.Combine(folder, "ErrorReportCollected.xml")));
+            Assert.True(File.Exists(Path.Combine(zips, "report.2024-01-02.zip")));
+        }
+
+        [Fact]
         public void FilesTheUserAddsAreInTheReport()
         {
             string adr = m_Work.WriteAdr("app.adr", "><CollectPlugIns>" + ReportWorkspace.PlugIn("CollectPlugIn", "StackTrace") + "</CollectPlugIns>");
@@ -141,6 +160,8 @@ namespace Siemens.Automation.Tests.Diagnostics
                 XmlNode command = Item(ReportWorkspace.PlugInData(host.ReportFolder, "UndoStack.UndoStackWriter"), "CommandStack/StackItem");
                 Assert.Equal("Rename", Property(command, "CommandId"));
                 Assert.Equal("Done", Property(command, "CommandResult"));
+                // A mapping already there is not handed out again with a larger size than it has.
+                Assert.Null(SharedMemoryStream.Create(StackTraceConstants.SharedMemoryDefaultName + processId, 20000));
             }
 
             // Without the client's shared memory both plug-ins warn instead.

@@ -79,6 +79,9 @@ namespace Siemens.Automation.Tests.Libraries
 
             Assert.True(File.Exists(Path.Combine(m_Data, "all", "Packages", "one.mpk")));
             Assert.Equal("config.xml=<config/>|data.bin=binary|plain.txt=plain|", m_Worker.Read(VirtualFileSystem.AllUsers, "Packages"));
+            // A '?' beside a leading or trailing star is a wildcard too.
+            Assert.Equal("config.xml", m_Worker.Matching(VirtualFileSystem.AllUsers, "Packages", "*.xm?"));
+            Assert.Equal("config.xml", m_Worker.Matching(VirtualFileSystem.AllUsers, "Packages", "con?ig*"));
         }
 
         [Fact]
@@ -117,6 +120,14 @@ namespace Siemens.Automation.Tests.Libraries
                 var files = directory.GetFiles().OrderBy(x => x.Name, StringComparer.Ordinal).Select(x => x.Name + "=" + ReadAll(x));
                 var folders = directory.GetDirectories().Select(x => x.Name).OrderBy(x => x, StringComparer.Ordinal);
                 return string.Concat(files.Select(x => x + "|")) + string.Join(",", folders);
+            }
+        }
+
+        public string Matching(VirtualFileSystem fileSystem, string relativePath, string pattern)
+        {
+            using (IDirectory directory = FileServiceFacade.FileService.GetDirectoryForRead(fileSystem, relativePath))
+            {
+                return string.Join(",", directory.GetFiles(pattern).Select(x => x.Name).OrderBy(x => x, StringComparer.Ordinal));
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -33,13 +34,13 @@ namespace Siemens.Automation.Tests.Libraries
             return path;
         }
 
-        private ChildProcess Run(string script, List<string> output, List<string> errors)
+        private ChildProcess Run(string script, List<string> output, List<string> errors, int timeoutSeconds = 30)
         {
             var child = new ChildProcess("/bin/sh", "\"" + Write("child.sh", script) + "\"")
             {
                 StandardOutputLineAction = output.Add,
                 StandardErrorLineAction = errors.Add,
-                Timeout = TimeSpan.FromSeconds(30)
+                Timeout = TimeSpan.FromSeconds(timeoutSeconds)
             };
             child.Start();
             return child;
@@ -66,6 +67,13 @@ namespace Siemens.Automation.Tests.Libraries
                 Assert.Equal(ProcessResult.Success, child.Result);
                 Assert.Equal(new[] { "done" }, output);
             }
+
+            // A child that cannot start reports why.
+            using (var missing = new ChildProcess(Path.Combine(m_Base, "missing"), "") { StandardOutputLineAction = output.Add, StandardErrorLineAction = errors.Add })
+            {
+                missing.Start();
+                Assert.Throws<Win32Exception>(() => missing.WaitForExit());
+            }
         }
 
         [Fact]
@@ -80,6 +88,18 @@ namespace Siemens.Automation.Tests.Libraries
                 Assert.True(canceller.Cancelled);
                 Assert.Equal(ProcessResult.Cancelled, child.Result);
                 Assert.Equal(new[] { "got Cancel" }, output);
+            }
+
+            // A child killed at its timeout while its output stays open leaves a later child's output whole.
+            using (ChildProcess child = Run("(sleep 20) &\necho hi\nsleep 20\n", new List<string>(), new List<string>(), 1))
+            {
+                child.WaitForExit();
+            }
+            output.Clear();
+            using (ChildProcess child = Run("echo a\necho b\n", output, new List<string>()))
+            {
+                child.WaitForExit();
+                Assert.Equal(new[] { "a", "b" }, output);
             }
         }
 

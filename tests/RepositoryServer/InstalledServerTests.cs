@@ -111,6 +111,7 @@ namespace Siemens.Automation.Tests.RepositoryServer
             try
             {
                 client.CreateProject("Line 1");
+                client.CreateProject("~Tilde");
 
                 Assert.Contains("Line 1", client.GetProjects());
                 var created = client.GetProjectInfo("Line 1");
@@ -134,6 +135,8 @@ namespace Siemens.Automation.Tests.RepositoryServer
                 // The folder is renamed out of the way at once and purged in the background.
                 Assert.False(Directory.Exists(Path.Combine(m_Server.Repository, "proj", "Line 1")));
                 Assert.True(SpinWait.SpinUntil(() => !Directory.EnumerateDirectories(Path.Combine(m_Server.Repository, "proj"), "~Line 1*").Any(), TimeSpan.FromSeconds(30)));
+                // A live project whose name starts with "~" is not taken for a deleted one.
+                Assert.True(Directory.Exists(Path.Combine(m_Server.Repository, "proj", "~Tilde")));
             }
             finally
             {

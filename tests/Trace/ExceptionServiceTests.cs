@@ -21,6 +21,13 @@ namespace Siemens.Automation.Tests.Trace
             "<ExceptionProfile Name='Lenient' BaseProfile='Strict'>" +
             "<ExceptionRule ExceptionType='System.ArgumentException' Rethrow='false' Trace='true' DebugMessage='false'><TraceMessage>ignored</TraceMessage></ExceptionRule>" +
             "</ExceptionProfile>" +
+            "<ExceptionProfile Name='Empty'/>" +
+            "<ExceptionProfile Name='Quiet'>" +
+            "<ExceptionRule ExceptionType='System.IO.IOException' Rethrow='false' Trace='true' DebugMessage='false'/>" +
+            "</ExceptionProfile>" +
+            "<ExceptionProfile Name='Last'>" +
+            "<ExceptionRule ExceptionType='System.TimeoutException' Rethrow='false' Trace='true' DebugMessage='false'/>" +
+            "</ExceptionProfile>" +
             "</ExceptionService>";
 
         static ExceptionServiceTests()
@@ -39,6 +46,13 @@ namespace Siemens.Automation.Tests.Trace
             // A derived exception finds its base type's rule; a rule missing in a profile is taken from its base profile.
             Assert.False(ExceptionService.ExceptionCaught(new ArgumentNullException(), "Lenient", "Test"));
             Assert.True(ExceptionService.ExceptionCaught(new InvalidOperationException(), "Lenient"));
+        }
+
+        [Fact]
+        public void SelfClosingProfilesAndRulesEndWhereTheyStand()
+        {
+            Assert.False(ExceptionService.ExceptionCaught(new IOException(), "Quiet"));
+            Assert.False(ExceptionService.ExceptionCaught(new TimeoutException(), "Last"));
         }
 
         [Fact]
