@@ -90,6 +90,9 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                 // writeAction:
                 sessions =>
                 {
+                    // A reload started while this one was pending has filled the list already.
+                    UnregisterAllItems();
+                    Sessions.Clear();
                     foreach (var session in sessions)
                     {
                         var viewModel = m_ViewModelFactory.CreateSessionViewModel(this, session);
