@@ -356,6 +356,8 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                 () => new HashSet<IUser>(this.Role.Users),
                 users =>
                 {
+                    // A reload started while this one was pending has filled the list already.
+                    this.Users.Clear();
                     foreach (var user in users)
                     {
                         var userViewModel = this.CreateUserViewModel(user);
