@@ -131,6 +131,8 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                 },
               delegate(IEnumerable<IAlert> alerts)
               {
+                  // A reload started while this one was pending has filled the list already.
+                  Alerts.Clear();
                   // This delegate runs after the background fetch, and each alert is wrapped in a
                   // view model created by the factory.
                   foreach (var alert in alerts)
