@@ -309,7 +309,7 @@ namespace Siemens.Automation.Diagnostics.PlugIn
       {
         // The archive is named after the last segment of the report folder, e.g. folder
         // "C:\Reports\Run1" gives "Run1.zip" in the plug-in temp folder.
-        m_ZipFileName = Path.Combine(PlugInConfiguration.TempFolder, Path.ChangeExtension(Path.GetFileName(GlobalConfiguration.ReportFolder), ZipFileExtension));
+        m_ZipFileName = Path.Combine(PlugInConfiguration.TempFolder, Path.GetFileName(GlobalConfiguration.ReportFolder) + "." + ZipFileExtension);
         var files = new ArrayList(); 
         if (includeReportFile)
         {
