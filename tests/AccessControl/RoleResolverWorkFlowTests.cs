@@ -7,7 +7,7 @@ using static Siemens.Automation.Tests.AccessControl.Accounts;
 namespace Siemens.Automation.Tests.AccessControl
 {
     /// <summary>
-    /// Job 7: the role resolver the repository and project servers bind resolves a caller's
+    /// The role resolver the repository and project servers bind resolves a caller's
     /// identity through the access-control server: the higher of its server and project role, and
     /// the highest role of its groups where it has none of its own. The caller is root, which the
     /// identity stand-in puts into the Administrators group.

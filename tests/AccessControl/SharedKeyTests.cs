@@ -7,7 +7,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.AccessControl
 {
     /// <summary>
-    /// Job 6: the client handshake of SharedKeyValidator. The client protects the secure data the
+    /// The client handshake of SharedKeyValidator. The client protects the secure data the
     /// server gives with the data protector of the access-control assembly (the DPAPI stand-in
     /// under Mono) and the server accepts it; the protected form of another key is refused.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.AccessControl
 {
     /// <summary>
-    /// Job 1: the access-control server acknowledges its start once it listens, ends when its
+    /// The access-control server acknowledges its start once it listens, ends when its
     /// parent releases the lifetime mutex, and refuses bad arguments with exit code 1 and the usage.
     /// </summary>
     public class StartStopTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 10: the project database exported and imported in chunks (V30). Job 11: the users and
+    /// The project database exported and imported in chunks (V30). The users and
     /// roles of the project through the security contract, with the identity stand-in: roles are
     /// the access rules on the project folder, and the caller is the account the server runs under.
     /// </summary>

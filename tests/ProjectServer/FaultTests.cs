@@ -7,7 +7,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 12: a request with wrong arguments reaches the client as the typed fault its contract
+    /// A request with wrong arguments reaches the client as the typed fault its contract
     /// declares, through the project server's error handler, in every contract version.
     /// </summary>
     public class FaultTests : IClassFixture<ProjectServerFixture>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 7: the history entry and the change data of each revision.
+    /// The history entry and the change data of each revision.
     /// </summary>
     public class HistoryTests : IClassFixture<ProjectServerFixture>
     {

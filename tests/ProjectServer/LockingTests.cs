@@ -7,7 +7,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 6: the project lock, object locks and their conditions, the lock journal sync and the
+    /// The project lock, object locks and their conditions, the lock journal sync and the
     /// project state.
     /// </summary>
     public class LockingTests : IClassFixture<ProjectServerFixture>

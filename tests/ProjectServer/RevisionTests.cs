@@ -8,7 +8,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 5: the stored revisions (list, retain and release, delete) and the revision notes.
+    /// The stored revisions (list, retain and release, delete) and the revision notes.
     /// </summary>
     public class RevisionTests : IClassFixture<ProjectServerFixture>
     {

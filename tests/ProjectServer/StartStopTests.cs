@@ -6,7 +6,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 1: the project server acknowledges its start once its endpoints answer, ends when its
+    /// The project server acknowledges its start once its endpoints answer, ends when its
     /// parent releases the lifetime mutex, and ends by itself after a time without keep-alive calls.
     /// </summary>
     public class StartStopTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ProjectServer
 {
     /// <summary>
-    /// Job 2: the workspaces of a project, through the V30 contract.
+    /// The workspaces of a project, through the V30 contract.
     /// </summary>
     public class WorkspaceTests : IClassFixture<ProjectServerFixture>
     {

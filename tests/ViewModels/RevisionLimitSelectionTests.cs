@@ -5,7 +5,7 @@ using Xunit;
 namespace Siemens.Automation.Tests.ViewModels
 {
     /// <summary>
-    /// Issue 12, job 10: the server configuration's revision-limit selection (027).
+    /// The server configuration's revision-limit selection (027).
     /// </summary>
     public class RevisionLimitSelectionTests
     {
