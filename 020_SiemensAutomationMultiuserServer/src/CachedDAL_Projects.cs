@@ -51,8 +51,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
             try
             {
-                var queryBuffer = m_QueryProvider.GetProjectsQuery(states);
-                QueryExecuter.ExecuteReader(queryBuffer, (projectDataReader) =>
+                var query = m_QueryProvider.GetProjectsQuery(states);
+                QueryExecuter.ExecuteReader(query, (projectDataReader) =>
                 {
                     projectList.Add(projectDataReader.GetString(0));
                 });
@@ -108,8 +108,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 int result = 0;
 
-                var queryPlanBuffer = m_QueryProvider.UpdateProjectQuery(projectName, jsonData);
-                result = QueryExecuter.ExecuteNonQuery(queryPlanBuffer);
+                var query = m_QueryProvider.UpdateProjectQuery(projectName, jsonData);
+                result = QueryExecuter.ExecuteNonQuery(query);
                 return result;
             }
             finally
@@ -135,8 +135,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 int dbAcessResult = 0;
 
-                var queryPlanBuffer = m_QueryProvider.DeleteProjectQuery(projectName);
-                dbAcessResult = QueryExecuter.ExecuteNonQuery(queryPlanBuffer);
+                var query = m_QueryProvider.DeleteProjectQuery(projectName);
+                dbAcessResult = QueryExecuter.ExecuteNonQuery(query);
 
                 return dbAcessResult;
             }
@@ -229,8 +229,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 int result = 0;
 
-                var queryPlanBuffer = m_QueryProvider.UpdateProjectContractVersionQuery(projectName, projectVersion);
-                result = QueryExecuter.ExecuteNonQuery(queryPlanBuffer);
+                var query = m_QueryProvider.UpdateProjectContractVersionQuery(projectName, projectVersion);
+                result = QueryExecuter.ExecuteNonQuery(query);
                 return result;
             }
             finally
@@ -403,8 +403,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         protected override void CreateTable()
         {
-            var queryPlanBuffer = m_QueryProvider.CreateTableQuery();
-            QueryExecuter.ExecuteNonQuery(queryPlanBuffer);
+            var query = m_QueryProvider.CreateTableQuery();
+            QueryExecuter.ExecuteNonQuery(query);
         }
 
         #endregion Database Helper Methods

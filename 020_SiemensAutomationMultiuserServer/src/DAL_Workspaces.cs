@@ -144,8 +144,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         }
         protected override void CreateTable()
         {
-            var queryPlanBuffer = m_WorkspaceQueryProvider.CreateWorkspaceTableQuery();
-            QueryExecuter.ExecuteNonQuery(queryPlanBuffer);
+            var query = m_WorkspaceQueryProvider.CreateWorkspaceTableQuery();
+            QueryExecuter.ExecuteNonQuery(query);
         }
 
         private bool TryGetWorkspaceId(out int workspaceId)
