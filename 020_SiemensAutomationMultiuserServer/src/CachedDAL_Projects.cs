@@ -106,11 +106,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
             try
             {
-                int result = 0;
-
                 var query = m_QueryProvider.UpdateProjectQuery(projectName, jsonData);
-                result = QueryExecuter.ExecuteNonQuery(query);
-                return result;
+                return QueryExecuter.ExecuteNonQuery(query);
             }
             finally
             {
@@ -133,12 +130,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
             try
             {
-                int dbAcessResult = 0;
-
                 var query = m_QueryProvider.DeleteProjectQuery(projectName);
-                dbAcessResult = QueryExecuter.ExecuteNonQuery(query);
-
-                return dbAcessResult;
+                return QueryExecuter.ExecuteNonQuery(query);
             }
             finally
             {
@@ -182,12 +175,9 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
                 try
                 {
-                    int queryResult;
-
                     var query = m_QueryProvider.CreateProjectQuery(projectName, json);
-                    queryResult = QueryExecuter.ExecuteNonQuery(query);
 
-                    return queryResult != 0;
+                    return QueryExecuter.ExecuteNonQuery(query) != 0;
                 }
                 finally
                 {
@@ -227,11 +217,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
             try
             {
-                int result = 0;
-
                 var query = m_QueryProvider.UpdateProjectContractVersionQuery(projectName, projectVersion);
-                result = QueryExecuter.ExecuteNonQuery(query);
-                return result;
+                return QueryExecuter.ExecuteNonQuery(query);
             }
             finally
             {
