@@ -11,7 +11,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         /// </summary>
         Query IAccessControlQueryProvider.CreateTablesQuery()
         {
-            var query = new Query() 
+            return new Query() 
             {
                 Sql = @"
 
@@ -56,54 +56,49 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 );
             "
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetAllRolesQuery()
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT RoleName FROM Role ORDER By RoleId DESC"
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetRoleIdQuery(string roleName)
         {
-            var query = new Query() 
+            return new Query() 
             {
                 Sql = "SELECT RoleId FROM Role WHERE RoleName = @RoleName",
                 Parameters = {
                     new QueryParameter() { Name = "RoleName", Value = roleName }
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetUserTypesQuery()
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT UserTypeName FROM UserType"
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetUserTypeIdQuery(string userTypeName)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT UserTypeId FROM UserType WHERE UserTypeName = @UserTypeName",
                 Parameters = {
                     new QueryParameter() { Name = "UserTypeName", Value = userTypeName }
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.AddProjectUserToRoleQuery(string projectId, string uniqueId, string userName, int roleId, int userTypeId)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "INSERT INTO ProjectUser (ProjectId, UniqueId, UserName, RoleId, UserTypeId) VALUES (@ProjectId, @UniqueId, @UserName, @RoleId, @UserTypeId)",
                 Parameters = {
@@ -114,21 +109,19 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                     new QueryParameter() { Name = "UserTypeId", Value = userTypeId}
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetProjectUsersQuery()
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT * FROM ProjectUser"
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetProjectRolesForUserQuery(string projectId, string userName)
         {
-            var query = new Query() 
+            return new Query() 
             {
                 Sql = "SELECT RoleName FROM ProjectUser JOIN Role ON Role.RoleId = ProjectUser.RoleId WHERE ProjectId = @ProjectId AND UserName = @UserName",
                 Parameters = {
@@ -136,12 +129,11 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                     new QueryParameter() { Name = "UserName", Value = userName}
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetProjectRoleForUserIdQuery(string projectId, string uniqueId)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT RoleName FROM ProjectUser JOIN Role ON Role.RoleId = ProjectUser.RoleId WHERE ProjectId = @ProjectId AND UniqueId = @UniqueId",
                 Parameters = {
@@ -149,12 +141,11 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                     new QueryParameter() { Name = "UniqueId", Value = uniqueId}                                          
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetProjectUsersInRoleQuery(string projectId, string roleName)
         {
-            var query = new Query() 
+            return new Query() 
             {
                 Sql = "SELECT UserName FROM ProjectUser JOIN Role ON Role.RoleId = ProjectUser.RoleId WHERE ProjectId = @ProjectId AND RoleName = @RoleName",
                 Parameters = {
@@ -162,12 +153,11 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                     new QueryParameter() { Name = "RoleName", Value = roleName}
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.RemoveProjectUserFromRoleQuery(string projectId, string uniqueId, int roleId)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "DELETE FROM ProjectUser WHERE UniqueId = @UniqueId AND RoleId = @RoleId AND ProjectId = @ProjectId ",
                 Parameters =
@@ -177,12 +167,11 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                         new QueryParameter() { Name = "RoleId", Value = roleId},
                     }   
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.AddUserToRoleQuery(string uniqueId, string userName, int userTypeId, int roleId)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "INSERT INTO ServerUser (UniqueId, UserName, UserTypeId, RoleId) VALUES (@UniqueId, @UserName, @UserTypeId, @RoleId)",
                 Parameters = {
@@ -192,28 +181,25 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                     new QueryParameter() { Name = "UserTypeId", Value = userTypeId}
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetServerUsersQuery()
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT * FROM ServerUser"
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetRoleForUserQuery(string uniqueId)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT RoleName FROM ServerUser JOIN Role ON Role.RoleId = ServerUser.RoleId WHERE UniqueId = @UniqueId",
                 Parameters = {
                     new QueryParameter() { Name = "UniqueId", Value = uniqueId }
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetRoleForGroupsQuery(IEnumerable<string> groupSids)
@@ -249,49 +235,45 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         {
             // The join with UserType only filters. Ids 2 and 3 are the two group types seeded in
             // CreateTablesQuery.
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT UserName, RoleId FROM ServerUser JOIN UserType ON UserType.UserTypeId = ServerUser.UserTypeId WHERE ServerUser.UserTypeId IN (2, 3)"
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetGroupsAtProjectQuery()
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT UserName, RoleId FROM ProjectUser JOIN UserType ON UserType.UserTypeId = ProjectUser.UserTypeId WHERE ProjectUser.UserTypeId IN (2, 3)"
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetRoleForUserNameQuery(string userName)
         {
-            var query = new Query() 
+            return new Query() 
             {
                 Sql = "SELECT RoleName FROM ServerUser JOIN Role ON Role.RoleId = ServerUser.RoleId WHERE UserName = @UserName",
                 Parameters = {
                     new QueryParameter() { Name = "UserName", Value = userName }
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.GetUsersInRoleQuery(string roleName)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "SELECT UserName FROM ServerUser JOIN Role ON Role.RoleId = ServerUser.RoleId WHERE RoleName = @RoleName",
                 Parameters = {
                     new QueryParameter() { Name = "RoleName", Value = roleName }
                 }
             };
-            return query;
         }
 
         Query IAccessControlQueryProvider.RemoveUserFromRoleQuery(string uniqueId, int roleId)
         {
-            var query = new Query()
+            return new Query()
             {
                 Sql = "DELETE FROM ServerUser WHERE UniqueId = @UniqueId AND RoleId = @RoleId",
                 Parameters =
@@ -300,7 +282,6 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                         new QueryParameter() { Name = "RoleId", Value = roleId}
                     }   
             };
-            return query;
         }
 
         private static string GetUniqueIdParameterNames(IList<string> uniqueIds)
