@@ -123,15 +123,13 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
             // LastSyncPosition is one past the last returned record.
             // Example: records 10..15 give 16.
-            var customdataPage = new CustomdataPage
+            return new CustomdataPage
             {
                 Succeeded = true,
                 HasMore = records.Length > MaxAllowedPageSize,
                 LastSyncPosition = returnedRecords.Length == 0 ? currentId : returnedRecords.Last().Id + 1,
                 Records = returnedRecords
             };
-            
-            return customdataPage;
         }
 
         CustomdataPage GetLatestCustomdataPage()

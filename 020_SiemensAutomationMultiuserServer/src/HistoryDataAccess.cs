@@ -399,19 +399,17 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
         #region Private functions
         private HistoryRecord ReadHistoryRecord(IDataReader reader)
         {
-            var record = new HistoryRecord()
+            return new HistoryRecord()
             {
                 WorkspaceId = Convert.ToInt32(reader["WorkspaceId"]),
                 CustomData = ReadString(reader, "CustomData"),
                 Revision = Convert.ToInt32(reader["Revision"])
             };
-
-            return record;
         }
 
         private ChangeDataRecord ReadChangeDataRecord(IDataReader reader)
         {
-            var record = new ChangeDataRecord()
+            return new ChangeDataRecord()
             {
                 ChangeId = Convert.ToInt64(reader["ChangeId"]),
                 ObjectId = ReadGuid(reader),
@@ -419,13 +417,11 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 ObjectName = ReadString(reader, "ObjectName"),
                 ObjectType = ReadString(reader, "ObjectType")
             };
-
-            return record;
         }
 
         private RevisionNoteRecord ReadRevisionNoteRecord(IDataReader reader)
         {
-            var record = new RevisionNoteRecord()
+            return new RevisionNoteRecord()
             {
                 NoteId = Convert.ToInt32(reader["NoteId"]),
                 Revision = Convert.ToInt32(reader["Revision"]),
@@ -433,8 +429,6 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 CreationDateUtc = ReadDateTime(reader, "CreationDate"),
                 Text = ReadString(reader, "Text")
             };
-
-            return record;
         }
 
         private Guid ReadGuid(IDataReader reader)

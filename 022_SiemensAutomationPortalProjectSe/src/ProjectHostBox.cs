@@ -21,8 +21,7 @@ namespace Siemens.Automation.Portal.Project.Server
         {
             // The host path is per project, so each project gets its own service address on the
             // configured port and binding.
-            HostConfig ret = new HostConfig(options.BindingType, options.PortNumber, PathProvider.GetProjectHostPath(options.ProjectName), GetEndpoints(contractConfiguration).ToArray(), options.EnableDebugLog);
-            return ret;
+            return new HostConfig(options.BindingType, options.PortNumber, PathProvider.GetProjectHostPath(options.ProjectName), GetEndpoints(contractConfiguration).ToArray(), options.EnableDebugLog);
         }
 
         /// <summary>

@@ -780,11 +780,10 @@ namespace Siemens.Automation.Portal.Project.Server.UploadDownload.RevisionManage
         public string[] GetRevisions(string projectRoot)
         {
             DirectoryInfo info = new DirectoryInfo(projectRoot);
-            var result = info.GetDirectories()
+            return info.GetDirectories()
                   .Select(dir => dir.Name)
                   .OrderByDescending(dir => dir, this.m_RevisionNameComparer)
                   .ToArray();
-            return result;
         }
 
         public long GetRevisionSize(string name)
