@@ -279,7 +279,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 // SQLite result code 19 is SQLITE_CONSTRAINT, raised for example by a duplicate
                 // (ProjectId, UniqueId) key. Here the SQLite message is not passed on.
-                if (e.ErrorCode == 19)
+                if (e.ErrorCode == (int)ExceptionErrorCodes.UniqueConstraint)
                 {
                     throw new DatabaseConstraintException();
                 }
@@ -442,7 +442,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 // Result code 19 covers a duplicate UniqueId primary key and, when foreign keys
                 // are enforced, an unknown role or type id.
-                if (e.ErrorCode == 19)
+                if (e.ErrorCode == (int)ExceptionErrorCodes.UniqueConstraint)
                 {
                     throw new DatabaseConstraintException(e.Message);
                 }

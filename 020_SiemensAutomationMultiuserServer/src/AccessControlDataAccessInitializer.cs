@@ -43,7 +43,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             {
                 // Role id 3 is Manager in the seeded Role table. The user type comes from the account
                 // name.
-                var user = new UserEntity(defaultUser.Sid.ToString(), 3, defaultUser.Name, (int) UserTypeResolver.ResolveUserType(defaultUser.Name), string.Empty, null);
+                var user = new UserEntity(defaultUser.Sid.ToString(), (int)Role.Manager, defaultUser.Name, (int) UserTypeResolver.ResolveUserType(defaultUser.Name), string.Empty, null);
                 defaultUsers.Add(user);
             }
 

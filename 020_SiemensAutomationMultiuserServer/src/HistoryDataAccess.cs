@@ -472,7 +472,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             byte[][] data = guids.Distinct().Select(g => g.ToByteArray()).ToArray();
 
             var guidIds = new Dictionary<Guid, long>();
-            foreach (ArraySegment<byte[]> guidsSegment in data.SplitIntoSegments(999))
+            foreach (ArraySegment<byte[]> guidsSegment in data.SplitIntoSegments(SQLiteLimits.MaximumQueryParameterCount))
             {
                 Query query = CreateAndGetGuidsQuery(guidsSegment);
                 queryExectuor.ExecuteReader(query, reader =>
@@ -495,7 +495,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             string[] data = strings.Where(str => str != null).Distinct().ToArray();
 
             var stringIds = new Dictionary<string, long>();
-            foreach (ArraySegment<string> stringSegment in data.SplitIntoSegments(999))
+            foreach (ArraySegment<string> stringSegment in data.SplitIntoSegments(SQLiteLimits.MaximumQueryParameterCount))
             {
                 Query query = CreateAndGetStringsQuery(stringSegment);
                 queryExecutor.ExecuteReader(query, reader =>

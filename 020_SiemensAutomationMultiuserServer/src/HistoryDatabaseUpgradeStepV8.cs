@@ -62,7 +62,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
              * without tweaking the value of SQLITE_MAX_VARIABLE_NUMBER at compile time.
              * See https://www.sqlite.org/limits.html (item 9: Maximum Number Of Host Parameters In A Single SQL Statement)
              */
-            const int maxQueryParameters = 999;
+            const int maxQueryParameters = SQLiteLimits.MaximumQueryParameterCount;
 
             var allGuidIds = new Dictionary<Guid, long>();
 
