@@ -528,7 +528,7 @@ namespace Siemens.Automation.Portal.Project.Server.Locking
                         IsUpToDate = IsUpToDate(workspaceRevision, info.Revision),
                         IsHeldByThis = info.Contains(workspaceId),
                         IsHeldByOthers = info.CanLock(workspaceId) == false,
-                        Workspaces = (long)info
+                        Workspaces = info
                     };
                 }
             }

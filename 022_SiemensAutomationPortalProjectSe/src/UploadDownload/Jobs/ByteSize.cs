@@ -31,11 +31,11 @@ internal struct ByteSize(long numberOfBytes)
     {
         // Thresholds are binary: 1073741824 is 1024³ and 1048576 is 1024². Sizes up to 1 MB print
         // as KB, so 512 bytes prints as "0.50 KB".
-        if ((double)NumberOfBytes > 1073741824)
+        if (NumberOfBytes > 1073741824)
         {
             return $"{(NumberOfBytes / 1073741824.0):F} GB";
         }
-        if ((double)NumberOfBytes > 1048576)
+        if (NumberOfBytes > 1048576)
         {
             return $"{(NumberOfBytes / 1048576.0):F} MB";
         }

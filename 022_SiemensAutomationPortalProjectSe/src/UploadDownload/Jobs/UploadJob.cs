@@ -46,14 +46,14 @@ internal sealed class UploadJob : IDeltaJob
             {
                 // This is the number of bytes consumed since the previous entry, attributed to
                 // this entry.
-                ByteSize currentSize = (ByteSize)(m_Stream.Position - streamPositionBefore);
+                ByteSize currentSize = m_Stream.Position - streamPositionBefore;
                 if (IsLogRelevant(currentResults.Action))
                 {
                     m_Log.Debug($"Uploading: {currentResults.Action} {currentResults.RelativePath} ({currentSize})");
                 }
 
                 streamPositionBefore = m_Stream.Position;
-                totalSize = (ByteSize)(totalSize + currentSize);
+                totalSize = totalSize + currentSize;
             }
             stopwatch.Stop();
             TimeSpan elapsed = stopwatch.Elapsed;
