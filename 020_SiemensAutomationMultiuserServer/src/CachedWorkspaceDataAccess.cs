@@ -74,9 +74,9 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 m_Inner.UpdatePath(workspaceId, machineName, localPath);
                 // Changes the cached object in place, so callers already holding this record see
                 // the new path.
-                var r = m_Cache[workspaceId];
-                r.LocalPath = localPath;
-                r.MachineName = machineName;
+                var record = m_Cache[workspaceId];
+                record.LocalPath = localPath;
+                record.MachineName = machineName;
             }
             finally
             {

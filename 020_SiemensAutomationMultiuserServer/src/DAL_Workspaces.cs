@@ -185,24 +185,24 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
             return workspaces;
         }
 
-        private WorkspaceRecordV15 RowToWorkspaceRecord(System.Data.IDataReader projectDataReader)
+        private WorkspaceRecordV15 RowToWorkspaceRecord(System.Data.IDataReader workspaceDataReader)
         {
             var changeTicket = Guid.Empty;
-            var workspaceId = Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.WorkspaceId)]);
-            var machineName = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.MachineName)] != null ? projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.MachineName)].ToString() : string.Empty;
-            var localPath = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.LocalPath)] != null ? projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.LocalPath)].ToString() : string.Empty;
-            var customData = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.CustomData)] != null ? projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.CustomData)].ToString() : string.Empty;
+            var workspaceId = Convert.ToInt32(workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.WorkspaceId)]);
+            var machineName = workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.MachineName)] != null ? workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.MachineName)].ToString() : string.Empty;
+            var localPath = workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.LocalPath)] != null ? workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.LocalPath)].ToString() : string.Empty;
+            var customData = workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.CustomData)] != null ? workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.CustomData)].ToString() : string.Empty;
             // GetOrdinal throws on an unknown column rather than returning -1, so the ticket
             // column must be present.
-            var changeTicketOrdinal = projectDataReader.GetOrdinal(m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.CustomDataTicket));
+            var changeTicketOrdinal = workspaceDataReader.GetOrdinal(m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.CustomDataTicket));
             if (changeTicketOrdinal >= 0)
             {
-                changeTicket = projectDataReader.GetGuid(changeTicketOrdinal);
+                changeTicket = workspaceDataReader.GetGuid(changeTicketOrdinal);
             }
             // A default of 1 applies only when the reader returns null or a database null, and
             // that check is repeated for each column.
-            var revision = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)] != null && !Convert.IsDBNull(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) ? Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) : DefaultRevisionNumber;
-            var previousRevision = projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)] != null && !Convert.IsDBNull(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) ? Convert.ToInt32(projectDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) : DefaultRevisionNumber;
+            var revision = workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)] != null && !Convert.IsDBNull(workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) ? Convert.ToInt32(workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.Revision)]) : DefaultRevisionNumber;
+            var previousRevision = workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)] != null && !Convert.IsDBNull(workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) ? Convert.ToInt32(workspaceDataReader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.PreviousRevision)]) : DefaultRevisionNumber;
 
             return new WorkspaceRecordV15
             {

@@ -193,8 +193,8 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         public Query VerifyStateQuery(string projectName, ProjectState[] permitedStates)
         {
-            var query = m_VerifyStateSql;
-            var parameter = new Query();
+            var verifyStateSql = m_VerifyStateSql;
+            var query = new Query();
             var queryState = string.Empty;
 
             for (int i = 0; i < permitedStates.Length; i++)
@@ -211,7 +211,7 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 }
 
                 queryState += GetColumnName(ProjectColumn.State) + " = @" + GetColumnName(ProjectColumn.State) + i;
-                parameter.Parameters.Add(new QueryParameter()
+                query.Parameters.Add(new QueryParameter()
                 {
                     Name = GetColumnName(ProjectColumn.State) + i,
                     Value = (int)state
@@ -224,14 +224,14 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
                 queryState += " ) ";
             }
 
-            parameter.Sql = string.Format(query, queryState);
-            parameter.Parameters.Add(new QueryParameter()
+            query.Sql = string.Format(verifyStateSql, queryState);
+            query.Parameters.Add(new QueryParameter()
             {
                 Name = GetColumnName(ProjectColumn.ProjectName),
                 Value = projectName
             });
 
-            return parameter;
+            return query;
         }
 
         /// <summary>
