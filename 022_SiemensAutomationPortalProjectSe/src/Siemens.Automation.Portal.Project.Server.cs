@@ -123,16 +123,16 @@ namespace Siemens.Automation.Portal.Project.Server
 
         private void AcknowledgeStared()
         {
-            var workerEventHandle = this.m_Options.AcknowledgeEventName;
-            if (string.IsNullOrEmpty(workerEventHandle))
+            var acknowledgeEventName = this.m_Options.AcknowledgeEventName;
+            if (string.IsNullOrEmpty(acknowledgeEventName))
             {
                 return;
             }
 
             EventWaitHandle eventWaitHandle;
-            if (!CrossProcessEvent.TryOpenExisting(workerEventHandle, out eventWaitHandle))
+            if (!CrossProcessEvent.TryOpenExisting(acknowledgeEventName, out eventWaitHandle))
             {
-                this.Log.Error($"Unable to acknowledge start. Event handle [{workerEventHandle}] cannot be opened.");
+                this.Log.Error($"Unable to acknowledge start. Event handle [{acknowledgeEventName}] cannot be opened.");
                 return;
             }
 
@@ -879,9 +879,9 @@ namespace Siemens.Automation.Portal.Project.Server.UploadDownload.RevisionManage
 
             if (name.Contains('.'))
             {
-                var sep = name.Split('.');
-                revision = int.Parse(sep[0]);
-                version = int.Parse(sep[1]);
+                var parts = name.Split('.');
+                revision = int.Parse(parts[0]);
+                version = int.Parse(parts[1]);
             }
             else
             {
