@@ -7,24 +7,24 @@ namespace Siemens.Automation.Portal.Project.Server.ExportImport
 {
     internal class ExportDbDeltaJobs
     {
-        private readonly ConcurrentDictionary<string, DatabaseDelataJob> m_JObs;
+        private readonly ConcurrentDictionary<string, DatabaseDelataJob> m_Jobs;
         private readonly object m_SyncObject = new object();
 
         public ExportDbDeltaJobs()
         {
-            m_JObs = new ConcurrentDictionary<string, DatabaseDelataJob>();
+            m_Jobs = new ConcurrentDictionary<string, DatabaseDelataJob>();
         }
 
         public void AddSession(string projectName, DatabaseDelataJob session, int numberOfMaxConcurrentJob)
         {
             lock (m_SyncObject)
             {
-                if (m_JObs.Count == numberOfMaxConcurrentJob)
+                if (m_Jobs.Count == numberOfMaxConcurrentJob)
                 {
                     throw new OperationLimitReachedException(numberOfMaxConcurrentJob);
                 }
 
-                if (!m_JObs.TryAdd(projectName, session))
+                if (!m_Jobs.TryAdd(projectName, session))
                 {
                     throw new DuplicateSessionException(string.Format("The Project{0} already has a active session.", projectName));
                 }
@@ -34,7 +34,7 @@ namespace Siemens.Automation.Portal.Project.Server.ExportImport
         public DatabaseDelataJob GetSession(string projectName)
         {
             DatabaseDelataJob exportJob;
-            if (!m_JObs.TryGetValue(projectName, out exportJob))
+            if (!m_Jobs.TryGetValue(projectName, out exportJob))
             {
                 throw new SessionNotFoundException(string.Format("Upload or Download Database files of project [{0}] was not found. Session have expired due to timeout.", projectName));
             }
@@ -45,7 +45,7 @@ namespace Siemens.Automation.Portal.Project.Server.ExportImport
         public void RemoveSession(string projectName)
         {
             DatabaseDelataJob exportJob;
-            if (m_JObs.TryRemove(projectName, out exportJob))
+            if (m_Jobs.TryRemove(projectName, out exportJob))
             {
                 exportJob.Job.Dispose();
             }
@@ -54,7 +54,7 @@ namespace Siemens.Automation.Portal.Project.Server.ExportImport
         public void CancelSession(string projectName)
         {
             DatabaseDelataJob exportJob;
-            if (!m_JObs.TryRemove(projectName, out exportJob))
+            if (!m_Jobs.TryRemove(projectName, out exportJob))
             {
                 return;
             }
