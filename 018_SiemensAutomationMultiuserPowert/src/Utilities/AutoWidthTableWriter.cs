@@ -45,7 +45,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities
         {
             // Collect all table cells and columns sizes from the lines first. Then write all
             // cells to the console. This can't be done incrementally.
-            var columnSizes = new Dictionary<int, int>(8);
+            var columnSizes = new Dictionary<int, int>(ColumnCapacity);
             foreach (var line in m_LineBuffer)
             {
                 // Don't use line merging for missing tokens.
@@ -72,7 +72,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities
                         {
                             // A width is capped at 192 only when it grows an existing entry. The
                             // first value seen for a column is stored uncapped.
-                            cellSize = System.Math.Min(cellSize, 192);
+                            cellSize = System.Math.Min(cellSize, ColumnMaxWidth);
                             columnSizes[i] = cellSize;
                         }
                     }
@@ -206,7 +206,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities
 
         private void AddLine()
         {
-            var line = new List<string>(8);
+            var line = new List<string>(ColumnCapacity);
             m_LineBuffer.Add(line);
         }
 
