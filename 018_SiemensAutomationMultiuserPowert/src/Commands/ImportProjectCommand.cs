@@ -149,7 +149,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
         /// </summary>
         private Comment GetComment()
         {
-            var comment = new Comment
+            return new Comment
             {
                 UserName = Environment.UserName,
                 DateTime = TimeZone.CurrentTimeZone.ToLocalTime(DateTime.UtcNow),
@@ -159,8 +159,6 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
                 Text = m_DefaultText,
                 ComputerName = Environment.MachineName
             };
-
-            return comment;
         }
 
         private void ValidateLocalPath()

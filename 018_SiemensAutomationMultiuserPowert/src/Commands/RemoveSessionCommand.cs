@@ -67,8 +67,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
             var serverAddress = new ServerAddress(new Uri(ServerArgument.ServerUri));
             var projectAddress = new ProjectAddress(m_ProjectArgument.ProjectName, serverAddress);
             // Value is safe here only because Validate has already read it.
-            var workspaceAddress = new WorkspaceAddress(m_SessionId.Value, projectAddress);
-            return workspaceAddress;
+            return new WorkspaceAddress(m_SessionId.Value, projectAddress);
         }
 
         private bool DeleteWorkspace(WorkspaceAddress workspace)

@@ -212,8 +212,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities
 
         private List<string> GetCurrentLine()
         {
-            var line = m_LineBuffer[m_LineBuffer.Count - 1];
-            return line;
+            return m_LineBuffer[m_LineBuffer.Count - 1];
         } 
 
         #endregion
