@@ -6,7 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Resources;
 using System.Threading;
 using Siemens.Automation.Multiuser.Communication;
@@ -172,7 +171,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
 
         protected void ExportProject(string projectPath, string projectName) 
         {
-            var serverAddress = new ServerAddress(new Uri(ServerArgument.ServerUri), (NetworkCredential)null);
+            var serverAddress = new ServerAddress(new Uri(ServerArgument.ServerUri), null);
             var projectAddress = new ProjectAddress(projectName, serverAddress);
             var workspaceAddress = new WorkspaceAddress(0, projectAddress);
             var fullPath = CreateDirectoryIfNotExists(projectPath);
