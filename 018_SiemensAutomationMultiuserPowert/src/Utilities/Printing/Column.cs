@@ -43,10 +43,10 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing
 
         private static string GetTitleText(string columnName)
         {
-            var ti = CultureInfo.CurrentCulture.TextInfo;
+            var textInfo = CultureInfo.CurrentCulture.TextInfo;
             // Puts a space before each capital, so "UserName" becomes "User Name" after Trim.
-            var textInfo = Regex.Replace(columnName, "([A-Z])", " $1").Trim();
-            return ti.ToTitleCase(textInfo);
+            var spacedColumnName = Regex.Replace(columnName, "([A-Z])", " $1").Trim();
+            return textInfo.ToTitleCase(spacedColumnName);
         }
 
         private static int GetSuitableColumnWidth(int allowedMaxWidth, int actualMaxWidth)
