@@ -12,7 +12,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Pagination
         private bool m_IsFirstIterationOfPrinting;
         private int m_ReduntantLineNumber;
         private int m_AvailableRowNumberOnTheDisplay;
-        private int m_SingleRowWidth;
+        private int m_SingleRowHeight;
 
         /// <summary>
         /// rows must not be empty, because First() throws on an empty list. The first row's line
@@ -22,7 +22,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Pagination
         {
             PrepareConsole(rows.Count);
             var row = rows.First();
-            m_SingleRowWidth = row.Count(c => c == '\n') + 1;
+            m_SingleRowHeight = row.Count(c => c == '\n') + 1;
             do
             {
                 // Free space is worked out again before each page, because the cursor position
@@ -79,14 +79,14 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Pagination
 
             // Two lines are kept back for the continue prompt, but only when the remaining rows
             // don't fit. For example, a height of 30 with 50 one-line rows left gives 28 rows.
-            if (writabledisplaySize < m_NumberOfItemsToBePrinted*m_SingleRowWidth)
+            if (writabledisplaySize < m_NumberOfItemsToBePrinted*m_SingleRowHeight)
             {
                 writabledisplaySize -= m_PressAnyKeyOffset;
             }
 
             // Integer division drops a partial multi-line row. For example, 28 lines with 3-line
             // rows gives 9 rows.
-            return writabledisplaySize/m_SingleRowWidth;
+            return writabledisplaySize/m_SingleRowHeight;
         }
 
         private int GetAvailableRowPageWhenCursorHigherThanWindowSize(int windowHeight, int numberOfSkippedLines)
@@ -129,7 +129,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities.Printing.Pagination
             var windowHeight = Console.WindowHeight;
             // These are the lines on the page not filled by rows. They are padded with blank lines
             // so the prompt sits at the bottom.
-            m_ReduntantLineNumber = windowHeight - (m_AvailableRowNumberOnTheDisplay*m_SingleRowWidth);
+            m_ReduntantLineNumber = windowHeight - (m_AvailableRowNumberOnTheDisplay*m_SingleRowHeight);
 
             for (var i = 0; i < m_ReduntantLineNumber - m_PressAnyKeyOffset - offset; i++)
             {
