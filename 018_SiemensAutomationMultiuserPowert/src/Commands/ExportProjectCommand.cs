@@ -174,25 +174,25 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
             var serverAddress = new ServerAddress(new Uri(ServerArgument.ServerUri), null);
             var projectAddress = new ProjectAddress(projectName, serverAddress);
             var workspaceAddress = new WorkspaceAddress(0, projectAddress);
-            var fullPath = CreateDirectoryIfNotExists(projectPath);
+            var directory = CreateDirectoryIfNotExists(projectPath);
             try
             {
                 if (m_Revision != null)
                 {
-                    CommunicationFacade.DownloadRevision(workspaceAddress, fullPath, m_Revision.Value,
+                    CommunicationFacade.DownloadRevision(workspaceAddress, directory, m_Revision.Value,
                         CancellationToken.None,
                         new Progress<string>());
                     string info = CommunicationFacade.GetProjectInfo(projectAddress);
-                    WriteExportInfoToFile(info, fullPath.FullName);
+                    WriteExportInfoToFile(info, directory.FullName);
                     m_OperationSuccess = true;
                 }
                 else
                 {
-                    CommunicationFacade.Download(workspaceAddress, fullPath, CancellationToken.None,
+                    CommunicationFacade.Download(workspaceAddress, directory, CancellationToken.None,
                         new Progress<string>());
 
                     string info = CommunicationFacade.GetProjectInfo(projectAddress);
-                    WriteExportInfoToFile(info, fullPath.FullName);                   
+                    WriteExportInfoToFile(info, directory.FullName);                   
                     m_OperationSuccess = true;
                 }
 
@@ -250,9 +250,9 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
                 }
                 else
                 {
-                    if (Directory.Exists(fullPath.FullName))
+                    if (Directory.Exists(directory.FullName))
                     {
-                        CleanupDirectory(fullPath.FullName);
+                        CleanupDirectory(directory.FullName);
                     }
                 }
             }
