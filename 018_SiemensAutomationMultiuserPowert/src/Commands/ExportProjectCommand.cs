@@ -29,7 +29,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
     [DebuggerNonUserCode]
     internal class ExportProjectCommand : TemplateCommand
     {
-        private static bool m_OperationSuccess = false;
+        private static bool s_OperationSuccess = false;
         private static readonly Regex s_SessionFileRegex = new Regex(@".*\.amc\d+", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
         private readonly IProjectArgument m_ProjectArgument;
         private readonly bool m_IsForced;
@@ -184,7 +184,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
                         new Progress<string>());
                     string info = CommunicationFacade.GetProjectInfo(projectAddress);
                     WriteExportInfoToFile(info, directory.FullName);
-                    m_OperationSuccess = true;
+                    s_OperationSuccess = true;
                 }
                 else
                 {
@@ -193,7 +193,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
 
                     string info = CommunicationFacade.GetProjectInfo(projectAddress);
                     WriteExportInfoToFile(info, directory.FullName);                   
-                    m_OperationSuccess = true;
+                    s_OperationSuccess = true;
                 }
 
             }
@@ -243,7 +243,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
             }
             finally
             {
-                if (m_OperationSuccess)
+                if (s_OperationSuccess)
                 {
                     Logger.Info(m_Revision != null ? string.Format(ExportProjectWithRevisionCompleted, projectName, m_Revision.Value, projectPath)
                         : string.Format(ExportProjectCompleted, projectName, projectPath));
