@@ -20,7 +20,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
     /// </summary>
     internal class CommandFactory : ICommandFactory
     {
-        private readonly ICommunicationFacade m_communicationFacade;
+        private readonly ICommunicationFacade m_CommunicationFacade;
         private readonly ILogger              m_Logger;
         private readonly IAppSettings         m_AppSettings;
         private readonly IStyleFactory        m_StyleFactory;
@@ -31,7 +31,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
         /// </summary>
         public CommandFactory(ICommunicationFacade communicationFacade, ILogger logger,IAppSettings appSettings, IStyleFactory styleFactory)
         {
-            m_communicationFacade = communicationFacade;
+            m_CommunicationFacade = communicationFacade;
             this.m_Logger = logger;
             m_AppSettings = appSettings;
             m_StyleFactory = styleFactory;
@@ -49,10 +49,10 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             if (commandOptions.Revision)
             {
                 IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
-                return new ShowProjectRevisionsCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, style);
+                return new ShowProjectRevisionsCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, style);
             }
 
-            return new ShowProjectCommand(m_communicationFacade, m_Logger, serverArgument, style);
+            return new ShowProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, style);
         }
 
         public TemplateCommand Create(RemoveProjectOptions commandOptions)
@@ -60,20 +60,20 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new RemoveProjectCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Force);
+            return new RemoveProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Force);
         }
 
         public TemplateCommand Create(ExportProjectOptions commandOptions)
         {
             // The choice among the three export commands is made in ExportCommandFactory.
-            return ExportCommandFactory.Create(commandOptions, m_communicationFacade, m_Logger);
+            return ExportCommandFactory.Create(commandOptions, m_CommunicationFacade, m_Logger);
         }
 
         public TemplateCommand Create(ImportProjectOptions commandOptions)
         {
             IServerArgument serverArgument = new ServerArgument(commandOptions.ServerUri);
 
-            return new ImportProjectCommand(m_communicationFacade, m_Logger, serverArgument, commandOptions.Path);
+            return new ImportProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, commandOptions.Path);
         }
 
         public TemplateCommand Create(ImportSessionsOptions commandOptions)
@@ -81,7 +81,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new ImportSessionCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Path, commandOptions.Alias);
+            return new ImportSessionCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Path, commandOptions.Alias);
         }
 
         public TemplateCommand Create(ExportSessionsOptions commandOptions)
@@ -89,7 +89,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new ExportSessionsCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Path, commandOptions.SessionId);
+            return new ExportSessionsCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Path, commandOptions.SessionId);
         }
 
         public TemplateCommand Create(CommissioningOptions commandOptions)
@@ -97,7 +97,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new CommissioningCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Mode, commandOptions.CheckForDivergentData);
+            return new CommissioningCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Mode, commandOptions.CheckForDivergentData);
         }
 
         public TemplateCommand Create(ShowSessionOptions commandOptions)
@@ -107,7 +107,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             // ShowSessionFilter is the filter applied to the flattened session rows.
             var              style           = m_StyleFactory.CreateStyle(commandOptions.Style, new ShowSessionFilter(), commandOptions.IsPagination);
 
-            return new ShowSessionCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, style);
+            return new ShowSessionCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, style);
         }
 
         public TemplateCommand Create(RemoveSessionOptions commandOptions)
@@ -115,7 +115,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new RemoveSessionCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.SessionId, commandOptions.Force);
+            return new RemoveSessionCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.SessionId, commandOptions.Force);
         }
 
         public TemplateCommand Create(MoveSessionOptions commandOptions)
@@ -123,7 +123,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new MoveSessionCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.SessionId, commandOptions.Path, commandOptions.Machine, commandOptions.Force);
+            return new MoveSessionCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.SessionId, commandOptions.Path, commandOptions.Machine, commandOptions.Force);
         }
 
         public TemplateCommand Create(AddUserOptions commandOptions)
@@ -134,13 +134,13 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             // role argument is built against the named project.
             if (string.IsNullOrEmpty(commandOptions.ProjectName))
             {
-                IRoleArgument rolArgument = new RoleArgument(commandOptions.Role, serverArgument, m_communicationFacade);
-                return new AddUserForServerCommand(m_communicationFacade, m_Logger, new ConsoleInteraction(), serverArgument, rolArgument, commandOptions.User, commandOptions.Force);
+                IRoleArgument rolArgument = new RoleArgument(commandOptions.Role, serverArgument, m_CommunicationFacade);
+                return new AddUserForServerCommand(m_CommunicationFacade, m_Logger, new ConsoleInteraction(), serverArgument, rolArgument, commandOptions.User, commandOptions.Force);
             }
 
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
-            IRoleArgument    roleArgument    = new RoleArgument(commandOptions.Role, serverArgument, projectArgument, m_communicationFacade);
-            return new AddUserForProjectCommand(m_communicationFacade, m_Logger, new ConsoleInteraction(), serverArgument, projectArgument, roleArgument, commandOptions.User, commandOptions.Force);
+            IRoleArgument    roleArgument    = new RoleArgument(commandOptions.Role, serverArgument, projectArgument, m_CommunicationFacade);
+            return new AddUserForProjectCommand(m_CommunicationFacade, m_Logger, new ConsoleInteraction(), serverArgument, projectArgument, roleArgument, commandOptions.User, commandOptions.Force);
         }
 
         public TemplateCommand Create(ShowUserOptions commandOptions)
@@ -153,12 +153,12 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             // Same rule as for adding users: a null or empty project name selects server scope.
             if (string.IsNullOrEmpty(commandOptions.ProjectName))
             {
-                return new ShowUserForServerCommand(m_communicationFacade, m_Logger, serverArgument, style);
+                return new ShowUserForServerCommand(m_CommunicationFacade, m_Logger, serverArgument, style);
             }
 
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new ShowUserForProjectCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, style);
+            return new ShowUserForProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, style);
         }
 
         public TemplateCommand Create(RemoveUserOptions commandOptions)
@@ -169,11 +169,11 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             // project.
             if (string.IsNullOrEmpty(commandOptions.ProjectName))
             {
-                return new RemoveUserForServerCommand(m_communicationFacade, m_Logger, serverArgument, commandOptions.User, commandOptions.Force);
+                return new RemoveUserForServerCommand(m_CommunicationFacade, m_Logger, serverArgument, commandOptions.User, commandOptions.Force);
             }
             
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
-            return new RemoveUserForProjectCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.User, commandOptions.Force);
+            return new RemoveUserForProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.User, commandOptions.Force);
         }
 
         public TemplateCommand Create(ShowCheckinOptions commandOptions)
@@ -183,7 +183,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             var              style           = m_StyleFactory.CreateStyle(commandOptions.Style, new ShowCheckinHistoryFilter(), commandOptions.IsPagination);
 
             // SessionId is passed to the command as given.
-            return new ShowCheckinHistoryCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, style, commandOptions.SessionId);
+            return new ShowCheckinHistoryCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, style, commandOptions.SessionId);
         }
 
         public TemplateCommand Create(UnlockProjectOptions commandOptions)
@@ -191,7 +191,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument  serverArgument  = new ServerArgument(commandOptions.ServerUri);
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
-            return new UnlockProjectCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Force);
+            return new UnlockProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Force);
         }
 
         public TemplateCommand Create(RollbackProjectOptions commandOptions)
@@ -200,7 +200,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IProjectArgument projectArgument = new ProjectArgument(commandOptions.ProjectName);
 
             // Revision is the rollback target and is passed to the command as given.
-            return new RollbackProjectCommand(m_communicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Revision, commandOptions.Force); 
+            return new RollbackProjectCommand(m_CommunicationFacade, m_Logger, serverArgument, projectArgument, commandOptions.Revision, commandOptions.Force); 
         }
 
         public TemplateCommand Create(ShowCertificateOptions commandOptions)
@@ -209,19 +209,19 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             // settings instead.
             var style = m_StyleFactory.CreateStyle(commandOptions.Style, new NullFilter(), commandOptions.IsPagination);
 
-            return new ShowCertificateCommand(m_communicationFacade, m_Logger, m_AppSettings, style);
+            return new ShowCertificateCommand(m_CommunicationFacade, m_Logger, m_AppSettings, style);
         }
 
         public TemplateCommand Create(RemoveCertificateOptions commandOptions)
         {
             // Certificate removal and confirmation take the raw ServerUri string instead of a
             // ServerArgument.
-            return new RemoveCertificateCommand(m_communicationFacade,m_Logger, m_AppSettings, commandOptions.ServerUri, commandOptions.Force);
+            return new RemoveCertificateCommand(m_CommunicationFacade,m_Logger, m_AppSettings, commandOptions.ServerUri, commandOptions.Force);
         }
 
         public TemplateCommand Create(ConfirmCertificateOptions commandOptions)
         {
-            return new ConfirmCertificateCommand(m_communicationFacade, m_Logger, m_AppSettings, commandOptions.ServerUri, commandOptions.Force);
+            return new ConfirmCertificateCommand(m_CommunicationFacade, m_Logger, m_AppSettings, commandOptions.ServerUri, commandOptions.Force);
         }
 
         public TemplateCommand Create(ShowAlertOptions commandOptions)
@@ -232,7 +232,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             // option is read.
             var style = m_StyleFactory.CreateStyle(ViewStyle.Cascade, new NullFilter(), false);
 
-            return new ShowAlertsCommand(m_communicationFacade, m_Logger, serverArgument, style);
+            return new ShowAlertsCommand(m_CommunicationFacade, m_Logger, serverArgument, style);
         }
 
         public TemplateCommand Create(RemoveAlertOptions commandOptions)
@@ -240,7 +240,7 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands.Factory
             IServerArgument serverArgument = new ServerArgument(commandOptions.ServerUri);
 
             // Only the alert name selects what is removed.
-            return new RemoveAlertCommand(m_communicationFacade, m_Logger, serverArgument, commandOptions.AlertName);
+            return new RemoveAlertCommand(m_CommunicationFacade, m_Logger, serverArgument, commandOptions.AlertName);
         }
     }
 }
