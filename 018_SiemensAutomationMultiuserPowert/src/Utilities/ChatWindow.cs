@@ -70,9 +70,9 @@ namespace Siemens.Automation.Multiuser.Powertools.Utilities
 			foreach (var line in GetLines(text))
 			{
 				var width = Console.WindowWidth;
-				var lineP = right ? line.PadLeft(width) : line.PadRight(width);
+				var paddedLine = right ? line.PadLeft(width) : line.PadRight(width);
 
-				WriteLine(lineP);
+				WriteLine(paddedLine);
 			}
 			WriteLine(string.Empty);
 		}
