@@ -281,10 +281,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                 role = Role.Manager;
                 return true;
             }
-            if ((effectiveRights & (FileSystemRights.ReadData | FileSystemRights.WriteData | FileSystemRights.AppendData | FileSystemRights.ReadExtendedAttributes |
-                                    FileSystemRights.WriteExtendedAttributes | FileSystemRights.ReadAttributes | FileSystemRights.WriteAttributes | FileSystemRights.ReadPermissions)) ==
-                    (FileSystemRights.ReadData | FileSystemRights.WriteData | FileSystemRights.AppendData | FileSystemRights.ReadExtendedAttributes |
-                     FileSystemRights.WriteExtendedAttributes | FileSystemRights.ReadAttributes | FileSystemRights.WriteAttributes | FileSystemRights.ReadPermissions))
+            if ((effectiveRights & s_ContributorMask) == s_ContributorMask)
             {
                 role = Role.Contributor;
                 return true;
