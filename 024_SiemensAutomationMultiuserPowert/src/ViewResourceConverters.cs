@@ -66,8 +66,7 @@ namespace Siemens.Automation.Multiuser.Powertools.GUI.View
                 case ErrorType.FileSystem:
                     // The exception message is appended with no separator, so any spacing must
                     // come from the FileSystemError resource.
-                    var ex = error.Exception;
-                    return ErrorMessages.FileSystemError + ex.Message;
+                    return ErrorMessages.FileSystemError + error.Exception.Message;
                 case ErrorType.RevisionInUse:
                     return ErrorMessages.RevisionInUse;
                 case ErrorType.ServerTooBusy:
