@@ -52,14 +52,14 @@ namespace Siemens.Automation.Multiuser.Communication.Common
             // consistent with SetEquals.
             var ordered = this.m_SupportedVersions.OrderBy(x => x).ToArray();
             // Index 0 always exists because the constructor rejects empty input.
-            var firstEntry = ordered[0];
+            var hashCode = ordered[0];
 
             for (int i = 1; i < ordered.Length; i++)
             {
-                firstEntry ^= ordered[i];
+                hashCode ^= ordered[i];
             }
 
-            return firstEntry;
+            return hashCode;
         }
     }
 }
