@@ -9,7 +9,7 @@ namespace Siemens.Automation.Multiuser.Communication.Common
         private readonly HashSet<int> m_SupportedVersions;
         public IReadOnlyCollection<int> SupportedVersions => this.m_SupportedVersions;
 
-        public static readonly ProjectContractConfiguration Default = new ProjectContractConfiguration(14, 15, 30);
+        public static readonly ProjectContractConfiguration Default = new ProjectContractConfiguration(ProjectContractVersion.V14, ProjectContractVersion.V15, ProjectContractVersion.V30);
         public ProjectContractConfiguration(params int[] supportedContractVersions)
         {
             if (supportedContractVersions == null)
