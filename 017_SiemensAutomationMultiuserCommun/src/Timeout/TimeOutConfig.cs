@@ -95,8 +95,7 @@ namespace Siemens.Automation.Multiuser.Communication.Common.Timeout
         {
             // The file is looked up next to this assembly, not in the process working directory.
             var executionFileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
-            var filename = Path.Combine(executionFileInfo.DirectoryName, s_ConfigFileName);
-            return filename;
+            return Path.Combine(executionFileInfo.DirectoryName, s_ConfigFileName);
         }
 
         #region IEquatable<TimeoutConfig>
