@@ -65,8 +65,7 @@ namespace Siemens.Automation.Multiuser.AccessControl.ServiceContract
             // Port, Scheme and Host are compared.
             // Scheme must be non-null on this instance or the comparison throws; the scheme match
             // is case-sensitive ordinal.
-            bool isEqual = this.Port.Equals(other.Port) && this.Scheme.Equals(other.Scheme) && string.Equals(this.Host, other.Host);
-            return isEqual;
+            return this.Port.Equals(other.Port) && this.Scheme.Equals(other.Scheme) && string.Equals(this.Host, other.Host);
         }
 
         /// <summary>
