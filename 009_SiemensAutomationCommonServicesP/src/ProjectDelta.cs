@@ -36,8 +36,7 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
             var projectItems = this.m_ProjectItemsFactory.GetProjectItems(projectRoot);
             // Handlers return Fingerprint.None for items they do not track; those are dropped so
             // they are never sent to the other side.
-            var fingerprints = projectItems.Select(this.GetFingerprint).Where(fingerprint => !fingerprint.Equals(Fingerprint.None));
-            return fingerprints;
+            return projectItems.Select(this.GetFingerprint).Where(fingerprint => !fingerprint.Equals(Fingerprint.None));
         }
 
         public virtual IEnumerable<DiffCommand> GetDiffs(IEnumerable<Fingerprint> other, string projectRoot)
@@ -48,8 +47,7 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
 
         public virtual IEnumerable<DeltaResult> ApplyDiffs(IEnumerable<DiffCommand> otherDiffs, string projectRoot)
         {
-            var result = this.m_CommandExecutor.Execute(otherDiffs, projectRoot);
-            return result;
+            return this.m_CommandExecutor.Execute(otherDiffs, projectRoot);
         }
 
         /// <summary>
