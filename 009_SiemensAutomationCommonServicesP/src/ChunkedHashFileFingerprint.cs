@@ -157,7 +157,7 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
 
         private int HashesGetHashCode()
         {
-            var prime = 1234;
+            var hashCode = 1234;
 
             foreach (var hash in Hashes)
             {
@@ -167,10 +167,10 @@ namespace Siemens.Automation.CommonServices.ProjectDelta
                 for (int i = 0; i < Math.Min(hash.Length, 4); i++)
                     result += hash[i] << i * 8; 
 
-                prime = prime * 397 ^ result;
+                hashCode = hashCode * 397 ^ result;
             }
 
-            return prime;
+            return hashCode;
         }
 
         /// <summary>
