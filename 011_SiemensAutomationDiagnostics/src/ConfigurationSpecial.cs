@@ -39,8 +39,7 @@ namespace Siemens.Automation.Diagnostics
 		{
 			get 
 			{
-				bool restart = String.Equals(this.GetGlobalAttribute ("Restart"), "true", StringComparison.InvariantCultureIgnoreCase);
-				return restart;
+				return String.Equals(this.GetGlobalAttribute ("Restart"), "true", StringComparison.InvariantCultureIgnoreCase);
 			}
 		}
 		
@@ -51,8 +50,7 @@ namespace Siemens.Automation.Diagnostics
 		{
 			get 
 			{
-				bool html = String.Equals(this.GetGlobalAttribute ("IncludeHtml"), "true", StringComparison.InvariantCultureIgnoreCase);
-				return html;
+				return String.Equals(this.GetGlobalAttribute ("IncludeHtml"), "true", StringComparison.InvariantCultureIgnoreCase);
 			}
 		}
 		
@@ -63,8 +61,7 @@ namespace Siemens.Automation.Diagnostics
 		{
 			get 
 			{
-				bool configFile = String.Equals(this.GetGlobalAttribute ("IncludeConfigFile"), "true", StringComparison.InvariantCultureIgnoreCase);
-				return configFile;
+				return String.Equals(this.GetGlobalAttribute ("IncludeConfigFile"), "true", StringComparison.InvariantCultureIgnoreCase);
 			}
 		}
 		
@@ -75,8 +72,7 @@ namespace Siemens.Automation.Diagnostics
 		{
 			get 
 			{
-				bool silent = String.Equals(this.GetGlobalAttribute ("Silent"), "true", StringComparison.InvariantCultureIgnoreCase);
-				return silent;
+				return String.Equals(this.GetGlobalAttribute ("Silent"), "true", StringComparison.InvariantCultureIgnoreCase);
 			}
 		}
 		
@@ -95,8 +91,7 @@ namespace Siemens.Automation.Diagnostics
 		{
 			get 
 			{
-				bool keepDir = String.Equals(this.GetGlobalAttribute ("Keep"), "true", StringComparison.InvariantCultureIgnoreCase);
-				return keepDir;
+				return String.Equals(this.GetGlobalAttribute ("Keep"), "true", StringComparison.InvariantCultureIgnoreCase);
 			}
 		}
 		
