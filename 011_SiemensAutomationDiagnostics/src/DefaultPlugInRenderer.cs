@@ -1600,7 +1600,7 @@ function MoveToSubtable(node)
                 // characters and each later one is 5 shorter than the last: 30, 25, 20, 15, 10, 5.
                 // For a 70-character value, wordLength is 2, so it writes 0..30 <wbr> 30..55 <wbr>
                 // 55..70.
-                int wordLength = (int)value.Length / 30; // 30 Length
+                int wordLength = value.Length / 30; // 30 Length
                 int valueRepeat = 30; // 30 Length
                 int counter = 0;
                 int start = 0;
