@@ -675,14 +675,12 @@ function MoveToSubtable(node)
 			writer.AddAttribute(HtmlTextWriterAttribute.Align, "left");
 			writer.AddAttribute(HtmlTextWriterAttribute.Width, "15%");
 			writer.RenderBeginTag(HtmlTextWriterTag.Td);
-			// The local names are swapped: "value" holds the Name attribute and "name" holds
-			// Value. The output order is still Name first, then Value.
-			string value = navigator.GetAttribute("Name", "");
-			writer.WriteEncodedText(value);
+			string name = navigator.GetAttribute("Name", "");
+			writer.WriteEncodedText(name);
 			writer.RenderEndTag();
 			writer.RenderBeginTag(HtmlTextWriterTag.Td);
-			string name = navigator.GetAttribute("Value", "");
-			writer.WriteEncodedText(name);
+			string value = navigator.GetAttribute("Value", "");
+			writer.WriteEncodedText(value);
 			writer.RenderEndTag();
 			writer.RenderEndTag();
 		}
