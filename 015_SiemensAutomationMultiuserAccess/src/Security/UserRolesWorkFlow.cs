@@ -89,7 +89,7 @@ namespace Siemens.Automation.Multiuser.AccessControl.Security
         private static string GetUserAccountName(string userName)
         {
             Account account;
-            ((IAccountManager)new AccountManager()).TryGetAccountFromName(userName, out account);
+            new AccountManager().TryGetAccountFromName(userName, out account);
             return account.Name;
         }
 
