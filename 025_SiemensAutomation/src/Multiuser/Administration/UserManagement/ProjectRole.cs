@@ -47,7 +47,7 @@ namespace Siemens.Automation.Multiuser.Administration.UserManagement
                 // on the server, which makes re-adding a member a no-op.
                 try
                 {
-                    // FB 31667 - Ignore exception if the user is already assigned to the role
+                    // Ignore exception if the user is already assigned to the role
                     foreach (var userName in userNames)
                     {
                         // The assigned role is read at server level, from the server address of
