@@ -24,10 +24,10 @@ namespace Siemens.Automation.Portal.Server.Administration._Internal
 			m_SettingsFile = settingsFile;
 		}
 
-		public void SaveItems(IEnumerable<T> certificates)
+		public void SaveItems(IEnumerable<T> items)
 		{
 			// Enumerated once here, so lazy sequences are evaluated before the file is written.
-			string text = JsonConvert.SerializeObject(certificates.ToArray(), Formatting.Indented);
+			string text = JsonConvert.SerializeObject(items.ToArray(), Formatting.Indented);
 			m_SettingsFile.WriteAllText(text);
 		}
 
