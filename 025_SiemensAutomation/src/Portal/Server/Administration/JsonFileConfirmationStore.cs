@@ -45,9 +45,9 @@ namespace Siemens.Automation.Portal.Server.Administration
         {
         }
 
-        public void SaveConfirmations(IEnumerable<ConfirmationSetting> certificates)
+        public void SaveConfirmations(IEnumerable<ConfirmationSetting> confirmations)
         {
-            SaveItems(certificates);
+            SaveItems(confirmations);
         }
 
         public IEnumerable<ConfirmationSetting> LoadConfirmations()
