@@ -64,9 +64,9 @@ namespace Siemens.Automation.Portal.Server.Host
 
         }
 
-        Uri GetUri(string bindingType, int serverPortNumber, string host)
+        Uri GetUri(string scheme, int serverPortNumber, string host)
         {
-            var uriBuilder = new UriBuilder(bindingType, host, serverPortNumber);
+            var uriBuilder = new UriBuilder(scheme, host, serverPortNumber);
             return uriBuilder.Uri;
         }
         public override void Close()
