@@ -17,7 +17,7 @@ namespace Siemens.Automation.Portal.Server.Host.Configuration
         /// <summary>
         /// Max revision limit boundary value
         /// </summary>
-        internal const int MaxRevisionLimit = 2147483647;
+        internal const int MaxRevisionLimit = int.MaxValue;
         /// <summary>
         /// Min revision limit boundary value
         /// </summary>
