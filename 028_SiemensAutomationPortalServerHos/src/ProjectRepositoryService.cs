@@ -508,8 +508,7 @@ namespace Siemens.Automation.Portal.Server.Host
                 throw new ArgumentNullException("roleName");
             }
 
-            var users = m_RoleProvider.GetUsersInRole(roleName);
-            return users;
+            return m_RoleProvider.GetUsersInRole(roleName);
         }
 
         /// <summary>
@@ -518,8 +517,7 @@ namespace Siemens.Automation.Portal.Server.Host
         /// </summary>
         public string[] GetAllRoles()
         {
-            var roles = m_RoleProvider.GetAllRoles();
-            return roles;
+            return m_RoleProvider.GetAllRoles();
         }
 
         #endregion

@@ -9,10 +9,9 @@ namespace Siemens.Automation.Portal.Server.Host.ProcessManagement
 		{
 		    // Only TCP listeners are checked; a port that is merely connected, or that is bound
 		    // but not yet listening, counts as free.
-		    var isFree = IPGlobalProperties.GetIPGlobalProperties()
+		    return IPGlobalProperties.GetIPGlobalProperties()
 		                                .GetActiveTcpListeners()
 		                                .All(tcp => tcp.Port != portNumber);
-		    return isFree;
 		}
 	}
 }
