@@ -622,7 +622,7 @@ namespace Siemens.Automation.Portal.Server.Host
             }
             if (commentDto.EnableDivergentData != null)
             {
-                currentjsonData.EnableDivergentData = (bool)commentDto.EnableDivergentData;
+                currentjsonData.EnableDivergentData = commentDto.EnableDivergentData;
             }
             return currentjsonData;
         }
