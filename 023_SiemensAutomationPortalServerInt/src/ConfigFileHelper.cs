@@ -59,10 +59,9 @@ namespace Siemens.Automation.Portal.Server.Interactive
 
         private static string GetUserName(WellKnownSidType sid)
         {
-            // The variable name says administrators, but any well-known SID passed in is
-            // translated. A null domain SID works only for SIDs that are not domain-relative.
-            var administratorsSid = new SecurityIdentifier(sid, null);
-            return administratorsSid.Translate(typeof(NTAccount)).Value;
+            // A null domain SID works only for SIDs that are not domain-relative.
+            var securityIdentifier = new SecurityIdentifier(sid, null);
+            return securityIdentifier.Translate(typeof(NTAccount)).Value;
         }
     }
 }
