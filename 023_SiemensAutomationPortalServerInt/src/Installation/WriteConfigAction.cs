@@ -43,22 +43,22 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
             using (m_Feedback.BeginScope())
             {
                 // An unreadable file stops the save, so a damaged config is never overwritten.
-                if (!m_Config.TryRead(out var module))
+                if (!m_Config.TryRead(out var settings))
                 {
                     m_Feedback.Error(Resources.The_config_file_is_invalid_and_could_not_be_loaded);
                     return false;
                 }
 
-                options.ApplyTo(module);
+                options.ApplyTo(settings);
                 
                 // The target folder has to exist before Write is called.
                 ConfigFileHelper.PrepareDirectory(m_Config.FileName, m_Feedback);
                 
-                m_Config.Write(module);
+                m_Config.Write(settings);
 
                 m_Feedback.Info(Resources.Saved_configuration);
-                // Prints the whole merged module, so the user can check the saved values.
-                m_Feedback.Info(module.ToString());
+                // Prints the whole merged settings, so the user can check the saved values.
+                m_Feedback.Info(settings.ToString());
                 return true;
             }
         }
