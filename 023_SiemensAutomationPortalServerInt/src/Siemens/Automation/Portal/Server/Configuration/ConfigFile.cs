@@ -139,10 +139,10 @@ namespace Siemens.Automation.Portal.Server.Configuration
 
         private System.Configuration.Configuration GetConfiguration()
         {
-            var doc = new ExeConfigurationFileMap { ExeConfigFilename = FileName };
+            var fileMap = new ExeConfigurationFileMap { ExeConfigFilename = FileName };
             // Mapping the file explicitly lets any path be read and saved, not just the running
             // executable's own config file.
-            var configurationFile = ConfigurationManager.OpenMappedExeConfiguration(doc, ConfigurationUserLevel.None);
+            var configurationFile = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
             return configurationFile;
         }
 
