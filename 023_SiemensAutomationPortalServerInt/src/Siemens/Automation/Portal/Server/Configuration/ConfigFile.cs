@@ -142,8 +142,7 @@ namespace Siemens.Automation.Portal.Server.Configuration
             var fileMap = new ExeConfigurationFileMap { ExeConfigFilename = FileName };
             // Mapping the file explicitly lets any path be read and saved, not just the running
             // executable's own config file.
-            var configurationFile = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
-            return configurationFile;
+            return ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
         }
 
         private static void AddOrUpdate(KeyValueConfigurationCollection settings, string key, string value)
