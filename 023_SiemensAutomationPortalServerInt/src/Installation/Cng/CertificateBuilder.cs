@@ -39,7 +39,7 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation.Cng
         {
             var certificate = GetCertFromHandle(subjectName);
             certificate.FriendlyName = friendlyName;
-            return X509Certificate2(certificate);
+            return ReimportIntoMachineKeyStore(certificate);
         }
 
         private static X509Certificate2 GetCertFromHandle(string subjectName)
@@ -58,7 +58,7 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation.Cng
         /// password and is imported again with MachineKeySet and PersistKeySet, so the key is kept
         /// in the machine store.
         /// </summary>
-        private static X509Certificate2 X509Certificate2(X509Certificate2 certificate)
+        private static X509Certificate2 ReimportIntoMachineKeyStore(X509Certificate2 certificate)
         {
             byte[] pkcs12 = certificate.Export(X509ContentType.Pkcs12, string.Empty);
             var empty = new SecureString();
