@@ -38,9 +38,7 @@ namespace Siemens.Automation.Diagnostics.Client.Utilities
 
                     var exceptionMsg = GetFirstOccurence(xDoc, "Message");
 
-                    var exceptionInfo = new ExceptionInfo(exceptionType, exceptionMsg);
-
-                    return exceptionInfo;
+                    return new ExceptionInfo(exceptionType, exceptionMsg);
                 }
 
                 return null;
