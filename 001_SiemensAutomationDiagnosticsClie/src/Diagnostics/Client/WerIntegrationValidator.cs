@@ -50,19 +50,18 @@ namespace Siemens.Automation.Diagnostics.Client.Diagnostics.Client
             RegistryKey registryKeyUser = RegistryHelper.OpenRegistry("HKEY_CURRENT_USER\\");
             if (registryKeyUser != null)
             {
-                // The path is under HKEY_CURRENT_USER despite the variable name, and includes
-                // Wow6432Node explicitly.
-                if (RegistryHelper.OpenSubKey(registryKeyUser, @"Software\Wow6432Node\Siemens\Automation\Global", out var registryKeyHklmSiemensAutomationGlobalWer) && registryKeyHklmSiemensAutomationGlobalWer != null)
+                // The path includes Wow6432Node explicitly.
+                if (RegistryHelper.OpenSubKey(registryKeyUser, @"Software\Wow6432Node\Siemens\Automation\Global", out var registryKeyUserSiemensAutomationGlobalWer) && registryKeyUserSiemensAutomationGlobalWer != null)
                 {
                     // EnableWER is read as text and parsed, so both DWORD 1 and string "1" enable
                     // the feature; missing or non-numeric values mean disabled.
-                    if (int.TryParse(registryKeyHklmSiemensAutomationGlobalWer.GetValue("EnableWER")?.ToString(), out var result))
+                    if (int.TryParse(registryKeyUserSiemensAutomationGlobalWer.GetValue("EnableWER")?.ToString(), out var result))
                     {
                         return result == 1;
                     }
                 }
 
-                registryKeyHklmSiemensAutomationGlobalWer?.Close();
+                registryKeyUserSiemensAutomationGlobalWer?.Close();
             }
 
             registryKeyUser?.Close();
