@@ -25,7 +25,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
         /// Fallback preset dictionary, used whenever the parameter's Dictionary is null or empty;
         /// reader and writer must agree on it byte for byte.
         /// </summary>
-        private const string s_Var2 = "<./>\r\n";
+        private const string s_DefaultDictionary = "<./>\r\n";
 
         private readonly string m_PackageFilePath;
         private readonly Siemens.Automation.Archiving.IDirectory m_Package;
@@ -245,7 +245,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
                                           {
                                               return new ZlibDeflateStream(partStream,
                                                   CompressionMode.Compress,
-                                                  new ZlibDeflateDictionary(StringToByteArray(string.IsNullOrEmpty(m_PackagingParameter.Dictionary) ? s_Var2 : m_PackagingParameter.Dictionary)));
+                                                  new ZlibDeflateDictionary(StringToByteArray(string.IsNullOrEmpty(m_PackagingParameter.Dictionary) ? s_DefaultDictionary : m_PackagingParameter.Dictionary)));
                                           };
             }
 
@@ -284,7 +284,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
             {
                 zlibStream = new ZlibDeflateStream(partStream,
                     CompressionMode.Decompress,
-                    new ZlibDeflateDictionary(StringToByteArray(string.IsNullOrEmpty(m_PackagingParameter.Dictionary) ? s_Var2 : m_PackagingParameter.Dictionary)));
+                    new ZlibDeflateDictionary(StringToByteArray(string.IsNullOrEmpty(m_PackagingParameter.Dictionary) ? s_DefaultDictionary : m_PackagingParameter.Dictionary)));
             }
             else
             {
