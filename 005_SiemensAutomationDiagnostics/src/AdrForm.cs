@@ -486,12 +486,12 @@ namespace Siemens.Automation.Diagnostics
 				// of 1040 and a form bottom of 1100, the form moves up 60 pixels.
 				if (screen.WorkingArea.Bottom < base.Bottom)
 				{
-					int num = base.Top - (base.Bottom - screen.WorkingArea.Bottom);
-					if (num < screen.Bounds.Top)
+					int newTop = base.Top - (base.Bottom - screen.WorkingArea.Bottom);
+					if (newTop < screen.Bounds.Top)
 					{
-						num = screen.Bounds.Top;
+						newTop = screen.Bounds.Top;
 					}
-					base.Top = num;
+					base.Top = newTop;
 				}
 			}
 			else
@@ -575,34 +575,34 @@ namespace Siemens.Automation.Diagnostics
 						{
 							// Stays true when there are no attachments to copy, so the report file is
 							// still saved.
-							bool flag = true;
-							bool flag2 = false;
-							string text = Path.Combine(saveFileDialog.FileName, "Attachment");
-							flag2 = FileHelper.CreateDirectory(text, out dirInfo);
-							if (flag2)
+							bool copied = true;
+							bool attachmentFolderCreated = false;
+							string attachmentFolder = Path.Combine(saveFileDialog.FileName, "Attachment");
+							attachmentFolderCreated = FileHelper.CreateDirectory(attachmentFolder, out dirInfo);
+							if (attachmentFolderCreated)
 							{
-								string text2 = null;
+								string targetFile = null;
 								string errormessage = null;
 								foreach (string item in arrayList)
 								{
-									text2 = Path.GetFileName(item);
-									text2 = Path.Combine(text, text2);
-									flag = FileHelper.FileCopy(item, text2, true, out errormessage);
+									targetFile = Path.GetFileName(item);
+									targetFile = Path.Combine(attachmentFolder, targetFile);
+									copied = FileHelper.FileCopy(item, targetFile, true, out errormessage);
 									// Copying stops at the first failure; the whole target folder
 									// is then deleted so no partial report is left.
-									if (!flag)
+									if (!copied)
 									{
 										break;
 									}
 								}
-								if (flag)
+								if (copied)
 								{
-									text2 = Path.GetFileName(m_ReportControl.ReportConfiguration.ReportFileSend);
-									text2 = Path.Combine(saveFileDialog.FileName, text2);
-									flag = FileHelper.FileCopy(m_ReportControl.ReportConfiguration.ReportFileSend, text2, true, out errormessage);
+									targetFile = Path.GetFileName(m_ReportControl.ReportConfiguration.ReportFileSend);
+									targetFile = Path.Combine(saveFileDialog.FileName, targetFile);
+									copied = FileHelper.FileCopy(m_ReportControl.ReportConfiguration.ReportFileSend, targetFile, true, out errormessage);
 								}
 							}
-							if (!flag || !flag2)
+							if (!copied || !attachmentFolderCreated)
 							{
 								FileHelper.DeleteDirectory(saveFileDialog.FileName, true);
 								UserInformationSaveFailed();
@@ -918,29 +918,29 @@ namespace Siemens.Automation.Diagnostics
 
 		private void SetSize()
 		{
-			long num = 0L;
+			long checkedSize = 0L;
 			foreach (TreeNode node in treeViewReport.Nodes)
 			{
 				if (node.Checked && node.Nodes != null)
 				{
-					foreach (TreeNode node2 in node.Nodes)
+					foreach (TreeNode attachmentNode in node.Nodes)
 					{
-						if (node2.Checked)
+						if (attachmentNode.Checked)
 						{
 							// Every child node is an attachment node, as built by CreateTreeView.
-							num += ((IAttachmentInfo)node2.Tag).Size;
+							checkedSize += ((IAttachmentInfo)attachmentNode.Tag).Size;
 						}
 					}
 				}
 			}
 			// Integer division truncates: 1536 + 1000 bytes give 2536 / 1024 = 2 KB.
-			labelCurrentSize.Text = (num / 1024).ToString(CultureInfo.InvariantCulture) + " KB";
+			labelCurrentSize.Text = (checkedSize / 1024).ToString(CultureInfo.InvariantCulture) + " KB";
 		}
 
 		private void CreateTreeView()
 		{
 			treeViewReport.Nodes.Clear();
-			long num = 0L;
+			long totalSize = 0L;
 			foreach (IPlugInInfo plugInInfo in m_ReportControl.PlugInInfos)
 			{
 				TreeNode treeNode = new TreeNode(plugInInfo.PlugInDescription.DisplayName);
@@ -953,19 +953,19 @@ namespace Siemens.Automation.Diagnostics
 				{
 					foreach (IAttachmentInfo attachment in plugInInfo.Attachments)
 					{
-						string text = Path.Combine(attachment.OriginalFilePath, attachment.OriginalFileName);
-						TreeNode treeNode2 = new TreeNode(text);
-						treeNode2.Tag = attachment;
-						treeNode2.Checked = !attachment.Exclude;
-						treeNode.Nodes.Add(treeNode2);
-						num += attachment.Size;
+						string attachmentPath = Path.Combine(attachment.OriginalFilePath, attachment.OriginalFileName);
+						TreeNode attachmentNode = new TreeNode(attachmentPath);
+						attachmentNode.Tag = attachment;
+						attachmentNode.Checked = !attachment.Exclude;
+						treeNode.Nodes.Add(attachmentNode);
+						totalSize += attachment.Size;
 					}
 				}
 			}
 			string msgSizeOfAttachments = ReportResources.MsgSizeOfAttachments;
 			// This total counts every attachment, excluded or not. SetSize later shows only the
 			// included ones, in KB.
-			labelCurrentSize.Text = (num / 1024).ToString(CultureInfo.InvariantCulture) + " " + msgSizeOfAttachments;
+			labelCurrentSize.Text = (totalSize / 1024).ToString(CultureInfo.InvariantCulture) + " " + msgSizeOfAttachments;
 		}
 
 		private void CreateCommonData()
@@ -980,7 +980,7 @@ namespace Siemens.Automation.Diagnostics
 
 		private void treeViewReport_MouseMove(object sender, MouseEventArgs e)
 		{
-			string text = string.Empty;
+			string tooltipText = string.Empty;
 			TreeNode nodeAt = treeViewReport.GetNodeAt(e.X, e.Y);
 			// The tooltip is reset only when the hovered node changes. Attachment nodes and empty
 			// space get empty text, which hides it.
@@ -991,11 +991,11 @@ namespace Siemens.Automation.Diagnostics
 					IPlugInInfo plugInInfo = nodeAt.Tag as IPlugInInfo;
 					if (plugInInfo != null && plugInInfo.PlugInDescription != null && plugInInfo.PlugInDescription.TooltipText != null)
 					{
-						text = plugInInfo.PlugInDescription.TooltipText;
+						tooltipText = plugInInfo.PlugInDescription.TooltipText;
 					}
 				}
 				m_LastTooltipNode = nodeAt;
-				toolTipTreeView.SetToolTip(treeViewReport, text);
+				toolTipTreeView.SetToolTip(treeViewReport, tooltipText);
 			}
 		}
 
@@ -1030,9 +1030,9 @@ namespace Siemens.Automation.Diagnostics
 		{
 			if (m_ProgressForm != null)
 			{
-				string text = null;
-				text = ((e.PlugInDescription == null) ? string.Empty : e.PlugInDescription.DisplayName);
-				m_ProgressForm.ProgressBar.BeginInvoke(new UpdateProgressCallback(m_ProgressForm.UpdateProgressCallback), text, m_CurrentProgressValue++);
+				string displayName = null;
+				displayName = ((e.PlugInDescription == null) ? string.Empty : e.PlugInDescription.DisplayName);
+				m_ProgressForm.ProgressBar.BeginInvoke(new UpdateProgressCallback(m_ProgressForm.UpdateProgressCallback), displayName, m_CurrentProgressValue++);
 			}
 		}
 
@@ -1040,26 +1040,26 @@ namespace Siemens.Automation.Diagnostics
 		{
 			if (m_ProgressForm != null)
 			{
-				string text = null;
-				text = ((e.PlugInDescription == null) ? string.Empty : e.PlugInDescription.DisplayName);
+				string displayName = null;
+				displayName = ((e.PlugInDescription == null) ? string.Empty : e.PlugInDescription.DisplayName);
 				if (e.ReportingPhase == ReportingPhase.Send)
 				{
 					if (e.HasWarnings)
 					{
-						m_SendWarnings.Add(text);
+						m_SendWarnings.Add(displayName);
 					}
 					if (e.HasErrors)
 					{
-						m_SendErrors.Add(text);
+						m_SendErrors.Add(displayName);
 					}
 					if (!e.HasErrors && !e.HasWarnings)
 					{
 						// A plug-in with both warnings and errors is listed in both lists. Only
 						// the send phase is recorded.
-						m_SendSuccessfull.Add(text);
+						m_SendSuccessfull.Add(displayName);
 					}
 				}
-				m_ProgressForm.ProgressBar.BeginInvoke(new UpdateProgressCallback(m_ProgressForm.UpdateProgressCallback), text, m_CurrentProgressValue++);
+				m_ProgressForm.ProgressBar.BeginInvoke(new UpdateProgressCallback(m_ProgressForm.UpdateProgressCallback), displayName, m_CurrentProgressValue++);
 			}
 		}
 
@@ -1087,7 +1087,7 @@ namespace Siemens.Automation.Diagnostics
 		{
 			if (parent != null)
 			{
-				int num = 0;
+				int screenIndex = 0;
 				for (int i = 0; i < Screen.AllScreens.Length; i++)
 				{
 					int num2 = i;
@@ -1096,20 +1096,20 @@ namespace Siemens.Automation.Diagnostics
 					// it, the first screen is used.
 					if (bounds.Contains(parent.Bounds.Location))
 					{
-						num = num2;
+						screenIndex = num2;
 						break;
 					}
 				}
-				Screen screen = Screen.AllScreens[num];
+				Screen screen = Screen.AllScreens[screenIndex];
 				base.StartPosition = FormStartPosition.Manual;
 				Rectangle workingArea = screen.WorkingArea;
 				int right = workingArea.Right;
 				workingArea = screen.WorkingArea;
 				// Centred horizontally in the work area, 50 pixels below its top. For example,
 				// with Left 1920, Right 3840 and Width 500, x = 2880 - 250 = 2630.
-				int num3 = (right + workingArea.Left) / 2 - base.Width / 2;
+				int left = (right + workingArea.Left) / 2 - base.Width / 2;
 				workingArea = screen.WorkingArea;
-				Location = new Point(num3, workingArea.Location.Y + 50);
+				Location = new Point(left, workingArea.Location.Y + 50);
 			}
 			return ShowDialog(parent);
 		}
