@@ -1135,9 +1135,9 @@ namespace Siemens.Automation.Diagnostics
                 }
                 // Expects Stack, then frame elements, then field elements, and writes each field
                 // of every frame as a name and value.
-                foreach (XmlNode node1 in parentInput.ChildNodes)
+                foreach (XmlNode frameNode in parentInput.ChildNodes)
                 {
-                    foreach (XmlNode node in node1.ChildNodes)
+                    foreach (XmlNode node in frameNode.ChildNodes)
                     {
                         writer.WriteLine(currentTextLeading);
                         writer.WriteLine(node.Name);
@@ -1150,14 +1150,14 @@ namespace Siemens.Automation.Diagnostics
                 // first frame of the outermost exception.
                 if (1 == level) // 1 is the frame level in each level 0 is the StackFrame capture
                 {
-                    string innterText1 = parentInput.FirstChild.SelectSingleNode("FileName").InnerText;
-                    string innterText2 = parentInput.FirstChild.SelectSingleNode("LineNumber").InnerText;
-                    if (innterText1 != null && innterText1.Length > 0)
+                    string fileName = parentInput.FirstChild.SelectSingleNode("FileName").InnerText;
+                    string lineNumber = parentInput.FirstChild.SelectSingleNode("LineNumber").InnerText;
+                    if (fileName != null && fileName.Length > 0)
                     {
-                        m_SourceLinkText = innterText1;
-                        if (innterText2 != null && innterText2.Length > 0)
+                        m_SourceLinkText = fileName;
+                        if (lineNumber != null && lineNumber.Length > 0)
                         {
-                            m_SourceLinkText = m_SourceLinkText + " (" + innterText2 + ")";
+                            m_SourceLinkText = m_SourceLinkText + " (" + lineNumber + ")";
                             m_SourceLink = null;
                             if (m_BrowserOpenCommand != null && m_BrowserOpenCommand.Length > 0)
                             {
@@ -1165,8 +1165,8 @@ namespace Siemens.Automation.Diagnostics
                                 {
                                     m_SourceLink = string.Format(CultureInfo.InvariantCulture,
                                                                  m_BrowserOpenCommand,
-                                                                 innterText1,
-                                                                 innterText2
+                                                                 fileName,
+                                                                 lineNumber
                                                                  );
                                 }
                                 catch
@@ -1179,7 +1179,7 @@ namespace Siemens.Automation.Diagnostics
                         {
                             // Without a line number, the quoted file path alone is passed to the
                             // browser tool.
-                            m_SourceLink = "\"" + innterText1 + "\"";
+                            m_SourceLink = "\"" + fileName + "\"";
                         }
                     }
                 }
