@@ -1091,7 +1091,7 @@ namespace Siemens.Automation.Diagnostics
                 string currentTextLeading = string.Empty;
                 if (level > 0)
                 {
-                    currentTextLeading = new String((char)' ', (int)level);
+                    currentTextLeading = new String(' ', level);
                 }
                 foreach (XmlNode node in parentInput.ChildNodes)
                 {
@@ -1131,7 +1131,7 @@ namespace Siemens.Automation.Diagnostics
                 string currentTextLeading = string.Empty;
                 if (level > 0)
                 {
-                    currentTextLeading = new String((char)' ', (int)level);
+                    currentTextLeading = new String(' ', level);
                 }
                 // Expects Stack, then frame elements, then field elements, and writes each field
                 // of every frame as a name and value.
