@@ -71,7 +71,7 @@ namespace Siemens.Automation.Archiving.Private
                         {
                             // A bad DOS date throws ArgumentOutOfRangeException; MinValue is used
                             // instead so one entry cannot stop the scan.
-                            zipTime = DateTimeConversion.ToDateTime((ulong)unzipFileInfo.DosDate);
+                            zipTime = DateTimeConversion.ToDateTime(unzipFileInfo.DosDate);
                         }
                         catch (ArgumentOutOfRangeException)
                         {

@@ -29,7 +29,7 @@ namespace Siemens.Automation.Archiving.Private
         case ArchiveFormat.Zip:
           ZlibFileFunc fileFunc = streamFunctions.Instance;
           // A zero handle signals failure, and ZipArchiveData turns that into an IOException.
-          return NativeMethods.ZipOpen( filename, (Int32) Append, (IntPtr) 0, ref fileFunc );
+          return NativeMethods.ZipOpen( filename, Append, (IntPtr) 0, ref fileFunc );
         default:
           throw new ArgumentOutOfRangeException( string.Format( "Unexpected archive format value {0}", ( archiveInfo.ArchiveFormat ) ) );
       }
