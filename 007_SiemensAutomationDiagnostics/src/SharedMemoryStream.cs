@@ -652,7 +652,7 @@ namespace Siemens.Automation.Diagnostics
                 // The whole 16-byte header is rewritten, not only nMaxSizeUsed. nSize, flProtect
                 // and the access value are taken from this stream's fields, which for an opened
                 // stream are the values read at Open.
-                Marshal.StructureToPtr(new SHAREDMEMORYHEADER { nSize = (int)m_Size, flProtect = (Int32)m_FileProtect, dwDesiredAccess = (Int32)m_DesAccess, nMaxSizeUsed = (int)value }, m_MemoryMappedViewHandle.DangerousGetHandle(), false);
+                Marshal.StructureToPtr(new SHAREDMEMORYHEADER { nSize = (int)m_Size, flProtect = m_FileProtect, dwDesiredAccess = m_DesAccess, nMaxSizeUsed = value }, m_MemoryMappedViewHandle.DangerousGetHandle(), false);
                 GC.KeepAlive(this);
             }
         }
