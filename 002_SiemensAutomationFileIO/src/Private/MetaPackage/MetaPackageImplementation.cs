@@ -291,9 +291,7 @@ namespace Siemens.Automation.FileIO.Private.MetaPackage
                 zlibStream = new ZlibDeflateStream(partStream, CompressionMode.Decompress);
             }
             // The result is always marked as not clear text, even when a dictionary was applied.
-            var result = new ReadableMetaPackageStream(zlibStream, /* ClearText */ false);
-
-            return result;
+            return new ReadableMetaPackageStream(zlibStream, /* ClearText */ false);
         }
 
 
