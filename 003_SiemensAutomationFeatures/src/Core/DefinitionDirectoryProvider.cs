@@ -28,8 +28,7 @@ namespace Siemens.Automation.Features.Core
 		{
 			// Materialized once so the lazy iterator does not touch the file system again on each
 			// enumeration.
-			IDirectory[] result = GetDefinitionDirs(installationDir).ToArray();
-			return result;
+			return GetDefinitionDirs(installationDir).ToArray();
 		}
 
 		private static IEnumerable<IDirectory> GetDefinitionDirs(IDirectory baseDir)
