@@ -988,8 +988,7 @@ namespace Siemens.Automation.CommonTrace.Global
         /// <returns> a fully-qualified path.</returns>
         private static string MakeAbsolutePath(string referencePoint, string relPath)
         {
-            var retVal = System.IO.Path.Combine(referencePoint, relPath);
-            return retVal;
+            return System.IO.Path.Combine(referencePoint, relPath);
         }
 
         private string GetPathFromInternOrExtern(XmlNode node)
