@@ -136,8 +136,7 @@ namespace Siemens.Automation.Archiving.Private
     IEnumerable<IFile> IDirectory.GetFiles( string pattern )
     {
       // Evaluated lazily, so a null pattern only throws once the result is enumerated.
-      IEnumerable<IFile> files = m_Files.Select( pattern );
-      return files;
+      return m_Files.Select( pattern );
     }
 
     bool IDirectory.FileExists(string fileName)
