@@ -299,11 +299,11 @@ namespace Siemens.Automation.Diagnostics
             IReportControl reportControl = null;
             try
             {
-                // CR390309: set invariant culture to avoid decimal conversion issues
+                // Set invariant culture to avoid decimal conversion issues
                 System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-                // CR357342-4: Force directory to be the location of its assemblies
+                // Force directory to be the location of its assemblies
                 System.IO.Directory.SetCurrentDirectory(AppDomain.CurrentDomain.SetupInformation.ApplicationBase);
-                 // CR392295: Make sure that a valid exit code is always set
+                 // Make sure that a valid exit code is always set
                 Environment.ExitCode = ((int)ReportForm.ReturnValue.Ok);
                 // A null control means the arguments held no valid configuration. That case is
                 // handled below by logging the arguments and exiting with
