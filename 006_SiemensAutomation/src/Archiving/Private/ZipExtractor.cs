@@ -64,8 +64,7 @@ namespace Siemens.Automation.Archiving.Private
                         long fileSize = Convert.ToInt64(unzipFileInfo.UncompressedSize);
 
                         /* convert the DOS time format to a System DateTime struct. Sometimes the datetime saved
-                         * in zip file is broken. So we set a fallback value to a minimum time (will later saved as null).
-                         * see TIASD-17036 */
+                         * in zip file is broken. So we set a fallback value to a minimum time (will later saved as null). */
                         DateTime zipTime;
                         try
                         {
