@@ -101,13 +101,13 @@ namespace Siemens.Automation.FileIO.Private
             var myStack1 = new int[16];
             // Set to true once the input is used up; one more pass then runs with no character, so
             // trailing '*' can still reach the accepting token.
-            var myStackCurrent = false;
+            var myInputEnded = false;
             myStack0[0] = 0;
             var myStackSize = 1;
             var myIndex = 0;
             var myMaximumToken = expression.Length * 2;
 
-            while (!myStackCurrent)
+            while (!myInputEnded)
             {
                 if (myIndex < input.Length)
                 {
@@ -116,7 +116,7 @@ namespace Siemens.Automation.FileIO.Private
                 }
                 else
                 {
-                    myStackCurrent = true;
+                    myInputEnded = true;
                     // Tokens stay sorted, so if the last one already accepts, the match succeeds
                     // without the final pass.
                     if (myStack0[myStackSize - 1] == myMaximumToken)
@@ -183,7 +183,7 @@ namespace Siemens.Automation.FileIO.Private
                             var dotSeen = false;
                             // A dot counts as part of the name only if another dot follows later
                             // in the input.
-                            if ((!myStackCurrent) && myChar == '.')
+                            if ((!myInputEnded) && myChar == '.')
                             {
                                 for (var scan = myIndex; scan < input.Length; scan++)
                                 {
@@ -196,7 +196,7 @@ namespace Siemens.Automation.FileIO.Private
                                     }
                                 }
                             }
-                            if (myStackCurrent || myChar != '.' || dotSeen) // At end of string, or not a dot, or in middle of name; proceed as with '*'
+                            if (myInputEnded || myChar != '.' || dotSeen) // At end of string, or not a dot, or in middle of name; proceed as with '*'
                             {
                                 myStack1[j] = myToken;
                                 ++j;
@@ -218,7 +218,7 @@ namespace Siemens.Automation.FileIO.Private
                         myToken += l * 2;
                         if (myPatternChar == '<')
                         {
-                            if (myStackCurrent)
+                            if (myInputEnded)
                             {
                                 continue;
                             }
@@ -232,7 +232,7 @@ namespace Siemens.Automation.FileIO.Private
                         }
                         if (myPatternChar == '"')
                         {
-                            if (myStackCurrent)
+                            if (myInputEnded)
                             {
                                 continue;
                             }
@@ -245,7 +245,7 @@ namespace Siemens.Automation.FileIO.Private
                         }
                         // With no input left, only '*', '>', '<' and '"' can advance; any other
                         // character ends this token.
-                        if (myStackCurrent)
+                        if (myInputEnded)
                         {
                             break;
                         }
