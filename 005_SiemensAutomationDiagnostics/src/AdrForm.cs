@@ -1090,13 +1090,12 @@ namespace Siemens.Automation.Diagnostics
 				int screenIndex = 0;
 				for (int i = 0; i < Screen.AllScreens.Length; i++)
 				{
-					int num2 = i;
 					Rectangle bounds = Screen.AllScreens[i].Bounds;
 					// The screen is chosen by the parent's top-left corner; if no screen contains
 					// it, the first screen is used.
 					if (bounds.Contains(parent.Bounds.Location))
 					{
-						screenIndex = num2;
+						screenIndex = i;
 						break;
 					}
 				}
