@@ -281,16 +281,16 @@ namespace Siemens.Automation.Diagnostics.Service.Client {
 
     private void ConnectToSignals() {
       // closing the handles is done in Dispose()
-      SafeWaitHandle handle = UnsafeNativeMethods.OpenEvent(UnsafeNativeMethods.EVENT_MODIFY_STATE | UnsafeNativeMethods.SYNCHRONIZE, false, SharedMemoryCom.SharedEventDataReadyName);
-      if (!handle.IsInvalid) {
+      SafeWaitHandle dataReadyHandle = UnsafeNativeMethods.OpenEvent(UnsafeNativeMethods.EVENT_MODIFY_STATE | UnsafeNativeMethods.SYNCHRONIZE, false, SharedMemoryCom.SharedEventDataReadyName);
+      if (!dataReadyHandle.IsInvalid) {
         m_ManualResetEventStart = new ManualResetEvent(false);
-        m_ManualResetEventStart.SafeWaitHandle = handle;
+        m_ManualResetEventStart.SafeWaitHandle = dataReadyHandle;
       }
 
-      SafeWaitHandle handle2 = UnsafeNativeMethods.OpenEvent(UnsafeNativeMethods.EVENT_MODIFY_STATE | UnsafeNativeMethods.SYNCHRONIZE, false, SharedMemoryCom.SharedEventCmdExecutedName);
-      if (!handle2.IsInvalid) {
+      SafeWaitHandle cmdExecutedHandle = UnsafeNativeMethods.OpenEvent(UnsafeNativeMethods.EVENT_MODIFY_STATE | UnsafeNativeMethods.SYNCHRONIZE, false, SharedMemoryCom.SharedEventCmdExecutedName);
+      if (!cmdExecutedHandle.IsInvalid) {
         m_ManualResetEventEnd = new ManualResetEvent(false);
-        m_ManualResetEventEnd.SafeWaitHandle = handle2;
+        m_ManualResetEventEnd.SafeWaitHandle = cmdExecutedHandle;
       }
     }
 
