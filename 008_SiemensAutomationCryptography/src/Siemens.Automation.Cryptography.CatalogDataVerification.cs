@@ -33,14 +33,14 @@ namespace Siemens.Automation.Cryptography
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool AreContainedFilesExisting(CatalogData catalogData)
     {
-      bool v = true;
+      bool allExist = true;
       foreach (var catalogItem in catalogData.Content)
       {
-        // Once v is false, && skips File.Exists, so later entries are not touched. Content must be
-        // non-null; an empty list yields true.
-        v = v && File.Exists(catalogItem.Key);
+        // Once allExist is false, && skips File.Exists, so later entries are not touched. Content
+        // must be non-null; an empty list yields true.
+        allExist = allExist && File.Exists(catalogItem.Key);
       }
-      return v;
+      return allExist;
     }
   }
 
