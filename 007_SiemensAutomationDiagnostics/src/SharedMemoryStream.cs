@@ -108,7 +108,7 @@ namespace Siemens.Automation.Diagnostics
                 return null;
 
             // An offset of 0 and a size of 0 map a view over the whole mapping.
-            SafeMemoryMappedViewHandle safeMemoryMappedViewHandle = UnsafeNativeMethods.MapViewOfFile(safeMemoryMappedFileHandle, 983071, 0, 0, 0);
+            SafeMemoryMappedViewHandle safeMemoryMappedViewHandle = UnsafeNativeMethods.MapViewOfFile(safeMemoryMappedFileHandle, UnsafeNativeMethods.FILE_MAP_ALL_ACCESS, 0, 0, 0);
             if (safeMemoryMappedViewHandle.IsInvalid)
                 return null;
 
@@ -123,9 +123,9 @@ namespace Siemens.Automation.Diagnostics
             // nSize. A nMaxSizeUsed of 0 gives the new stream Length 0, even if an existing
             // mapping of that name held data.
             Marshal.StructureToPtr(
-                new SHAREDMEMORYHEADER { nSize = (int)ulActualSize, flProtect = 4, dwDesiredAccess = 983071, nMaxSizeUsed = 0 },
+                new SHAREDMEMORYHEADER { nSize = (int)ulActualSize, flProtect = 4, dwDesiredAccess = UnsafeNativeMethods.FILE_MAP_ALL_ACCESS, nMaxSizeUsed = 0 },
                  safeMemoryMappedViewHandle.DangerousGetHandle(), false);
-            return new SharedMemoryStream(safeMemoryMappedFileHandle, safeMemoryMappedViewHandle, ulActualSize, 4, 983071);
+            return new SharedMemoryStream(safeMemoryMappedFileHandle, safeMemoryMappedViewHandle, ulActualSize, 4, UnsafeNativeMethods.FILE_MAP_ALL_ACCESS);
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Siemens.Automation.Diagnostics
             if (safeMemoryMappedFileHandle.IsInvalid)
                 return null;
 
-            SafeMemoryMappedViewHandle safeMemoryMappedViewHandle = UnsafeNativeMethods.MapViewOfFile(safeMemoryMappedFileHandle, 983071, 0, 0, 0);
+            SafeMemoryMappedViewHandle safeMemoryMappedViewHandle = UnsafeNativeMethods.MapViewOfFile(safeMemoryMappedFileHandle, UnsafeNativeMethods.FILE_MAP_ALL_ACCESS, 0, 0, 0);
             if (safeMemoryMappedViewHandle.IsInvalid)
                 return null;
 
@@ -211,7 +211,7 @@ namespace Siemens.Automation.Diagnostics
                 if ((m_FileProtect & 6) == 0)
                     return false;
 
-                if ((m_DesAccess & 983071) == 0)
+                if ((m_DesAccess & UnsafeNativeMethods.FILE_MAP_ALL_ACCESS) == 0)
                     return false;
 
                 return true;
@@ -244,7 +244,7 @@ namespace Siemens.Automation.Diagnostics
                 if ((m_FileProtect & 4) == 0)
                     return false;
 
-                if ((m_DesAccess & 983071) == 0)
+                if ((m_DesAccess & UnsafeNativeMethods.FILE_MAP_ALL_ACCESS) == 0)
                     return false;
 
                 return true;
