@@ -203,7 +203,7 @@ namespace Siemens.Automation.CommonTrace.Global
 
         //--------------------------------------------------------------------------------
 
-        #region S7TraceEngie64X
+        #region S7TraceEngine64X
 
         /// <summary>
         /// Open trace handle via meta configuration file and opens the handle. Initillaize the trace connection.
@@ -298,7 +298,7 @@ namespace Siemens.Automation.CommonTrace.Global
         /// <returns>Error code.</returns>
         [DllImport("S7TraceEngine64X.dll", EntryPoint="TraceCommand")]
         private static extern TraceEngineResult TraceCommand(uint traceEngineCommand, [Out, MarshalAs(UnmanagedType.BStr)] string szObjectToUpdate);
-        #endregion S7TraceEngie64X
+        #endregion S7TraceEngine64X
 
         //--------------------------------------------------------------------------------
 
