@@ -934,7 +934,7 @@ namespace Siemens.Automation.Diagnostics
 				}
 			}
 			// Integer division truncates: 1536 + 1000 bytes give 2536 / 1024 = 2 KB.
-			labelCurrentSize.Text = (checkedSize / 1024).ToString(CultureInfo.InvariantCulture) + " KB";
+			labelCurrentSize.Text = (checkedSize / 1024).ToString(CultureInfo.InvariantCulture) + m_KiloByte;
 		}
 
 		private void CreateTreeView()
