@@ -34,8 +34,7 @@ namespace Siemens.Automation.Features.Core
 			// Writes the whole dictionary as one unindented JSON object.
 			using (var writer = new StreamWriter(configFile.OpenWrite()))
 			{
-				string result = JsonConvert.SerializeObject(states, s_JsonSerializerSettings);
-				writer.Write(result);
+				writer.Write(JsonConvert.SerializeObject(states, s_JsonSerializerSettings));
 			}
 		}
 
