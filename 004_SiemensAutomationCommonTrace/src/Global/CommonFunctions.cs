@@ -367,7 +367,7 @@ namespace Siemens.Automation.CommonTrace.Global
             // looked for beside it.
             m_PathIdentifier.Clear();
             //check whether deploymentFileName is already a complete path 
-            var metaGlobalPath = Path.Combine(GetDefaultPath(), "meta\\Global\\");
+            var metaGlobalPath = Path.Combine(GetDefaultPath(), DeploymentXmlFileConstants.DEF_META_GLOBAL_PATH);
             var tempFileName1 = deploymentFileName;
 
             if (string.IsNullOrEmpty(tempFileName1))
@@ -379,7 +379,7 @@ namespace Siemens.Automation.CommonTrace.Global
             {
                 // For a relative name starting with "..", the folder part is dropped and only the
                 // file name is kept under meta\Global.
-                if (tempFileName1.StartsWith(".."))
+                if (tempFileName1.StartsWith(DeploymentXmlFileConstants.DEF_PARENTDIRECTORY))
                 {
                     tempFileName1 = Path.GetFileName(tempFileName1);
                 }
