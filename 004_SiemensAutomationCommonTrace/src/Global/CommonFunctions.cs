@@ -385,10 +385,9 @@ namespace Siemens.Automation.CommonTrace.Global
                 }
                 tempFileName1 = System.IO.Path.Combine(metaGlobalPath, tempFileName1);
             }
-            var tmpPath = tempFileName1;
             // A name ending in a separator would leave GetFileName empty, so it is rejected before
             // any file access.
-            if (tmpPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            if (tempFileName1.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 throw new DeploymentXmlException(
                     string.Format("No valid filename '{0}' was created for the deploymentFileName '{1}'", tempFileName1, deploymentFileName)
