@@ -368,32 +368,32 @@ namespace Siemens.Automation.CommonTrace.Global
             m_PathIdentifier.Clear();
             //check whether deploymentFileName is already a complete path 
             var metaGlobalPath = Path.Combine(GetDefaultPath(), DeploymentXmlFileConstants.DEF_META_GLOBAL_PATH);
-            var tempFileName1 = deploymentFileName;
+            var fileName = deploymentFileName;
 
-            if (string.IsNullOrEmpty(tempFileName1))
+            if (string.IsNullOrEmpty(fileName))
             {
                 throw new ArgumentNullException(nameof(deploymentFileName), "The parameter DeploymentFileName is null or empty.");
             }
 
-            if (!System.IO.Path.IsPathRooted(tempFileName1))
+            if (!System.IO.Path.IsPathRooted(fileName))
             {
                 // For a relative name starting with "..", the folder part is dropped and only the
                 // file name is kept under meta\Global.
-                if (tempFileName1.StartsWith(DeploymentXmlFileConstants.DEF_PARENTDIRECTORY))
+                if (fileName.StartsWith(DeploymentXmlFileConstants.DEF_PARENTDIRECTORY))
                 {
-                    tempFileName1 = Path.GetFileName(tempFileName1);
+                    fileName = Path.GetFileName(fileName);
                 }
-                tempFileName1 = System.IO.Path.Combine(metaGlobalPath, tempFileName1);
+                fileName = System.IO.Path.Combine(metaGlobalPath, fileName);
             }
             // A name ending in a separator would leave GetFileName empty, so it is rejected before
             // any file access.
-            if (tempFileName1.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            if (fileName.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 throw new DeploymentXmlException(
-                    string.Format("No valid filename '{0}' was created for the deploymentFileName '{1}'", tempFileName1, deploymentFileName)
+                    string.Format("No valid filename '{0}' was created for the deploymentFileName '{1}'", fileName, deploymentFileName)
                     );
             }
-            m_DeploymentFileName = System.IO.Path.GetFullPath(tempFileName1);
+            m_DeploymentFileName = System.IO.Path.GetFullPath(fileName);
             m_DeploymentFilePath = System.IO.Path.GetDirectoryName(m_DeploymentFileName);
             ReadXmlFile();
         }
