@@ -226,12 +226,12 @@ namespace Siemens.Automation.Utilities.DynamicConfiguration
         {
             foreach (ConfigDirectory dir in this.m_FileSystemReadAccess.Directories)
             {
-                ((IFileSystemCache)dir).Invalidate();
+                dir.Invalidate();
             }
 
             foreach (ConfigDirectory dir in ((IFileSystemInternalReadAccess)this.m_FileSystemWriteAccess).Directories)
             {
-                ((IFileSystemCache)dir).Invalidate();
+                dir.Invalidate();
             }
         }
 
@@ -239,12 +239,12 @@ namespace Siemens.Automation.Utilities.DynamicConfiguration
         {
             foreach (ConfigDirectory dir in this.m_FileSystemReadAccess.Directories)
             {
-                ((IFileSystemCache)dir).Invalidate(relativePath);
+                dir.Invalidate(relativePath);
             }
 
             foreach (ConfigDirectory dir in ((IFileSystemInternalReadAccess)this.m_FileSystemWriteAccess).Directories)
             {
-                ((IFileSystemCache)dir).Invalidate(relativePath);
+                dir.Invalidate(relativePath);
             }
         }
 
@@ -256,7 +256,7 @@ namespace Siemens.Automation.Utilities.DynamicConfiguration
         {
             if (m_ChangeSet == null)
             {
-                return ((IFileSystemReadAccess)m_FileSystemReadAccess).FileExists(filePath, options);
+                return m_FileSystemReadAccess.FileExists(filePath, options);
             }
             // The folder is the lookup key, for example "cfg\a.xml" gives "cfg" and "a.xml" gives
             // "". A null or root path yields null and is rejected.
@@ -266,7 +266,7 @@ namespace Siemens.Automation.Utilities.DynamicConfiguration
                 throw new System.InvalidOperationException("The path " + filePath + " is not a relative path");
             }
 
-            var result = ((IFileSystemReadAccess)this.m_FileSystemReadAccess).FileExists(filePath, GetFilesOptions.None);
+            var result = this.m_FileSystemReadAccess.FileExists(filePath, GetFilesOptions.None);
             // Folder changes are applied first, then single-file changes, so a change on the exact
             // file overrides RemoveAll or ReplaceAll on its folder. Within each list the last
             // match wins.

@@ -172,7 +172,7 @@ using ArchivingServiceFacade = Siemens.Automation.Archiving.ArchivingServiceFaca
         {
             var hasEntry = false;
             var len = entryName.ToUpperInvariant();
-            foreach (var t in GetFiles((string)null))
+            foreach (var t in GetFiles(null))
             {
                 if (0 != string.CompareOrdinal(len, t.ToUpperInvariant()))
                 {
@@ -196,7 +196,7 @@ using ArchivingServiceFacade = Siemens.Automation.Archiving.ArchivingServiceFaca
 
         internal System.Collections.Generic.IList<string> GetFiles()
         {
-            return GetFiles((string)null);
+            return GetFiles(null);
         }
 
         /// <summary>
