@@ -66,8 +66,8 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
             Task.Factory.StartNew(() => {
 	            // Only the first matching role counts on each side, so a user with several roles
 	            // is judged by the first one found.
-	            var serverRole = ((IRightsManagement)m_Project.Server).Roles.FirstOrDefault(role => role.ContainsUser(m_User));
-	            var projectRole = ((IRightsManagement)m_Project).Roles.FirstOrDefault(role => role.ContainsUser(m_User));
+	            var serverRole = m_Project.Server.Roles.FirstOrDefault(role => role.ContainsUser(m_User));
+	            var projectRole = m_Project.Roles.FirstOrDefault(role => role.ContainsUser(m_User));
 	            // The result is false when the user has no server role; what happens when there is
 	            // no project role is left to Matches.
 	            return serverRole != null && serverRole.Matches(projectRole);
