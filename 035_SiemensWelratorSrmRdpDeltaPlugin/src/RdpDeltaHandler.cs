@@ -60,9 +60,9 @@ namespace Siemens.Welrator.Srm.Rdp.Delta.Plugin
                 throw new InvalidOperationException("This handler applies only to folder.");
             }
 
-            // The cast to ProjectFile only supplies the relative path of the folder; the aggregate
-            // holds one fingerprint per file, each from the generator chosen for that file.
-            return new AggregateFingerprint(targetItem.GetFiles().Select(file => GetDiffGeneratorByFile(file).GetFingerprint(file)), ((ProjectFile)targetItem).RelativePath);
+            // The relative path is the folder's; the aggregate holds one fingerprint per file, each
+            // from the generator chosen for that file.
+            return new AggregateFingerprint(targetItem.GetFiles().Select(file => GetDiffGeneratorByFile(file).GetFingerprint(file)), targetItem.RelativePath);
         }
 
         public IEnumerable<DiffCommand> GetDiff(Fingerprint targetFingerPrint, ProjectItem sourceItem)
