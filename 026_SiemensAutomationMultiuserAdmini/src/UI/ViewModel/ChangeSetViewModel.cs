@@ -59,8 +59,7 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 				// The change set is fetched on a background task and the view models are built in
 				// the completion callback.
 				var changeSet = m_HistoryEntry.GetChangeSet();
-				var changes = changeSet.Changes;
-				return changes;
+				return changeSet.Changes;
 			},
 			changes =>
 			{

@@ -106,8 +106,7 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 					var uriBuilder = new UriBuilder(SelectedProtocol, ServerUriOrName, m_PortNumber);
 					try
 					{
-						var address = new ServerAddress( uriBuilder.Uri, null );
-						return address;
+						return new ServerAddress( uriBuilder.Uri, null );
 					}
 					catch ( UriFormatException )
 					{
