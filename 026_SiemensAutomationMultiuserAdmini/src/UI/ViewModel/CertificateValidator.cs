@@ -26,7 +26,7 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
 		/// Accepts a certificate whose thumbprint matches the one saved for the URI; otherwise the
 		/// user is prompted, and an accepted certificate replaces the saved one.
 		/// </summary>
-		public bool CheckCertificate(Uri uri, X509Certificate cert, X509Chain arg3)
+		public bool CheckCertificate(Uri uri, X509Certificate cert, X509Chain chain)
 		{
 			// The lock serializes checks so that parallel connections do not open several prompts
 			// or save concurrently.

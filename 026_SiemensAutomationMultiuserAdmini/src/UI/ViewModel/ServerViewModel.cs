@@ -235,9 +235,9 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
         {
             // Counts on a background task. The callback assigns the count, which raises
             // ProjectCount's change notification.
-            this.RunBackgroundTask(() => this.m_ServerProvider.GetServer(this.ServerAddress).Projects.Count(), delegate (int c)
+            this.RunBackgroundTask(() => this.m_ServerProvider.GetServer(this.ServerAddress).Projects.Count(), delegate (int projectCount)
             {
-                this.ProjectCount = c;
+                this.ProjectCount = projectCount;
             });
         }
 
@@ -259,9 +259,9 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
             {
                 case NotifyCollectionChangedAction.Add:
                     {
-                        foreach (object newItem2 in e.NewItems)
+                        foreach (object newItem in e.NewItems)
                         {
-                            this.Items.Add((ViewModelBase)newItem2);
+                            this.Items.Add((ViewModelBase)newItem);
                         }
                         break;
                     }
@@ -279,9 +279,9 @@ namespace Siemens.Automation.Multiuser.Administration.UI.ViewModel
                         {
                             this.Items.Add((ViewModelBase)newItem);
                         }
-                        foreach (object oldItem2 in e.OldItems)
+                        foreach (object oldItem in e.OldItems)
                         {
-                            this.Items.Remove((ViewModelBase)oldItem2);
+                            this.Items.Remove((ViewModelBase)oldItem);
                         }
                         break;
                     }
