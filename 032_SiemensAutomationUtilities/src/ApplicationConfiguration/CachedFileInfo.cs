@@ -17,7 +17,7 @@ namespace Siemens.Automation.Utilities.ApplicationConfiguration
       }
 
 
-      internal CachedFileInfo(string packageFile, string relativePath, ZipArchivedFileInfo p)
+      internal CachedFileInfo(string packageFile, string relativePath, ZipArchivedFileInfo position)
       {
          // An empty path is rejected as well as null, because the path is used as the key in file
          // sets.
@@ -26,7 +26,7 @@ namespace Siemens.Automation.Utilities.ApplicationConfiguration
 
          m_PackageFile = packageFile;
          m_RelativePath = relativePath;
-         m_Position = p;
+         m_Position = position;
       }
 
       internal string PackageFile

@@ -171,10 +171,10 @@ using ArchivingServiceFacade = Siemens.Automation.Archiving.ArchivingServiceFaca
         internal bool Exists(string entryName)
         {
             var hasEntry = false;
-            var len = entryName.ToUpperInvariant();
+            var upperEntryName = entryName.ToUpperInvariant();
             foreach (var t in GetFiles(null))
             {
-                if (0 != string.CompareOrdinal(len, t.ToUpperInvariant()))
+                if (0 != string.CompareOrdinal(upperEntryName, t.ToUpperInvariant()))
                 {
                     continue;
                 }
