@@ -9,8 +9,8 @@ namespace Siemens.Welrator.Hmi.Es2rt.Target.Delta.Plugin
     [DeltaHandlerPattern("IM\\HMI\\S\\")]
     public class TargetDeltaHandler : DeltaPlugInSimpleFileHandler
     {
-        private readonly IDiffGenerator s_IdxDiffGen;
-        private readonly IDiffGenerator s_PlfDiffGen;
+        private readonly IDiffGenerator m_IdxDiffGen;
+        private readonly IDiffGenerator m_PlfDiffGen;
 
         /// <summary>
         /// Both specific generators are fetched once here and reused for every file this handler
@@ -24,8 +24,8 @@ namespace Siemens.Welrator.Hmi.Es2rt.Target.Delta.Plugin
                 throw new ArgumentNullException("diffGeneratorFactory");
             }
 
-            s_IdxDiffGen = diffGeneratorFactory.GetDiffGenerator("idx_gen");
-            s_PlfDiffGen = diffGeneratorFactory.GetDiffGenerator("plf_gen");
+            m_IdxDiffGen = diffGeneratorFactory.GetDiffGenerator("idx_gen");
+            m_PlfDiffGen = diffGeneratorFactory.GetDiffGenerator("plf_gen");
         }
 
         protected override IDiffGenerator GetDiffGeneratorByFile(ProjectFile file)
@@ -40,9 +40,9 @@ namespace Siemens.Welrator.Hmi.Es2rt.Target.Delta.Plugin
             switch (file.Extension.ToLower(CultureInfo.InvariantCulture))
             {
                 case ".idx":
-                    return s_IdxDiffGen;
+                    return m_IdxDiffGen;
                 case ".plf":
-                    return s_PlfDiffGen;
+                    return m_PlfDiffGen;
                 default:
                     // Any extension other than .idx or .plf falls back to the base generator.
                     return DefaultDiffGen;
