@@ -10,8 +10,8 @@ namespace Siemens.Welrator.Srm.Rdp.Delta.Plugin
     [DeltaHandlerPattern(@"IM\HMI\R\")]
     class RdpDeltaHandler : ItemDeltaHandlerBase, IItemDeltaHandler
     {
-        private readonly IDiffGenerator s_DefaultFileDiffGenerator;
-        private readonly IDiffGenerator s_SkipDiffGenerator;
+        private readonly IDiffGenerator m_DefaultFileDiffGenerator;
+        private readonly IDiffGenerator m_SkipDiffGenerator;
 
         readonly Dictionary<string, IDiffGenerator> m_fileDiffGenerators;
         readonly Dictionary<string, IDiffGenerator> m_directoryDiffGenerators;
@@ -21,31 +21,31 @@ namespace Siemens.Welrator.Srm.Rdp.Delta.Plugin
         /// </summary>
         public RdpDeltaHandler(DiffGeneratorFactory diffGeneratorFactory) : base()
         {
-            s_DefaultFileDiffGenerator = diffGeneratorFactory.GetDiffGenerator("default_gen");
-            s_SkipDiffGenerator = diffGeneratorFactory.GetDiffGenerator("skip_gen");
+            m_DefaultFileDiffGenerator = diffGeneratorFactory.GetDiffGenerator("default_gen");
+            m_SkipDiffGenerator = diffGeneratorFactory.GetDiffGenerator("skip_gen");
 
             m_fileDiffGenerators = new Dictionary<string, IDiffGenerator>(8);
 
-            m_fileDiffGenerators.Add("Alg.mdf", s_SkipDiffGenerator);
-            m_fileDiffGenerators.Add("Alg.ldf", s_SkipDiffGenerator);
-            m_fileDiffGenerators.Add("Tlg.mdf", s_SkipDiffGenerator);
-            m_fileDiffGenerators.Add("Tlg.ldf", s_SkipDiffGenerator);
+            m_fileDiffGenerators.Add("Alg.mdf", m_SkipDiffGenerator);
+            m_fileDiffGenerators.Add("Alg.ldf", m_SkipDiffGenerator);
+            m_fileDiffGenerators.Add("Tlg.mdf", m_SkipDiffGenerator);
+            m_fileDiffGenerators.Add("Tlg.ldf", m_SkipDiffGenerator);
 
-            m_fileDiffGenerators.Add(".gd", s_SkipDiffGenerator);
-            m_fileDiffGenerators.Add(".lck", s_SkipDiffGenerator);
-            m_fileDiffGenerators.Add("Deltaloader.cfg", s_SkipDiffGenerator);
-            m_fileDiffGenerators.Add("UALogFile.txt", s_SkipDiffGenerator);
+            m_fileDiffGenerators.Add(".gd", m_SkipDiffGenerator);
+            m_fileDiffGenerators.Add(".lck", m_SkipDiffGenerator);
+            m_fileDiffGenerators.Add("Deltaloader.cfg", m_SkipDiffGenerator);
+            m_fileDiffGenerators.Add("UALogFile.txt", m_SkipDiffGenerator);
 
             m_directoryDiffGenerators = new Dictionary<string, IDiffGenerator>(6);
 
             // Deleted separately in GetDiff whenever files below a sibling "D" folder change,
             // since it is skipped here.
-            m_directoryDiffGenerators.Add("B", s_SkipDiffGenerator);
-            m_directoryDiffGenerators.Add("AdditionalFiles", s_SkipDiffGenerator);
-            m_directoryDiffGenerators.Add("TEXTBIB", s_SkipDiffGenerator);
-            m_directoryDiffGenerators.Add("CommonArchiving", s_SkipDiffGenerator);
-            m_directoryDiffGenerators.Add("UA", s_SkipDiffGenerator);
-            m_directoryDiffGenerators.Add("TRG", s_SkipDiffGenerator);
+            m_directoryDiffGenerators.Add("B", m_SkipDiffGenerator);
+            m_directoryDiffGenerators.Add("AdditionalFiles", m_SkipDiffGenerator);
+            m_directoryDiffGenerators.Add("TEXTBIB", m_SkipDiffGenerator);
+            m_directoryDiffGenerators.Add("CommonArchiving", m_SkipDiffGenerator);
+            m_directoryDiffGenerators.Add("UA", m_SkipDiffGenerator);
+            m_directoryDiffGenerators.Add("TRG", m_SkipDiffGenerator);
         }
 
         public Fingerprint GetFingerprint(ProjectItem targetItem)
@@ -154,7 +154,7 @@ namespace Siemens.Welrator.Srm.Rdp.Delta.Plugin
             // "Alg.mdf" also matches names such as "XAlg.mdf".
             diffGenerator = m_fileDiffGenerators.FirstOrDefault(x => file.FullPath.EndsWith(x.Key, StringComparison.OrdinalIgnoreCase)).Value;
 
-            return diffGenerator != null ? diffGenerator : s_DefaultFileDiffGenerator;
+            return diffGenerator != null ? diffGenerator : m_DefaultFileDiffGenerator;
         }
 
         private IEnumerable<DiffCommand> TryGetDiffCommands(Fingerprint targetFingerPrint, IDictionary<string, ProjectFile> sourceFilesByPath, IList<string> targetModificationsByPath)
