@@ -55,7 +55,8 @@ namespace Siemens.Automation.Tests.Diagnostics
                     Assert.Equal(Environment.GetEnvironmentVariable("PATH"), Property(Item(data, "EnvironmentVariables"), "PATH"));
                     Assert.NotNull(Property(Item(data, "CultureInfos/CurrentCulture"), "Name"));
                     Assert.NotNull(Item(data, "RegionInfo"));
-                    Assert.Equal(target.Id.ToString(), Property(Item(data, "Processes/target"), "ProcessId"));
+                    // Mono names a process after its file or, at times, its full path.
+                    Assert.NotNull(Item(data, "Processes").SelectSingleNode("adr:Item[adr:Property[@Name='ProcessId' and @Value='" + target.Id + "']]", ReportWorkspace.Namespaces(data.OwnerDocument)));
                     Assert.Equal(target.Id.ToString(), Property(Item(data, "Process information"), "Id"));
                     Assert.NotNull(Property(Item(data, "Process information"), "WorkingSet"));
                     Assert.Equal(program, Property(Item(data, "Modules/target"), "FileName"));
