@@ -56,15 +56,21 @@ namespace Siemens.Automation.Portal.Server.Host
 
             foreach (var dir in tempDirs)
             {
-                var dirName = Path.GetFileName(dir);
-                Guid suffix;
-                if (dirName.Length < 39 || dirName[dirName.Length - 37] != '-'
-                    || !Guid.TryParseExact(dirName.Substring(dirName.Length - 36), "D", out suffix))
+                if (IsDeletedProjectFolder(Path.GetFileName(dir)))
                 {
-                    continue;
+                    Directory.Delete(dir, true);
                 }
-                Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>
+        /// A deleted project's folder is "~", its name, "-" and a GUID, as MarkAsDeleted names it.
+        /// </summary>
+        internal static bool IsDeletedProjectFolder(string name)
+        {
+            Guid suffix;
+            return name.StartsWith("~") && name.Length >= 39 && name[name.Length - 37] == '-'
+                && Guid.TryParseExact(name.Substring(name.Length - 36), "D", out suffix);
         }
 
         public void MarkAsDeleted(string projectName)

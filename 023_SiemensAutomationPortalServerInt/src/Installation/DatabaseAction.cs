@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Siemens.Automation.Portal.Server.Host;
 using Siemens.Automation.Portal.Server.Host.Configuration;
 
 namespace Siemens.Automation.Portal.Server.Interactive.Installation
@@ -13,11 +13,6 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
     internal abstract class DatabaseAction
     {
         private const string s_ProjectDatabaseFolderName = "db";
-
-        /// <summary>
-        /// The prefix the server gives the folder of a deleted project until it is purged.
-        /// </summary>
-        private const string s_DeletedProjectPrefix = "~";
 
         protected DatabaseAction(string repositoryPath)
         {
@@ -53,18 +48,8 @@ namespace Siemens.Automation.Portal.Server.Interactive.Installation
 
             return Directory.GetDirectories(projectsFolder)
                 .Select(Path.GetFileName)
-                .Where(name => !IsDeletedProjectFolder(name))
+                .Where(name => !ProjectFolderManager.IsDeletedProjectFolder(name))
                 .ToArray();
-        }
-
-        /// <summary>
-        /// A deleted project's folder is "~", its name, "-" and a GUID, as the server marks it.
-        /// </summary>
-        private static bool IsDeletedProjectFolder(string name)
-        {
-            Guid suffix;
-            return name.StartsWith(s_DeletedProjectPrefix) && name.Length >= 39 && name[name.Length - 37] == '-'
-                && Guid.TryParseExact(name.Substring(name.Length - 36), "D", out suffix);
         }
 
         protected string GetProjectDatabaseFolder(string projectName)
