@@ -17,14 +17,9 @@ namespace Siemens.Automation.Diagnostics
         internal IntPtr lpMinimumApplicationAddress;
         internal IntPtr lpMaximumApplicationAddress;
         /// <summary>
-        /// The native field is pointer-sized; it is stored as IntPtr and exposed as int.
+        /// The native field is pointer-sized.
         /// </summary>
-        private IntPtr activeProcessorMask;
-        internal int dwActiveProcessorMask
-        {
-            get { return unchecked((int)activeProcessorMask.ToInt64()); }
-            set { activeProcessorMask = new IntPtr(value); }
-        }
+        internal IntPtr dwActiveProcessorMask;
         internal int dwNumberOfProcessors;
         internal int dwProcessorType;
         internal int dwAllocationGranularity;

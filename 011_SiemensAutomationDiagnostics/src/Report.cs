@@ -4,6 +4,7 @@ using System.Reflection;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.Web;
 using System.Text;
@@ -1126,16 +1127,8 @@ namespace Siemens.Automation.Diagnostics
       {
         XmlNodeList attachments = m_ConfigurationDynamicPlugInNode.SelectNodes("adr:Attachments/adr:Attachment", XmlNamespaceManagerReport);
         XmlNodeList dataItems = m_ConfigurationDynamicPlugInNode.SelectNodes("adr:Data/adr:Item/adr:Property", XmlNamespaceManagerReport);
-        List<XmlElement> oldAttachments = new List<XmlElement>();
-        foreach (XmlElement oldAttachment in attachments)
-        {
-          oldAttachments.Add(oldAttachment);
-        }
-        List<XmlElement> oldDataItems = new List<XmlElement>();
-        foreach (XmlElement oldDataItem in dataItems)
-        {
-          oldDataItems.Add(oldDataItem);
-        }
+        List<XmlElement> oldAttachments = new List<XmlElement>(attachments.Cast<XmlElement>());
+        List<XmlElement> oldDataItems = new List<XmlElement>(dataItems.Cast<XmlElement>());
 
         // The dynamic set is replaced as a whole, not extended. Each earlier copy in the
         // attachment folder is deleted and its Attachment node and matching Property node are

@@ -63,7 +63,7 @@ namespace Siemens.Automation.Diagnostics
 				throw new ArgumentException("Value must be between 0 and 9", "compression");
 			}
 
-			string tempName = pathToRemove + "\\Diagnostics";
+			string tempName = string.Empty;
 			try
 			{
 				// Files are staged in a Diagnostics folder under pathToRemove; that folder becomes
