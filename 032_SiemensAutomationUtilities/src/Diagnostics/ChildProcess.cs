@@ -1,6 +1,7 @@
 namespace Siemens.Automation.Utilities.Diagnostics {
 
     using System;
+    using System.ComponentModel;
     using System.Diagnostics;
     using System.IO;
 
@@ -80,6 +81,9 @@ namespace Siemens.Automation.Utilities.Diagnostics {
                         }
                     } catch (InvalidOperationException) {
                         // The child never started; its start failure comes from EndInvoke below.
+                    } catch (Win32Exception) {
+                        // The child ended between the check and the kill (a kill at its timeout
+                        // is reaped a little later).
                     }
                 }
 
