@@ -27,7 +27,6 @@ namespace Siemens.Automation.Multiuser.AccessControl
         private static System.ServiceModel.Channels.Binding GetBinding(BindingType bindingType, BindingFactory bindingFactory)
         {
             var binding = (NetTcpBinding)bindingFactory.GetBindingFromType(bindingType);
-            binding.Security.Mode = SecurityMode.None;
             return binding;
         }
 

@@ -178,12 +178,11 @@ namespace Siemens.Automation.Multiuser.AccessControl.Facade
         }
 
         /// <summary>
-        /// The binding the server's host box opens: NetTcp without security.
+        /// The binding the server's host box opens: NetTcp with the factory's transport security.
         /// </summary>
         private static System.ServiceModel.Channels.Binding CreateBinding()
         {
             var binding = (NetTcpBinding)new BindingFactory().GetBindingFromType(BindingType.NetTcp);
-            binding.Security.Mode = SecurityMode.None;
             return binding;
         }
 
