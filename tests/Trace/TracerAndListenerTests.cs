@@ -1,3 +1,4 @@
+using System.Reflection;
 using Siemens.Automation.CommonTrace.TraceIntegrationDotNet;
 using Xunit;
 
@@ -17,6 +18,16 @@ namespace Siemens.Automation.Tests.Trace
             tracer.Info("Test", "info {0} {1}", 1, 2);
             tracer.Debug("Test", "debug");
             Assert.False(tracer.IsDebugAllowed);
+        }
+
+        [Fact]
+        public void DeploymentPathEncodingGivesBackEveryChar()
+        {
+            // GetAssemblyPath encodes and decodes the install folder: characters below 0x10 and above 0xFF come back too.
+            System.Type encoding = typeof(TraceManager).Assembly.GetType("Siemens.Automation.CommonTrace.Global.UrlEncoding");
+            const string path = "/opt/a b\tab\t/c#d/\u20ac\u4e2d%/x_y.z";
+            string encoded = (string)encoding.GetMethod("UrlEncode", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { path });
+            Assert.Equal(path, encoding.GetMethod("UrlDecode", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { encoded }));
         }
 
         [Fact]

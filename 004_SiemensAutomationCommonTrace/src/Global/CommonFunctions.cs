@@ -21,7 +21,7 @@ namespace Siemens.Automation.CommonTrace.Global
     internal static class UrlEncoding
     {
         /// <summary>
-        /// Url Encode - Characters not in A-Z,a-z0-9 are escaped with %NN.
+        /// Url Encode - Characters not in A-Z,a-z0-9 are escaped with %NNNN.
         /// </summary>
         /// <param name="s">string to be Url encoded</param>
         /// <returns>Url escaped string</returns>
@@ -40,10 +40,9 @@ namespace Siemens.Automation.CommonTrace.Global
                 {
                     sb.Append('%');
                     var intOfChar = Convert.ToInt32(s[i]); // Convert to Int
-                    // The hex digits are not padded, so a code point below 0x10 gives a single
-                    // digit and one above 0xFF gives three or four. Example: tab becomes "%9" and
-                    // '€' (0x20AC) becomes "%20AC".
-                    sb.Append(string.Format(CultureInfo.InvariantCulture, "{00:X}", intOfChar));
+                    // The hex digits are padded to four, so every UTF-16 code unit has an escape of
+                    // the same width. Example: tab becomes "%0009" and '€' (0x20AC) becomes "%20AC".
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", intOfChar));
                 }
             }
             return sb.ToString();
@@ -51,7 +50,7 @@ namespace Siemens.Automation.CommonTrace.Global
 
         /// <summary>
         /// Url Decode - Does the inverse of UrlEncode by converting the ASCII
-        ///    values into chars. ("%2f" => '/').
+        ///    values into chars. ("%002f" => '/').
         /// </summary>
         /// <param name="s">string to be decoded</param>
         /// <returns>Url decoded string</returns>
@@ -61,22 +60,22 @@ namespace Siemens.Automation.CommonTrace.Global
             var count = 0;
             for (var i = 0; i < s.Length; i++)
             {
-                // count tracks the position inside an escape: 1 right after '%', and the second
-                // hex digit completes the sequence at count 3.
+                // count tracks the position inside an escape: 1 right after '%', and the fourth
+                // hex digit completes the sequence at count 5.
                 if (count >= 1)
                 {
                     count++;
-                    if (count >= 3)
+                    if (count >= 5)
                     {
-                        // The two characters just before and at i are the escape digits. Example:
-                        // for "%2f", i points at 'f' and Substring(i - 1, 2) is "2f", which gives
+                        // The four characters ending at i are the escape digits. Example: for
+                        // "%002f", i points at 'f' and Substring(i - 3, 4) is "002f", which gives
                         // 0x2F, '/'.
-                        var intOfChar = byte.Parse(
-                            s.Substring((i - 1), 2),
+                        var intOfChar = ushort.Parse(
+                            s.Substring((i - 3), 4),
                             NumberStyles.HexNumber
                             );
-                        // Each escape yields one char from a single byte, so only code points
-                        // 0x00–0xFF survive the round trip.
+                        // Each escape yields one char from a UTF-16 code unit, so every char
+                        // survives the round trip.
                         sb.Append(Convert.ToChar(intOfChar));
                         count = 0;
                     }
@@ -453,9 +452,9 @@ namespace Siemens.Automation.CommonTrace.Global
                 // and cut the path short; escaping it as %23 keeps it in LocalPath.
                 var uri = new Uri(Assembly.GetExecutingAssembly().CodeBase.Replace("#", "%23"));
 
-                // Encoding and then decoding gives back the same characters for code points up to
-                // 0xFF, because each escape is two hex digits. Example: "C:\a b" becomes
-                // "C%3A%5Ca%20b" and decodes back to "C:\a b".
+                // Encoding and then decoding gives back the same characters, because each escape
+                // is four hex digits. Example: "C:\a b" becomes "C%003A%005Ca%0020b" and decodes
+                // back to "C:\a b".
                 return Path.GetDirectoryName(
                     UrlEncoding.UrlDecode(UrlEncoding.UrlEncode(uri.LocalPath))
                     );
