@@ -633,9 +633,10 @@ namespace Siemens.Automation.Diagnostics
                     {
                         UnRegisterEventHandlers(plugIns);
                         m_CurrentPlugInProxies = null;
-                        // The log file is saved whether the phase succeeded or not. The phase only
-                        // advances on success, so a failed phase can be retried.
-                        m_Report.SaveLogFile();
+                        // The log file is saved whether the phase succeeded or not, unless a Cancel
+                        // during the phase has disposed the report. The phase only advances on
+                        // success, so a failed phase can be retried.
+                        m_Report?.SaveLogFile();
                         if (ret)
                         {
                             m_CurrentReportingPhase = ReportingPhase.Merge;
@@ -752,7 +753,7 @@ namespace Siemens.Automation.Diagnostics
                     {
                         UnRegisterEventHandlers(plugIns);
                         m_CurrentPlugInProxies = null;
-                        m_Report.SaveLogFile();
+                        m_Report?.SaveLogFile();
                         if (ret)
                         {
                             m_CurrentReportingPhase = ReportingPhase.Collect;
@@ -823,7 +824,7 @@ namespace Siemens.Automation.Diagnostics
                 {
                     m_CurrentPlugInProxies = null;
                     UnRegisterEventHandlers(plugIns);
-                    m_Report.SaveLogFile();
+                    m_Report?.SaveLogFile();
                     if (ret)
                     {
                         m_CurrentReportingPhase = ReportingPhase.Preprocess;
@@ -895,7 +896,7 @@ namespace Siemens.Automation.Diagnostics
                 {
                     m_CurrentPlugInProxies = null;
                     UnRegisterEventHandlers(plugIns);
-                    m_Report.SaveLogFile();
+                    m_Report?.SaveLogFile();
                     if (ret)
                     {
                         m_CurrentReportingPhase = ReportingPhase.Send;
@@ -959,7 +960,7 @@ namespace Siemens.Automation.Diagnostics
                 {
                     m_CurrentPlugInProxies = null;
                     UnRegisterEventHandlers(plugIns);
-                    m_Report.SaveLogFile();
+                    m_Report?.SaveLogFile();
                     if (ret)
                     {
                         m_CurrentReportingPhase = ReportingPhase.Postprocess;

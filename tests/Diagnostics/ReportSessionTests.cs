@@ -134,6 +134,14 @@ namespace Siemens.Automation.Tests.Diagnostics
             Assert.False(Directory.Exists(cancelled.ReportFolder));
             Assert.Throws<InvalidOperationException>(() => cancelled.Cancel());
 
+            // Cancelled while a phase runs: the phase ends with false and the folder goes.
+            ReportHost cancelledInPhase = m_Work.CreateHost();
+            Assert.True(cancelledInPhase.Initialize(Args(keep, "Crash")));
+            string cancelledFolder = cancelledInPhase.ReportFolder;
+            cancelledInPhase.CancelAt("Stack trace", true);
+            Assert.False(cancelledInPhase.CollectData());
+            Assert.False(Directory.Exists(cancelledFolder));
+
             // Three older reports; two reports are kept.
             string[] old = Enumerable.Range(1, 3).Select(i => Path.Combine(m_Work.BaseFolder, "old" + i)).ToArray();
             for (int i = 0; i < old.Length; i++)
