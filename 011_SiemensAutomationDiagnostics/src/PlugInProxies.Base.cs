@@ -286,7 +286,7 @@ namespace Siemens.Automation.Diagnostics
                     bool hasWarnings = false;
                     bool hasErrors = false;
 
-                    if (collectPlugin.IsInitialized)
+                    if (collectPlugin.IsInitialized && !a.Cancel)
                     {
                         XmlElement plugIn = collectDocument.CreateElement("PlugIn", "http://www.siemens.com/Automation/2004/09/Diagnostics/Report");
                         collectPlugIns.AppendChild(plugIn);

@@ -76,7 +76,7 @@ namespace Siemens.Automation.Diagnostics
                         // A plug-in that failed to load still raises processing and processed
                         // events, with both flags false, so the progress count stays in step with
                         // the started count.
-                        if (item.IsInitialized)
+                        if (item.IsInitialized && !processingArgs.Cancel)
                         {
                             XmlNode plugInNode = xmlReportDoc.CreateElement("PlugIn", "http://www.siemens.com/Automation/2004/09/Diagnostics/Report");
                             mergeNode.AppendChild(plugInNode);

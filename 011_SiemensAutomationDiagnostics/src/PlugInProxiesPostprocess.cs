@@ -64,7 +64,7 @@ namespace Siemens.Automation.Diagnostics
                         bool errors = false;
                         // A plug-in that failed to load still reports progress, with no warnings
                         // or errors.
-                        if (item.IsInitialized)
+                        if (item.IsInitialized && !processingArgs.Cancel)
                         {
                             XmlElement plugInNode = xmlReportDoc.CreateElement("PlugIn", "http://www.siemens.com/Automation/2004/09/Diagnostics/Report");                            
                             postprocessNode.AppendChild(plugInNode);
@@ -76,7 +76,7 @@ namespace Siemens.Automation.Diagnostics
                         }
 
                         // Unlike the other phases, this loop never checks Cancel, so every
-                        // postprocess plug-in runs once the phase has started.
+                        // postprocess plug-in that no handler skips runs once the phase has started.
                         PlugInProcessedEventArgs processedArgs = new PlugInProcessedEventArgs(pIndex++, ReportingPhase.Postprocess, warnings, errors, item.PlugInDescription);
                         OnPlugInProcessed(this, processedArgs);
                     }

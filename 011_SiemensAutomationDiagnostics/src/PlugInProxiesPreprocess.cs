@@ -85,7 +85,7 @@ namespace Siemens.Automation.Diagnostics
 
                         // A plug-in that failed to load still raises processing and processed
                         // events, but no PlugIn element is written for it.
-                        if (item.IsInitialized)
+                        if (item.IsInitialized && !processingArgs.Cancel)
                         {
                             // The PlugIn element is attached before the call so that the plug-in
                             // writes straight into the report document.

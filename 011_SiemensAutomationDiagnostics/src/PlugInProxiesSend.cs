@@ -135,7 +135,7 @@ namespace Siemens.Automation.Diagnostics
                         bool warnings = false;
                         bool errors = false;
 
-                        if (item.IsInitialized)
+                        if (item.IsInitialized && !processingArgs.Cancel)
                         {
                             XmlElement plugInNode = xmlReportDoc.CreateElement("PlugIn", "http://www.siemens.com/Automation/2004/09/Diagnostics/Report");
                             sendNode.AppendChild(plugInNode);

@@ -113,6 +113,14 @@ namespace Siemens.Automation.Tests.Diagnostics
                 "Started Send 1", "Processing Send 0 Report copier", "Processed Send 0", "Finished Send",
             }, host.Events);
             Assert.Equal("Postprocess", host.CurrentPhase);
+
+            // A handler of the processing event skips a plug-in by setting Cancel on its args.
+            ReportHost skipping = m_Work.CreateHost();
+            Assert.True(skipping.Initialize(Args(adr, "Crash")));
+            skipping.CancelAt("Process information", false);
+            Assert.True(skipping.CollectData());
+            XmlDocument skipped = ReportWorkspace.Load(Path.Combine(skipping.ReportFolder, "ErrorReport.xml"));
+            Assert.Equal(new[] { "StackTrace", "ConfigurationAttachmentStatic" }, skipped.SelectNodes("/adr:ErrorReport/adr:Report/adr:PlugIns/adr:PlugIn/@ClassName", ReportWorkspace.Namespaces(skipped)).Cast<XmlNode>().Select(n => n.Value.Split('.').Last()));
         }
 
         [Fact]
