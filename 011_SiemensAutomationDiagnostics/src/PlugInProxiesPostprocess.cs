@@ -75,7 +75,7 @@ namespace Siemens.Automation.Diagnostics
                             errors = HasErrors(plugInNode);
                         }
 
-                        // Unlike the other phases, this loop never checks Cancel, so every
+                        // Unlike the other phases, this loop never checks the phase's Cancel, so every
                         // postprocess plug-in that no handler skips runs once the phase has started.
                         PlugInProcessedEventArgs processedArgs = new PlugInProcessedEventArgs(pIndex++, ReportingPhase.Postprocess, warnings, errors, item.PlugInDescription);
                         OnPlugInProcessed(this, processedArgs);
