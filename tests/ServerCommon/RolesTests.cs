@@ -48,6 +48,12 @@ namespace Siemens.Automation.Tests.ServerCommon
 
                 Assert.Empty(roles.GetRolesForUser("nobody"));
                 Assert.DoesNotContain("nobody", roles.GetUsersInRole(Roles.Contributor));
+
+                // A user removed from a role above the one they hold keeps their role.
+                roles.AddUsersToRoles(new[] { "nobody" }, new[] { Roles.Member });
+                roles.RemoveUsersFromRoles(new[] { "nobody" }, new[] { Roles.Manager });
+                Assert.Equal(new[] { Roles.Member }, roles.GetRolesForUser("nobody"));
+                roles.RemoveUsersFromRoles(new[] { "nobody" }, new[] { Roles.Member });
             }
 
             // The rules are kept in the repository folder, so a new provider sees them too.

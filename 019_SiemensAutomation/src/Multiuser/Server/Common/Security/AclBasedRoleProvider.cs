@@ -133,6 +133,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
             if (roleNames == null) { throw new ArgumentNullException("roleNames"); }
             if (roleNames.Length != 1) { throw new ArgumentException("Only one role is allowed.", "roleNames"); }
 
+            List<string> steppedDownUserNames = new List<string>();
             using (m_Lock.Write())
             {
                 System.IO.DirectoryInfo directoryInfo = m_EffectiveRights.GetDirectoryInfo();
@@ -165,6 +166,15 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                         throw new RemoveAccessRuleException($"Cannot remove user \"{userName}\" from role because the user is admin.");
                     }
 
+                    // A user without the named role (holding a lower one or none) keeps what they
+                    // have.
+                    if (!TryGetRole(user, out Role heldRole) || heldRole < RoleFromName(roleNames[0]))
+                    {
+                        continue;
+                    }
+
+                    steppedDownUserNames.Add(userName);
+
                     foreach (string roleName in Roles.GetAll())
                     {
                         Role role = RoleFromName(roleName);
@@ -190,7 +200,7 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                 // the role just below the one named, and naming Member leaves no role. The enum
                 // subtraction plus + "" yields a name RoleFromName parses. This call sits outside
                 // the using block because AddUsersToRoles takes the write lock itself.
-                AddUsersToRoles(userNames, new[] { (Role)(roleToAdd - 1) + "" });
+                AddUsersToRoles(steppedDownUserNames.ToArray(), new[] { (Role)(roleToAdd - 1) + "" });
             }
         }
 
