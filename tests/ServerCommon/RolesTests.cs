@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Principal;
 using System.ServiceModel.Description;
 using Ninject.Activation;
@@ -84,11 +85,18 @@ namespace Siemens.Automation.Tests.ServerCommon
         [Fact]
         public void RoleFromTheRepositoryFileAndTheServerAccount()
         {
-            File.WriteAllText(Path.Combine(m_Repository, DirectoryAccessRules.FileName), "daemon Manager  # given by hand\n");
+            File.WriteAllText(Path.Combine(m_Repository, DirectoryAccessRules.FileName), "daemon Manager  # given by hand\nS-1-22-1-4000000 Manager  # an account deleted since\n");
             using (var roles = new AclBasedRoleProvider(m_Repository, NullLog.Instance))
             {
                 Assert.Equal(new[] { Roles.Manager }, roles.GetRolesForUser("daemon"));
                 Assert.True(roles.IsUserInRole(WindowsIdentity.GetCurrent(), Roles.Manager));
+
+                // A deleted account is found by the name its rules show and loses them; a Manager
+                // removed from Manager in the same request steps down to Contributor.
+                var deleted = Assert.Single(roles.GetUsersInRole(Roles.Manager), name => name.Contains("S-1-22-1-4000000"));
+                roles.RemoveUsersFromRoles(new[] { deleted, "daemon" }, new[] { Roles.Manager });
+                Assert.DoesNotContain(deleted, roles.GetUsersInRole(Roles.Manager).Concat(roles.GetUsersInRole(Roles.Contributor)));
+                Assert.Equal(new[] { Roles.Contributor }, roles.GetRolesForUser("daemon"));
             }
             Assert.Equal(UserType.LocalUser, UserTypeResolver.ResolveUserType("daemon"));
             Assert.Equal(UserType.LocalUserGroup, UserTypeResolver.ResolveUserType("nogroup"));

@@ -140,7 +140,8 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                 DirectoryAccessRules acl = DirectoryAccessRules.Read(directoryInfo);
                 foreach (string userName in userNames)
                 {
-                    if (!m_AccountManager.TryGetAccountFromName(userName, out Account user))
+                    bool isKnownAccount = m_AccountManager.TryGetAccountFromName(userName, out Account user);
+                    if (!isKnownAccount)
                     {
                         // A name that no longer resolves may still hold rules, so fall back to the
                         // accounts found in the ACL, matched by exact, case-sensitive name.
@@ -173,7 +174,12 @@ namespace Siemens.Automation.Multiuser.Server.Common.Security
                         continue;
                     }
 
-                    steppedDownUserNames.Add(userName);
+                    // An account found only through its rules cannot be given a role by name, so it
+                    // loses its rules and is not stepped down.
+                    if (isKnownAccount)
+                    {
+                        steppedDownUserNames.Add(userName);
+                    }
 
                     foreach (string roleName in Roles.GetAll())
                     {
