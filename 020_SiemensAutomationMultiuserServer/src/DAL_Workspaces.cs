@@ -101,10 +101,12 @@ namespace Siemens.Automation.Multiuser.Server.DataAccess
 
         public bool TryGetLockOwner(out int workspacedId)
         {
-            // Zero means no owner, so a workspace with id 0 can never be reported as the lock
-            // owner.
-            workspacedId = QueryExecuter.ExecuteScalar<int>(m_WorkspaceQueryProvider.GetLockOwnerQuery());
-            return workspacedId != 0;
+            // No row means no owner; the workspace with id 0 can own the lock like any other.
+            int? owner = null;
+            QueryExecuter.ExecuteReader(m_WorkspaceQueryProvider.GetLockOwnerQuery(),
+                (reader) => owner = Convert.ToInt32(reader[m_WorkspaceQueryProvider.GetColumnName(WorkspaceColumn.WorkspaceId)]), 1);
+            workspacedId = owner ?? 0;
+            return owner.HasValue;
         }
 
         public void SetLockOwner(int workspaceId)

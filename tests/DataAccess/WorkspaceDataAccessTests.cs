@@ -31,6 +31,10 @@ namespace Siemens.Automation.Tests.DataAccess
 
                 int owner;
                 Assert.False(workspaces.TryGetLockOwner(out owner));
+                // The first workspace, id 0, is an owner like any other.
+                workspaces.SetLockOwner(0);
+                Assert.True(workspaces.TryGetLockOwner(out owner));
+                Assert.Equal(0, owner);
                 workspaces.SetLockOwner(1);
                 Assert.True(workspaces.TryGetLockOwner(out owner));
                 Assert.Equal(1, owner);
