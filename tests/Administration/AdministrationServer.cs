@@ -69,9 +69,10 @@ namespace Siemens.Automation.Tests.Administration
 
         /// <summary>
         /// Checks in one revision after the other through workspace 0 (holding the lock over all
-        /// of them), each with the files the function gives for its number (1, 2, ...).
+        /// of them), each with the files the function gives for its number (1, 2, ...) and the
+        /// change the other function gives (by default a new object "Object n" created).
         /// </summary>
-        public void CheckInMany(ProjectAddress project, int count, System.Func<int, IDictionary<string, string>> files, string projectVersion = "V17")
+        public void CheckInMany(ProjectAddress project, int count, System.Func<int, IDictionary<string, string>> files, string projectVersion = "V17", System.Func<int, ChangeData> change = null)
         {
             var folder = TestPlaces.NewFolder("admin-checkin-");
             var workspace = new WorkspaceAddress(0, project);
@@ -89,7 +90,7 @@ namespace Siemens.Automation.Tests.Administration
                         File.WriteAllText(Path.Combine(folder, file.Key), file.Value);
                     }
                     var json = "{\"userName\":\"alice\",\"dateTime\":\"2024-05-01T10:00:00Z\",\"text\":\"check-in " + i + "\",\"projectVersion\":\"" + projectVersion + "\",\"computerName\":\"PC-7\"}";
-                    Client.Upload(workspace, new DirectoryInfo(folder), new[] { new ChangeData(Guid.NewGuid(), Multiuser.Communication.ChangeType.Create, "Object " + i, "Block") }, json, CancellationToken.None, null);
+                    Client.Upload(workspace, new DirectoryInfo(folder), new[] { change?.Invoke(i) ?? new ChangeData(Guid.NewGuid(), Multiuser.Communication.ChangeType.Create, "Object " + i, "Block") }, json, CancellationToken.None, null);
                 }
             }
             finally

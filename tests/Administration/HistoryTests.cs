@@ -221,6 +221,24 @@ namespace Siemens.Automation.Tests.Administration
                     Assert.Equal(2, m_Server.Client.GetProjectState(upgraded).LastRevision);
                     Assert.Equal(-1, m_Server.Client.GetProjectState(upgraded).ProjectLockOwner);
                 }
+
+                // An object deleted and made again after the revision rolled back to existed there:
+                // the rollback changes it back instead of deleting it.
+                var recreated = m_Server.NewProject("Recreated");
+                var objectId = Guid.NewGuid();
+                var changes = new[] { ChangeType.Create, ChangeType.Delete, ChangeType.Create };
+                m_Server.CheckInMany(recreated, 3, i => new Dictionary<string, string> { { "a.txt", i.ToString() } }, change: i => new ChangeData(objectId, changes[i - 1], "Object", "Block"));
+                using (var app = new AdministrationApp())
+                {
+                    var history = OpenHistory(app, m_Server, recreated.Name);
+                    Select(history, 1);
+                    history.RollbackCommand.Execute(null);
+                    AdministrationApp.WaitUntil(() => !history.IsBusy && history.Entries.ContainsKey(4), "the new revision is listed");
+                    Assert.Empty(history.Errors);
+                    var undo = Assert.Single(m_Server.Client.GetFullChangeData(recreated, 4));
+                    Assert.Equal(objectId, undo.ObjectId);
+                    Assert.Equal(ChangeType.Edit, undo.ChangeType);
+                }
             }
             finally
             {

@@ -118,7 +118,7 @@ namespace Siemens.Automation.Multiuser.Administration
                 /*Unknown*/ new[] { Unknown, Unknown, FAIL, Delete, Unknown },
                 /*User*/    new[] { Unknown, User, FAIL, Delete, User },
                 /*Create*/  new[] { Create, Create, Create, NULL, Create },
-                /*Delete*/  new[] { Delete, FAIL, Create, Delete, FAIL },
+                /*Delete*/  new[] { Delete, FAIL, Edit, Delete, FAIL },
                 /*Edit*/    new[] { Unknown, User, FAIL, Delete, Edit }
             };
         }
