@@ -54,6 +54,10 @@ namespace Siemens.Automation.Tests.Powertools
 
                 Assert.Equal((int)ErrorCode.OK, Mupt.Run(out output, "project", "export", "-s", url, "-t", Path.Combine(target, "all")));
                 Assert.Equal("second", File.ReadAllText(Path.Combine(target, "all", name, "Program blocks", "Main.txt")));
+                // a revision that a project lacks fails before the existing export is cleared
+                Assert.Equal((int)ErrorCode.InvalidArgument, Mupt.Run(out output, "project", "export", "-s", url, "-t", Path.Combine(target, "all"), "-v", "9", "-f"));
+                Assert.Equal("second", File.ReadAllText(Path.Combine(target, "all", name, "Program blocks", "Main.txt")));
+                Assert.True(File.Exists(Path.Combine(target, "all", name + ".Info")), output);
 
                 Assert.Equal((int)ErrorCode.OK, Mupt.Run(out output, "project", "export", "-s", url, "-p", name, "-t", Path.Combine(target, "complete"), "-m"));
                 var copy = Path.Combine(target, "copies", name + "-copy");

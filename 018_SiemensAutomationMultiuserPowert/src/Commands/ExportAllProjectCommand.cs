@@ -49,10 +49,9 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
         }
 
         /// <summary>
-        /// Order matters: all target folders are confirmed and cleared before any download, and the
-        /// revision is checked on every project before any export, so a bad revision fails before
-        /// files are written. Cleanup still runs before that check, so a missing revision can leave
-        /// folders already deleted.
+        /// Order matters: the revision is checked on every project before any folder is confirmed
+        /// or cleared, so a bad revision fails before files are deleted or written, and all target
+        /// folders are confirmed and cleared before any download.
         /// </summary>
         internal override void Operate()
         {
@@ -61,6 +60,13 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
             var projects = GetProjects(serverAddress);
 
             var projectsData = CreateProjectData(projects);
+
+            // Only a requested revision needs checking; the plain export takes whatever the server
+            // holds.
+            if (m_Revision != null)
+            {
+                CheckAllProjectsIfRevisionExists(projects, serverAddress);
+            }
 
             // Without the force flag each existing project folder needs its own Y key. Any other
             // key aborts the whole run, but folders confirmed earlier in the loop are already
@@ -88,13 +94,6 @@ namespace Siemens.Automation.Multiuser.Powertools.Commands
                 {
                     CleanupDierectory(project.Value, project.Key);
                 }
-            }
-
-            // Only a requested revision needs checking; the plain export takes whatever the server
-            // holds.
-            if (m_Revision != null)
-            {
-                CheckAllProjectsIfRevisionExists(projects, serverAddress);
             }
 
             ExportProjects(projectsData, serverAddress);
