@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -84,6 +85,15 @@ namespace Siemens.Automation.Tests.ProjectServer
                 Assert.Equal(before, client.GetProjectState().LastRevision);
                 Assert.Equal(revisionsBefore, client.GetRevisionInfos().Select(r => r.Number).OrderBy(x => x).ToArray());
                 Assert.Throws<FaultException<OperationNotRunningFault>>(() => client.EndUpload(workspace, "{}"));
+
+                // An upload ended after half of its diffs fails at once instead of after the
+                // server's upload timeout, and makes no revision either.
+                client.StartUpload(workspace, ProjectTransfer.Options);
+                ProjectTransfer.PutDiffs(client, workspace, diffs.Take(diffs.Length / 2).ToArray(), chunkSize: 1000);
+                var watch = Stopwatch.StartNew();
+                Assert.Throws<FaultException<DeltaStreamInterruptedFault>>(() => client.EndUpload(workspace, "{}"));
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), watch.Elapsed.ToString());
+                Assert.Equal(before, client.GetProjectState().LastRevision);
 
                 Assert.Equal(before + 1, ProjectTransfer.Upload(client, workspace, project));
             }

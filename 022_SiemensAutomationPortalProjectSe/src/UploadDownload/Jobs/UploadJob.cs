@@ -83,19 +83,19 @@ internal sealed class UploadJob : IDeltaJob
 
     public bool TryEnd(TimeSpan timeout)
     {
+        m_Stream.Complete();
         if (m_Task != null && !m_Task.Wait(timeout))
         {
             return false;
         }
-        m_Stream.Complete();
         return true;
     }
 
     public void End()
     {
         //we expect an upload till the EOF
-        m_Task?.Wait();
         m_Stream.Complete();
+        m_Task?.Wait();
     }
 
     public void Cancel()
