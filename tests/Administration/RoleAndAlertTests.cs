@@ -42,6 +42,8 @@ namespace Siemens.Automation.Tests.Administration
                 AdministrationApp.WaitIdle(userManagement);
                 Assert.Empty(userManagement.Errors);
                 var roles = userManagement.Roles.ToList();
+                // Each role loads its users by itself, after the list of roles has come.
+                roles.ForEach(AdministrationApp.WaitIdle);
                 Assert.Equal(new[] { "Contributor", "Manager", "Member" }, roles.Select(r => r.Name).OrderBy(n => n));
                 Assert.Null(roles.First().PreviousRoleViewModel);
                 Assert.Null(roles.Last().NextRoleViewModel);
